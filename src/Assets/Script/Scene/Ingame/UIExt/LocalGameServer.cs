@@ -1,0 +1,307 @@
+using System;
+using System.Collections;
+using FakePipe;
+using System.Threading;
+using System.Text;
+using UnityEngine;
+using Hashtable = System.Collections.Hashtable;
+using Random = System.Random;
+
+public class LSRoomInfo
+{
+    public string roomId;
+
+    public string bossSeat;
+
+    public long blind;
+}
+
+//共用IngameStart
+public class LocalGameServer
+{
+    public const string PIPE_NAME = "Game_Pipe_Server";
+
+    ServerPipe _server;
+    private bool isStoped = false;
+
+    static LocalGameServer _curServer = null;
+    System.Threading.Thread serverThread;
+    LSRoomInfo _curRoom;
+
+    LSPlayer _user;
+    LSNpc[] _localNPCs;
+    int rNameIndex = 0;
+
+    private LocalGameServer()
+    {
+        serverThread = new System.Threading.Thread(this.SetupServer);
+        serverThread.IsBackground = true;
+        serverThread.Start();
+        
+    }
+    public static bool IsRunning{
+        get{
+            return _curServer != null && !_curServer.isStoped;
+        }
+    }
+
+    public static void SetupLocalServer()
+    {
+        Log.Debug("Setup Local Server.");
+        _curServer = new LocalGameServer();
+    }
+
+    public static void ShutDownServer()
+    {
+        Log.Error("Shun Down Local Server.");
+
+        if (_curServer != null && !_curServer.isStoped)
+        {
+            _curServer.Stop();
+        }
+    }
+	
+	private void SetupServer()
+	{
+		
+        _server = new ServerPipe(PIPE_NAME, 1024);
+		
+        _server.WaitForConnection();
+		
+		while(true)
+		{			
+			byte[] content = _server.Read();
+			//============================
+			//我们的处理逻辑
+			if(content != null)
+			{
+                HandleData(Encoding.Default.GetString((content)));
+			}
+			
+			//===========================
+			//退出条件			
+			if(isStoped)
+			{
+				break;
+			}
+		}
+
+
+	}
+
+    private void HandleData(string data)
+    {
+        //得到命令码
+        string command = data.Substring(0,6);
+        string param = data.Substring(6);
+
+        Log.Info("Server HandleData(Cmd: " + command + "|Data: " + param + ")");
+        
+        //发送准备操作，则广播自己准备以便发牌，然后发牌（本地服务器不对牌做控制，牌的控制在游戏逻辑中实现）
+        if (IfCase(CmdType.CMD_CONN, command))
+        {
+            //创建自己的玩家
+            if (string.IsNullOrEmpty(param))
+            {
+                Log.Error("Can not parse any user info when connecting!");
+                return;
+            }
+            string[] userInfo = param.Split('|');
+
+            _user = new LSPlayer();
+            _user.playerInfo.uid = int.Parse(userInfo[0]);
+            _user.playerInfo.sex = userInfo[1];
+            _user.playerInfo.allGolds = long.Parse(userInfo[2]);
+            _user.playerInfo.username = userInfo[13];
+
+            //注入房间信息
+            CreateRoom(userInfo[16]);
+            //构造响应：
+            //消息名称：游戏房间的状态信息
+            Hashtable roomState = new Hashtable();
+            roomState.Add("result", (int)0);
+            roomState.Add("rid", 1);   
+            
+            SendData(134230785, MiniJsonExtensions.toJson(roomState));
+            roomState.Clear();
+
+            //游戏状态信息
+            //发牌后，返回敲定的庄座位
+            roomState.Add("state", (int)1);
+            roomState.Add("banker_seat", "3");
+            SendData(134230786, MiniJsonExtensions.toJson(roomState));
+            roomState.Clear();
+
+            
+            ArrayList userInfos = new ArrayList();
+            //创建机器人
+            CreateRobots(4);
+            foreach(LSNpc robot in _localNPCs)
+            {
+                userInfos.Add(robot.playerInfo);
+            }
+            
+            //玩家自己的座位：客户端需要根据自己的座位对玩家进行排位
+            _user.playerInfo.seat = 0;
+
+            //对座位进行一次随机
+            Random ran = new Random();  
+            int randomOffset = ran.Next(0, 4);
+
+            _user.playerInfo.seat = ReSeatPlayers(_user.playerInfo.seat, randomOffset);
+            foreach (LSNpc robot in _localNPCs)
+            {
+                robot.playerInfo.seat =  ReSeatPlayers(robot.playerInfo.seat, randomOffset);
+            }
+
+            //seet end;
+            roomState.Add("seat", _user.playerInfo.seat);
+            roomState.Add("goldsInGame", _user.playerInfo.golds);
+            roomState.Add("others", MiniJSON.jsonEncode(userInfos));
+
+            //服务器返回：入座
+            SendData(134230787, MiniJsonExtensions.toJson(roomState));
+            roomState.Clear();
+            
+            Thread.Sleep(2000);
+
+            //发牌
+            StartGame();
+            
+        }
+        else if (IfCase(CmdType.CMD_DEAL_FINISH, command))
+        {
+            //发牌完成
+        }
+    }
+
+
+    //测试case
+    bool IfCase(CmdType target,string cmd)
+    {
+        return target.GetCommand().Equals(cmd);
+    }
+
+    void StartGame()
+    {
+        ArrayList playersCards = new ArrayList();
+
+        //自己的
+        Hashtable seatCard = new Hashtable();
+        seatCard.Add("seat", _user.playerInfo.seat);
+        seatCard.Add("cardIds", GetCards());
+        playersCards.Add(seatCard);
+
+        //机器人的
+        foreach (LSNpc robot in _localNPCs)
+        {
+            seatCard = new Hashtable();
+            seatCard.Add("seat", robot.playerInfo.seat);
+            seatCard.Add("cardIds", GetCards());
+            playersCards.Add(seatCard);
+        }
+
+        //敲定庄座位
+        seatCard = new Hashtable();
+        seatCard.Add("banker", ChooseBanker());
+        seatCard.Add("cards", playersCards);
+
+        SendData(13572, MiniJsonExtensions.toJson(seatCard));
+    }
+    
+    byte[] GetBytes(string s)
+    {
+        return Encoding.Default.GetBytes(s);
+    }
+
+    void SendData(int message,string data)
+    {
+        if(data == null)
+        {
+            data = string.Empty;
+        }
+
+        data += (char)0;
+        _server.Write(GetBytes(message.ToString().PadLeft(9, '0') + data));
+    }
+
+
+    void Stop()
+    {
+        isStoped = true;
+        _server.Close();
+        serverThread.Abort();
+    }
+
+    #region Robot
+
+    void CreateRobots(int num)
+    {
+        int index = 0;
+        _localNPCs = new LSNpc[num];
+
+        while (index < num)
+        {
+            _localNPCs[index++] = new LSNpc(RandomRobotName(), RandomRobotGolds(),index);
+        }
+    }
+
+    string RandomRobotName()
+    {
+        return "WTFHole_" + (rNameIndex++);
+    }
+
+    long RandomRobotGolds()
+    {
+        Random random = new Random();
+
+        return 10000 * random.Next(1,10);
+    }
+
+    int ReSeatPlayers(int seat,int offset)
+    {
+        seat += offset;
+        seat %= 5;
+        return seat;
+    }
+    #endregion
+
+
+    void CreateRoom(string id)
+    {
+        _curRoom = new LSRoomInfo();
+        _curRoom.roomId = id;
+        _curRoom.blind = 20;//默认20倍bet
+    }
+
+    int ChooseBanker()
+    {
+        Random rand = new Random();
+        int index = rand.Next(0, _localNPCs.Length - 1);
+
+        LSNpc npc = _localNPCs[index];
+
+        if (npc != null)
+        {
+            return npc.playerInfo.seat;
+        }
+
+        return rand.Next(0, 4);
+    }
+
+    ArrayList GetCards()
+    {
+        Random r = new Random();
+        ArrayList cards = new ArrayList();
+
+        for (int index = 0; index < 3; index++)
+        {
+            //生成卡牌值:colar type + number
+            int colorType = r.Next(0, 3);
+            int random = r.Next(1, 13);
+            cards.Add(colorType * 16 + random);
+        }
+
+        return cards;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ErrorChangeName : UIFrame
+{
+    void Start()
+    {
+    
+    }
+	
+}
