@@ -207,7 +207,7 @@ public class PlatformTools : BGIRequestResult
     {
         Debuger.log("PlatformTools => IssueGetProductList => " + PlatformExtension.NormalizePlatform(type) );
         
-        if( type == PlatformType.UNDEFINE ) 
+        if( type == PlatformType.PLATFORM_UNDEFINE ) 
         {
             return;
         }

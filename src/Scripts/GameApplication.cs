@@ -252,7 +252,7 @@ public class GameApplication : BaseApplication
 	{
 		CheckGameIns ();
 		
-		if (cmd == CmdType.UNDIFINE) {
+		if (cmd == CmdType.CMD_UNDIFINE) {
 			Log.Error("Command is undifine.");
 			return;
 		}

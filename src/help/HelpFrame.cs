@@ -84,7 +84,7 @@ public class HelpFrame : UIFrame {
     /// </summary>
     public void GoToFeedbackCenter() {   
         string url = "http://www.feedback-site.example/mobile/help";
-        string sign = DataUtil.Hash("lang", "en_US", "gid", "31", "uid", PlayerManager.PlayerInfo.Uid, "uname", PlayerManager.PlayerInfo.nickname, "pf", "facebook");
+        Hashtable sign = DataUtil.Hash("lang", "en_US", "gid", "31", "uid", PlayerManager.PlayerInfo.Uid, "uname", PlayerManager.PlayerInfo.nickname, "pf", "facebook");
         string requestUrl = url + "?" + StringTools.EncryptLoginVars(sign);
 
         ExternalInterface.StartFeedbackPage(requestUrl);

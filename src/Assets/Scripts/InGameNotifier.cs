@@ -473,7 +473,7 @@ public class InGameNotifier {
 				if (itemCards != null)
 					PokerCache[item.Player] = (string[]) itemCards.Clone();
 
-                if ((item.State & PlayerState.LOSE) > 0) {
+                if ((item.State & InGamePlayerWidget.PState.LOST) > 0) {
                     loser = item.Player;
                 }
             }

@@ -312,7 +312,7 @@ public class LoadingScene : MonoBehaviour
 
         string roomId = args[0].ToString();
         ConnectResult result = (ConnectResult)((int)args[1]);
-        if (ConnectResult.Ok == result)
+        if (ConnectResult.ENTER_OK == result)
         {
             (GameApplication.sGameProxy as SocketGameProxy).StartHeartBeat();
         }
@@ -332,7 +332,7 @@ public class LoadingScene : MonoBehaviour
             return;
         }
         mState = LoadingState.STATE_CONNECTING_ROOM;
-        if (ConnectResult.Ok == result)
+        if (ConnectResult.ENTER_OK == result)
         {
             if (!GameApplication.sRoomData.pengdingRoomId.Equals(roomId))
                 Log.Error("room_id is not expected, something should be wrong! But here we still enter room.");

@@ -103,7 +103,7 @@ public class LevelBonusFrame : UIFrame {
                 //Create Gift Label
                 GameObject gift = Instantiate(template) as GameObject;
                 gift.name = "gift";
-                gift.transform.InitTransform(giftList.transform);
+                GameUtils.InitTransform(gift.transform, giftList.transform);
 
                 UILabel desText = gift.GetComponent<UILabel>();
                 desText.text = desContent;

@@ -481,7 +481,7 @@ public class Dealer : MonoBehaviour {
         winAnim.gameObject.SetActive(true);
 
         var type = winner.cardsSet.PokerType;
-        if (type != CardsWidget.PokerTypes.NONE)
+        if (type != CardsWidget.PokerTypes.TYPE_NONE)
         {
             UITexture pokerType = winPokerType.GetComponent<UITexture>();
             Vector3 srcScale = new Vector3(0.2f, 0.2f, 0.2f);
@@ -526,7 +526,7 @@ public class Dealer : MonoBehaviour {
                 winNum.localPosition = originPos;
                 numLabel.alpha = 1;
 
-                if (type != CardsWidget.PokerTypes.NONE)
+                if (type != CardsWidget.PokerTypes.TYPE_NONE)
                 {
                     TweenFunc.Begin(winPokerType.gameObject, 0.3f, (f, finished) =>
                     {

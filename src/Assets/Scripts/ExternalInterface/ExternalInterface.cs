@@ -237,10 +237,10 @@ public class ExternalInterface : MonoBehaviour
         }
     }
 
-    public static void PlacePlatformLogin(PlatformType platformType = PlatformType.NONE)
+    public static void PlacePlatformLogin(PlatformType platformType = PlatformType.PLATFORM_UNDEFINE)
     {
         Debuger.log("ExternallInterface => PlaceLogin:" + platformType);
-        if (platformType == PlatformType.NONE)
+        if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
             CallExtern(1000);
             return;
@@ -250,10 +250,10 @@ public class ExternalInterface : MonoBehaviour
         CallExtern(1000, platformData.toJson());
     }
 
-    public static void PlatcePlatformLogout(PlatformType platformType = PlatformType.NONE)
+    public static void PlatcePlatformLogout(PlatformType platformType = PlatformType.PLATFORM_UNDEFINE)
     {
         Debuger.log("ExternallInterface => PlatcePlatformLogout:" + platformType);
-        if (platformType == PlatformType.NONE)
+        if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
             CallExtern(1009);
             return;
@@ -271,7 +271,7 @@ public class ExternalInterface : MonoBehaviour
     public static void GetPlatformPrudocts(PlatformType platformType)
     {
         Debuger.log("ExternallInterface => Get platform products:" + platformType);
-        if (platformType == PlatformType.NONE)
+        if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
             CallExtern(1006);
             return;

@@ -478,9 +478,9 @@ public class GameUtils : BaseTools
 	/// <params name="target">Target.</params>
 	/// <params name="direction">Direction.</params>
 	/// <params name="offset">Offset.</params>
-	public static void MoveBy( Transform target, Vector3 direction, float offset )
+	public static Vector3 MoveBy( Transform target, Vector3 direction, float offset )
 	{
-		target.localPosition = MoveBy(target.localPosition, direction, offset);
+		return target.localPosition = MoveBy(target.localPosition, direction, offset);
 	} 
 
 	/// <summary>

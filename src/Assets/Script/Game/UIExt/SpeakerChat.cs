@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class SpeakerChat : MonoBehaviour
 {
+    public enum TYPE { SERVER = 0, USER = 1 }
 
     public UILabel speakerCount;
 

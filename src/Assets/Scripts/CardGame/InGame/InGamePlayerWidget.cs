@@ -26,6 +26,16 @@ public class InGamePlayerWidget : MonoBehaviour
 		public const int LOST = (0x01<<13);
 		public const int WIN = (0x01<<14);
 	}
+
+	public struct PlayerState
+	{
+		public const int STATE_IDEL = PState.IDEL;
+		public const int STATE_PLAYING = PState.PREPARED | PState.DEALED;
+		public const int STATE_CHAAL = PState.CHECKED;
+		public const int STATE_BLIND = PState.DEALED;
+		public const int STATE_ALL_IN = PState.ALL_IN;
+		public const int STATE_FOLD = PState.FOLD;
+	}
 	
 	[System.Serializable]
 	public class PlayerInfoWidget

@@ -37,7 +37,7 @@ public class Toast : MonoBehaviour
     /// <summary>
     /// Show this instance.
     /// </summary>
-    public void Show(float duration)
+    public void Show(float duration = TOAST_SHORT)
     {
         contentLabel.alpha = 1;
         gameObject.SetActive(true);

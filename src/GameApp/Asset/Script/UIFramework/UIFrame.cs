@@ -27,7 +27,7 @@ public class UIFrame : MonoBehaviour
     /// <summary>
     /// 预设
     /// </summary>
-    private Res.Prefabs _prefabs = Res.Prefabs.UI_NONE;
+    private Res.Prefabs _prefabs = Res.Prefabs.PREFABS_NONE;
 
     /// <summary>
     /// 淡入时的位置
@@ -90,6 +90,11 @@ public class UIFrame : MonoBehaviour
             });
         }
         return false;
+    }
+
+    protected bool CloseFrame()
+    {
+        return CloseFrame(false);
     }
 
     /// <summary>

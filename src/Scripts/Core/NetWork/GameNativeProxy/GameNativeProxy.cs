@@ -14,6 +14,7 @@ public abstract class GameNativeProxy
 {
     public enum ConnState : int {IDEL = 0, CONNECTED, DISCONNECTING, DISCONNECTED, CONNECTING};
     public enum Mode{ON_LINE, OFF_LINE};
+    public enum SpeakMessageTag{SEND_MSG, RECEIVE_MSG};
 
     public delegate void ServerEventDelegate(int tag, object[] args);
 

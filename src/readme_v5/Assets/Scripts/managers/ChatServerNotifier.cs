@@ -194,7 +194,7 @@ public class ChatServerNotifier
 		Debug.LogError("_______LoginToChatServer_____&:" + DateTime.Now + "    " + DateTime.Now.Millisecond);
 		if(!GameApplication.sHasLoginToChatServer)
 		{
-			if(socketProxy.ChatSocState == GameNativeProxy.ConnState.DISCONNECTED || socketProxy.ChatSocState == GameNativeProxy.ConnState.NULL)
+			if(socketProxy.ChatSocState == GameNativeProxy.ConnState.DISCONNECTED || socketProxy.ChatSocState == GameNativeProxy.ConnState.IDEL)
 			{
 				ConnectToServerWithProtection();
 			}

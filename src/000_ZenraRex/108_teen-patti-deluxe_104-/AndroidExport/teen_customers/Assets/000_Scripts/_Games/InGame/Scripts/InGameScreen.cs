@@ -112,7 +112,7 @@ public class InGameScreen : MonoBehaviour
 
     void Awake()
     {
-        GameApplication.SetCurScene(SceneNames.GameScene);
+        GameApplication.SetCurScene(Res.scenes.GAME_SCENE);
         MonoApplication.RegisteOnBackKeyListener(OnBackKey);
     }
 
@@ -215,7 +215,7 @@ public class InGameScreen : MonoBehaviour
     {
         _gState = State.STATE_LEAVED_GAME;
         Clean();
-        GameApplication.GoToSceneExt(SceneNames.GameScene);
+        GameApplication.GoToSceneExt(Res.scenes.GAME_SCENE);
     }
 
     public void ChangeTable()
@@ -554,7 +554,7 @@ public class InGameScreen : MonoBehaviour
                         CallChipsCOM(player, data);
                         player.ShowPlayerAction("SIDESHOW");
                     }
-                    else if (type == (int)OptButton.Action.ACT_ALLIN)
+                    else if (type == (int)OptButton.Action.ACT_ALL_IN)
                     {
                         _hasAllIn = true;
                         isPendingAllIn = true;
@@ -645,7 +645,7 @@ public class InGameScreen : MonoBehaviour
                     Debug.Log(euid + "/" + eppos + "/" + eterrage + "/" + ecategory);
                     if (GetGamePlayerBySeat(eppos).gameObject != null)
                     {
-                        Messager.ShowExpression(GetGamePlayerBySeat(eppos).transform, eterrage == 0 ? ExpressionItem.Category.BIG : ExpressionItem.Category.SMALL, ecategory);
+                        Messager.ShowExpression(GetGamePlayerBySeat(eppos).transform, eterrage == 0 ? ExpressionItem.Category.Emoji : ExpressionItem.Category.Expression, ecategory);
                     }
                 }
                 else
@@ -931,20 +931,20 @@ public class InGameScreen : MonoBehaviour
             Debug.Log("playerWidgets [0].IsPlaying==>" + playerWidgets[0].IsPlaying);
         }, 5);
         PostUpdatePlayerInfo();
-        if (_gameNotifier.ServerGameState > GameState.GS_WAITFORSTART && _gameNotifier.ServerGameState < GameState.GS_RESULT)
+        if (_gameNotifier.ServerGameState > GameState.GS_WAITFORSTART && _gameNotifier.ServerGameState < GameState.GS_END)
         {
             foreach (InGamePlayerWidget player in playerWidgets)
             {
                 if (player.IsShowing)
                 {
-                    uint flag = player.Player.serverState;
+                    uint flag = (uint)player.Player.serverState;
                     PlayerState serverState = (PlayerState)flag;
 
                     if (_gameNotifier.ServerGameState == GameState.GS_DEAL ||
                         _gameNotifier.ServerGameState == GameState.GS_CALL)
                     {
 
-                        if (serverState == PlayerState.PA_IDLE)
+                        if (serverState == PlayerState.PA_NEWJOIN)
                         {
                             player.State = InGamePlayerWidget.PlayerState.STATE_IDEL;
                         }
@@ -1021,7 +1021,7 @@ public class InGameScreen : MonoBehaviour
             _gameNotifier.TotalAnte = GameUtils.GetJsonLongSafely(_gameNotifier.cachedGameInfo, "totalAnte");
             dealer.NewUpdateTableAntes(_gameNotifier.TotalAnte, 0);
 
-            if (_gameNotifier.ServerGameState < GameState.GS_RESULT)
+            if (_gameNotifier.ServerGameState < GameState.GS_END)
             {
                 _gState |= State.STATE_IN_GAME;
                 if (_gameNotifier.cachedGameInfo.ContainsKey(12312))
@@ -1819,7 +1819,7 @@ public class InGameScreen : MonoBehaviour
                                     {
                                         _gState = State.STATE_LEAVED_GAME;
                                         PlayerManager.AsyncUserInfoIfNeed();
-                                        GameApplication.GoToScene(SceneNames.HallScene);
+                                        GameApplication.GoToScene(Res.scenes.HALL_SCENE);
                                         Clean();
                                     })
                                     .Show();
@@ -1828,7 +1828,7 @@ public class InGameScreen : MonoBehaviour
             {
                 _gState = State.STATE_LEAVED_GAME;
                 PlayerManager.AsyncUserInfoIfNeed();
-                GameApplication.GoToScene(SceneNames.HallScene);
+                GameApplication.GoToScene(Res.scenes.HALL_SCENE);
                 Clean();
             }
         }
@@ -1836,7 +1836,7 @@ public class InGameScreen : MonoBehaviour
         {
             _gState = State.STATE_LEAVED_GAME;
             PlayerManager.AsyncUserInfoIfNeed();
-            GameApplication.GoToScene(SceneNames.HallScene);
+            GameApplication.GoToScene(Res.scenes.HALL_SCENE);
             Clean();
         }
         TaskFrame.ShouldAsyncTask = true;

@@ -1,0 +1,9 @@
+/// <summary>
+/// Keys of the table messages InGameNotifier keeps while the table screen is away: their event codes
+/// (InGameScreen reads them back as 12312 and 12374).
+/// </summary>
+public enum GameMessage
+{
+    PLAYER_TURN = MessageDef.OGID_GAME_TURN,
+    PLAYER_ACTION = MessageDef.GLID_THREECARDS_PLAYER_ACTION,
+}

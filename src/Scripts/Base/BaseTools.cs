@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of GameUtils.
+/// </summary>
+public class BaseTools
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of GameApplication.
+/// </summary>
+public class BaseApplication
+{
+}

@@ -1,0 +1,54 @@
+// Replacement for NGUI 3.6: UIRect, the base of widgets and panels (alpha, corners, the OnInit hook).
+// Anchoring is not replaced (the game does not use widget anchors).
+
+using UnityEngine;
+
+public abstract class UIRect : MonoBehaviour
+{
+	protected GameObject mGo;
+	protected Transform mTrans;
+	protected bool mStarted = false;
+
+	public GameObject cachedGameObject { get { if (mGo == null) mGo = gameObject; return mGo; } }
+	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+
+	/// <summary>Alpha of this rectangle (a widget's colour alpha, a panel's own alpha).</summary>
+	public abstract float alpha { get; set; }
+
+	/// <summary>Corners in the local space of the transform: bottom-left, top-left, top-right, bottom-right.</summary>
+	public abstract Vector3[] localCorners { get; }
+
+	/// <summary>The same corners in world space.</summary>
+	public abstract Vector3[] worldCorners { get; }
+
+	/// <summary>Whether the rectangle is anchored to another one (never, in this replacement).</summary>
+	public virtual bool isAnchored { get { return false; } }
+
+	protected virtual void Awake ()
+	{
+		mStarted = false;
+		mGo = gameObject;
+		mTrans = transform;
+	}
+
+	/// <summary>As in NGUI: OnInit runs at Start, and again each time the rectangle is enabled after that.</summary>
+	protected virtual void OnEnable ()
+	{
+		if (mStarted) OnInit();
+	}
+
+	protected virtual void OnDisable () { }
+
+	protected void Start ()
+	{
+		mStarted = true;
+		OnInit();
+		OnStart();
+	}
+
+	/// <summary>Initialisation hook, overridden by subclasses (which call base.OnInit()).</summary>
+	protected virtual void OnInit () { }
+
+	/// <summary>Called once after the first OnInit.</summary>
+	protected virtual void OnStart () { }
+}

@@ -1,0 +1,23 @@
+// Replacement for NGUI 3.6: UISpriteData, one sprite of an atlas (its rectangle in the atlas texture).
+
+[System.Serializable]
+public class UISpriteData
+{
+	public string name = "Sprite";
+	public int x = 0;
+	public int y = 0;
+	public int width = 0;
+	public int height = 0;
+
+	public int borderLeft = 0;
+	public int borderRight = 0;
+	public int borderTop = 0;
+	public int borderBottom = 0;
+
+	public int paddingLeft = 0;
+	public int paddingRight = 0;
+	public int paddingTop = 0;
+	public int paddingBottom = 0;
+
+	public bool hasBorder { get { return (borderLeft | borderRight | borderTop | borderBottom) != 0; } }
+}
