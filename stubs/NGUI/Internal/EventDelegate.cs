@@ -24,13 +24,13 @@ public class EventDelegate
 			get
 			{
 				if (obj == null) return null;
-				if (string.IsNullOrEmpty(field)) return obj;
+				if (string.IsNullOrEmpty(this.field)) return obj;
 
 				const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 				System.Type type = obj.GetType();
-				FieldInfo fi = type.GetField(field, flags);
+				FieldInfo fi = type.GetField(this.field, flags);
 				if (fi != null) return fi.GetValue(obj);
-				PropertyInfo pi = type.GetProperty(field, flags);
+				PropertyInfo pi = type.GetProperty(this.field, flags);
 				if (pi != null) return pi.GetValue(obj, null);
 				return null;
 			}
