@@ -18,11 +18,11 @@ namespace UnityEngine
 
         // ---- hierarchy ----
 
-        // Setting parent keeps the LOCAL values (the stand-in's choice; SetParent(p, true) keeps the world ones).
+        // Setting parent keeps the world values, as in Unity.
         public Transform parent
         {
             get { return m_Parent; }
-            set { SetParent(value, false); }
+            set { SetParent(value, true); }
         }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }

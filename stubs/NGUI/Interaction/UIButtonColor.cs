@@ -33,22 +33,6 @@ public class UIButtonColor : UIWidgetContainer
 		set { SetState(value, false); }
 	}
 
-	/// <summary>The target widget's colour in the Normal state.</summary>
-	public Color defaultColor
-	{
-		get
-		{
-			if (!mInitDone) OnInit();
-			return mDefaultColor;
-		}
-		set
-		{
-			if (!mInitDone) OnInit();
-			mDefaultColor = value;
-			if (mState == State.Normal) UpdateColor(true);
-		}
-	}
-
 	/// <summary>Whether the control reacts to input.</summary>
 	public virtual bool isEnabled
 	{

@@ -8,9 +8,6 @@ public class UIEventListener : MonoBehaviour
 	public delegate void VoidDelegate (GameObject go);
 	public delegate void BoolDelegate (GameObject go, bool state);
 
-	/// <summary>Any value the caller wants to keep with the listener.</summary>
-	public object parameter;
-
 	public VoidDelegate onSubmit;
 	public VoidDelegate onClick;
 	public BoolDelegate onHover;

@@ -47,9 +47,6 @@ public class UIGrid : UIWidgetContainer
 	protected bool mReposition = false;
 	protected bool mInitDone = false;
 
-	/// <summary>Lays the children out at the next update.</summary>
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
-
 	/// <summary>The children laid out, in layout order.</summary>
 	public List<Transform> GetChildList ()
 	{
@@ -78,8 +75,6 @@ public class UIGrid : UIWidgetContainer
 		List<Transform> list = GetChildList();
 		return (index >= 0 && index < list.Count) ? list[index] : null;
 	}
-
-	public int GetIndex (Transform trans) { return GetChildList().IndexOf(trans); }
 
 	static public int SortByName (Transform a, Transform b) { return string.Compare(a.name, b.name); }
 	static public int SortHorizontal (Transform a, Transform b) { return a.localPosition.x.CompareTo(b.localPosition.x); }

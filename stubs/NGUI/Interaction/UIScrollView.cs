@@ -20,8 +20,6 @@ public class UIScrollView : MonoBehaviour
 	Transform mTrans;
 	UIPanel mPanel;
 
-	public UIPanel panel { get { return mPanel; } }
-
 	public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; } }
 
 	public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted; } }
@@ -56,15 +54,6 @@ public class UIScrollView : MonoBehaviour
 			co.y -= relative.y;
 			mPanel.clipOffset = co;
 		}
-	}
-
-	/// <summary>Moves the content by the offset given in world space.</summary>
-	public void MoveAbsolute (Vector3 absolute)
-	{
-		Init();
-		Vector3 a = mTrans.InverseTransformPoint(absolute);
-		Vector3 b = mTrans.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
 	}
 
 	/// <summary>Scrolls back to the start: the content's pivot corner on the clip region's same corner.</summary>

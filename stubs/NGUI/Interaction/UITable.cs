@@ -31,9 +31,6 @@ public class UITable : UIWidgetContainer
 	protected bool mInitDone = false;
 	protected bool mReposition = false;
 
-	/// <summary>Lays the children out at the next update.</summary>
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
-
 	/// <summary>The children laid out, in order.</summary>
 	public List<Transform> GetChildList ()
 	{

@@ -53,24 +53,6 @@ public class EventDelegate
 	public EventDelegate (Callback call) { Set(call); }
 	public EventDelegate (MonoBehaviour target, string methodName) { Set(target, methodName); }
 
-	public MonoBehaviour target
-	{
-		get { return mTarget; }
-		set { mTarget = value; mCachedCallback = null; mRawDelegate = false; }
-	}
-
-	public string methodName
-	{
-		get { return mMethodName; }
-		set { mMethodName = value; mCachedCallback = null; mRawDelegate = false; }
-	}
-
-	public Parameter[] parameters
-	{
-		get { return mParameters; }
-		set { mParameters = value; }
-	}
-
 	/// <summary>Whether executing this delegate does anything.</summary>
 	public bool isValid
 	{
@@ -215,18 +197,6 @@ public class EventDelegate
 		}
 	}
 
-	/// <summary>Whether the list holds at least one delegate that does something.</summary>
-	static public bool IsValid (List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.isValid) return true;
-		}
-		return false;
-	}
-
 	/// <summary>Replaces the list's content with this callback.</summary>
 	static public EventDelegate Set (List<EventDelegate> list, Callback callback)
 	{
@@ -235,13 +205,6 @@ public class EventDelegate
 		list.Clear();
 		list.Add(del);
 		return del;
-	}
-
-	static public void Set (List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
 	}
 
 	static public EventDelegate Add (List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
@@ -263,8 +226,6 @@ public class EventDelegate
 		return ed;
 	}
 
-	static public void Add (List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
-
 	static public void Add (List<EventDelegate> list, EventDelegate ev, bool oneShot)
 	{
 		if (list == null || ev == null) return;
@@ -283,21 +244,5 @@ public class EventDelegate
 		copy.mRawDelegate = ev.mRawDelegate;
 		copy.oneShot = oneShot;
 		list.Add(copy);
-	}
-
-	static public bool Remove (List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.Equals(callback))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
 	}
 }

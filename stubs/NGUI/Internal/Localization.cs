@@ -76,9 +76,6 @@ static public class Localization
 		return key;
 	}
 
-	[System.Obsolete("Localization is now always active. You no longer need to check this property.")]
-	static public bool isActive { get { return true; } }
-
 	[System.Obsolete("Use Localization.Get instead")]
 	static public string Localize (string key) { return Get(key); }
 

@@ -161,17 +161,8 @@ public abstract class UITweener : MonoBehaviour
 	/// <summary>Replaces the onFinished callbacks with this one.</summary>
 	public void SetOnFinished (EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
 
-	public void SetOnFinished (EventDelegate del) { EventDelegate.Set(onFinished, del); }
-
 	/// <summary>Adds an onFinished callback (unless already there).</summary>
 	public void AddOnFinished (EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-
-	public void AddOnFinished (EventDelegate del) { EventDelegate.Add(onFinished, del); }
-
-	public void RemoveOnFinished (EventDelegate del)
-	{
-		if (onFinished != null) onFinished.Remove(del);
-	}
 
 	/// <summary>Applies the factor (0 to 1) at once: eases it and calls OnUpdate.</summary>
 	public void Sample (float factor, bool isFinished)

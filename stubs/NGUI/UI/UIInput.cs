@@ -18,9 +18,6 @@ public class UIInput : MonoBehaviour
 
 	public InputType inputType = InputType.Standard;
 
-	/// <summary>Maximum number of characters (0: no limit).</summary>
-	public int characterLimit = 0;
-
 	/// <summary>Colour of the label while it shows the value.</summary>
 	public Color activeTextColor = Color.white;
 
@@ -42,7 +39,6 @@ public class UIInput : MonoBehaviour
 		{
 			if (mDoInit) Init();
 			if (value == null) value = "";
-			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 
 			if (mValue != value)
 			{

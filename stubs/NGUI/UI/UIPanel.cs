@@ -6,7 +6,6 @@ using UnityEngine;
 public class UIPanel : UIRect
 {
 	[HideInInspector][SerializeField] float mAlpha = 1f;
-	[HideInInspector][SerializeField] int mDepth = 0;
 	[HideInInspector][SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
 	[HideInInspector][SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
 	[HideInInspector][SerializeField] Vector2 mClipSoftness = new Vector2(4f, 4f);
@@ -16,12 +15,6 @@ public class UIPanel : UIRect
 	{
 		get { return mAlpha; }
 		set { mAlpha = Mathf.Clamp01(value); }
-	}
-
-	public int depth
-	{
-		get { return mDepth; }
-		set { mDepth = value; }
 	}
 
 	public UIDrawCall.Clipping clipping

@@ -21,9 +21,6 @@ public abstract class UIRect : MonoBehaviour
 	/// <summary>The same corners in world space.</summary>
 	public abstract Vector3[] worldCorners { get; }
 
-	/// <summary>Whether the rectangle is anchored to another one (never, in this replacement).</summary>
-	public virtual bool isAnchored { get { return false; } }
-
 	protected virtual void Awake ()
 	{
 		mStarted = false;

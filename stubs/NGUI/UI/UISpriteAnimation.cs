@@ -29,9 +29,6 @@ public class UISpriteAnimation : MonoBehaviour
 	protected bool mActive = true;
 	protected List<string> mSpriteNames = new List<string>();
 
-	/// <summary>Number of frames (sprites matching the prefix).</summary>
-	public int frames { get { return mSpriteNames.Count; } }
-
 	public int framesPerSecond
 	{
 		get { return mFPS; }
@@ -124,8 +121,6 @@ public class UISpriteAnimation : MonoBehaviour
 		}
 	}
 
-	public void Play () { mActive = true; }
-
 	public void Pause () { mActive = false; }
 
 	/// <summary>Continues a paused animation (one that has not finished).</summary>
@@ -150,6 +145,4 @@ public class UISpriteAnimation : MonoBehaviour
 			if (mSnap) mSprite.MakePixelPerfect();
 		}
 	}
-
-	public void ResetToBeginning () { Reset(); }
 }
