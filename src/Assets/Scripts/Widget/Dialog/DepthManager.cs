@@ -8,14 +8,6 @@ public class DepthManager
 {
     private static List<GameObject> _floats = new List<GameObject>();
 
-    public static void ADD_FLOAT(GameObject gObj)
-    {
-        if (gObj != null && !_floats.Contains(gObj))
-        {
-            _floats.Add(gObj);
-        }
-    }
-
     public static void DEL_FLOAT(GameObject gObj)
     {
         _floats.Remove(gObj);
