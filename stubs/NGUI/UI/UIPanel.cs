@@ -105,17 +105,6 @@ public class UIPanel : UIRect
 		}
 	}
 
-	public override Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] corners = localCorners;
-			Transform wt = cachedTransform;
-			for (int i = 0; i < 4; ++i) corners[i] = wt.TransformPoint(corners[i]);
-			return corners;
-		}
-	}
-
 	/// <summary>Asks for the draw calls to be rebuilt: nothing to do without drawing.</summary>
 	public void SetDirty () { }
 }

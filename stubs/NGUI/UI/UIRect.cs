@@ -19,7 +19,16 @@ public abstract class UIRect : MonoBehaviour
 	public abstract Vector3[] localCorners { get; }
 
 	/// <summary>The same corners in world space.</summary>
-	public abstract Vector3[] worldCorners { get; }
+	public Vector3[] worldCorners
+	{
+		get
+		{
+			Vector3[] corners = localCorners;
+			Transform wt = cachedTransform;
+			for (int i = 0; i < 4; ++i) corners[i] = wt.TransformPoint(corners[i]);
+			return corners;
+		}
+	}
 
 	protected virtual void Awake ()
 	{

@@ -134,17 +134,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public override Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] corners = localCorners;
-			Transform wt = cachedTransform;
-			for (int i = 0; i < 4; ++i) corners[i] = wt.TransformPoint(corners[i]);
-			return corners;
-		}
-	}
-
 	/// <summary>
 	/// As NGUI: rounds the local position to whole pixels and resets the scale to (+/-1, +/-1, 1).
 	/// Subclasses also size the widget to its sprite or texture.
