@@ -1,0 +1,268 @@
+// The stand-in for the game's servers: the HTTP app server. All the game's requests are GETs, routed here
+// by path and by the "ac" query parameter:
+//   /api/version/info                    version check (GameApplication.CheckGameVersion)
+//   /facebook/mobile.php                 guest login, Facebook-token login, Google SDK login
+//   /request.php (no ac, signed)         other SDK (platform) logins (PlatformTools.PlaceHttpLogin)
+//   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
+//   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
+//   /main/avataragent.php?id=<username>  avatar picture
+// Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
+// bonuses, roulette, tasks, store, feedback) in Route.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+
+public class AppServer
+{
+    const string AppUrl = "http://www.game-portal.example/download";
+
+    static readonly byte[] AvatarPng = BlankPng.Create(64, 64);
+
+    readonly StandInServerOptions options;
+    readonly PlayerStore players;
+    readonly string httpUrl;
+    readonly int gamePort;
+
+    public AppServer(StandInServerOptions options, PlayerStore players, string httpUrl, int gamePort)
+    {
+        this.options = options;
+        this.players = players;
+        this.httpUrl = httpUrl;
+        this.gamePort = gamePort;
+    }
+
+    // An answer: HTTP status, content type and body.
+    class Answer
+    {
+        public int Status = 200;
+        public string ContentType;
+        public byte[] Body;
+
+        public static Answer Text(int status, string contentType, string text)
+        {
+            return new Answer { Status = status, ContentType = contentType, Body = Encoding.UTF8.GetBytes(text) };
+        }
+
+        public static Answer JsonText(string json) { return Text(200, "application/json; charset=utf-8", json); }
+        public static Answer XmlText(string xml) { return Text(200, "text/xml; charset=utf-8", xml); }
+        public static Answer Error(int status, string message) { return Text(status, "text/plain; charset=utf-8", message); }
+    }
+
+    public void Handle(HttpListenerContext context)
+    {
+        string rawUrl = context.Request.RawUrl;
+        Answer answer;
+        try
+        {
+            int mark = rawUrl.IndexOf('?');
+            string path = mark < 0 ? rawUrl : rawUrl.Substring(0, mark);
+            Query query = new Query(mark < 0 ? string.Empty : rawUrl.Substring(mark + 1));
+            answer = Route(path, query) ?? Answer.Error(404, "not found");
+        }
+        catch (Exception e)
+        {
+            answer = Answer.Error(500, e.Message);
+            Console.WriteLine("[server] " + e);
+        }
+
+        Console.WriteLine("[server] " + context.Request.HttpMethod + " " + rawUrl + " -> " + answer.Status);
+        try
+        {
+            HttpListenerResponse response = context.Response;
+            response.StatusCode = answer.Status;
+            response.ContentType = answer.ContentType;
+            response.ContentLength64 = answer.Body.Length;
+            response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
+            response.Close();
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("[server] answer to " + rawUrl + " not sent: " + e.Message);
+        }
+    }
+
+    // null: not found.
+    Answer Route(string path, Query query)
+    {
+        switch (path)
+        {
+            case "/api/version/info":
+                return VersionInfo(query);
+            case "/facebook/mobile.php":
+                return MobileLogin(query);
+            case "/request.php":
+                switch (query["ac"])
+                {
+                    case null:
+                        return query.Has("ssid") ? SdkLogin(query) : null;
+                    case "param":
+                        return GameInfoXml(query, false);
+                    case "param_mini":
+                        return GameInfoXml(query, true);
+                    default:
+                        return null;
+                }
+            case "/main/avataragent.php":
+                return new Answer { ContentType = "image/png", Body = AvatarPng };
+            default:
+                return null;
+        }
+    }
+
+    // A new version is on offer when LatestVersion differs from the client's "nowver".
+    Answer VersionInfo(Query query)
+    {
+        string latest = options.LatestVersion;
+        string current = query["nowver"] ?? string.Empty;
+        if (string.IsNullOrEmpty(latest) || latest == current)
+        {
+            return Answer.JsonText(Json.Object("status", 0));
+        }
+        return Answer.JsonText(Json.Object(
+            "status", 1,
+            "newversion", latest,
+            "noticetitle", "New version",
+            "noticebody", "Version " + latest + " is available.",
+            "appurl", AppUrl,
+            "mustupdate", options.ForceUpdate ? 1 : 0));
+    }
+
+    // /facebook/mobile.php: "platform"="mobile" is a guest, known by its device id; "platform"="facebook" logs
+    // in with "access_token" (a Facebook token, or the Google SDK's when "type" is "pf_google").
+    Answer MobileLogin(Query query)
+    {
+        if (!query.SignatureMatches()) return Answer.Error(403, "bad ssid");
+
+        if (query["platform"] == "mobile")
+        {
+            string deviceId = query["duid"] ?? query["pid"];
+            if (string.IsNullOrEmpty(deviceId)) return Answer.Error(400, "no device id");
+            PlayerRecord guest = players.FindOrCreate("device:" + deviceId, "guest", null);
+            return LoginAnswer(guest, string.Empty, deviceId);
+        }
+
+        string token = query["access_token"];
+        if (string.IsNullOrEmpty(token)) return Answer.Error(400, "no access token");
+        PlayerRecord player = players.FindOrCreate("token:" + token, "player", null);
+        return LoginAnswer(player, token, token);
+    }
+
+    // /request.php without "ac": an SDK login by the platform's user id.
+    Answer SdkLogin(Query query)
+    {
+        if (!query.SignatureMatches()) return Answer.Error(403, "bad ssid");
+
+        string userId = query["user_id"];
+        if (string.IsNullOrEmpty(userId)) return Answer.Error(400, "no user id");
+        string userName = query["user_name"];
+        PlayerRecord player = players.FindOrCreate("sdk:" + query["platform"] + ":" + userId, "player", userName);
+        return LoginAnswer(player, query["token"] ?? string.Empty, userId, userName);
+    }
+
+    // The fields PlayerManager.LoadLoginInfo and PlatformTools read, or, for a locked account, the fields
+    // LockAccountManager shows ("error" and "action" together mark it).
+    Answer LoginAnswer(PlayerRecord player, string accessToken, params string[] loginIds)
+    {
+        var names = new List<string> { player.Uid, player.Username, player.Nickname };
+        names.AddRange(loginIds);
+        List<string> locked = options.LockedAccounts ?? new List<string>();
+        if (names.Any(name => !string.IsNullOrEmpty(name) && locked.Contains(name)))
+        {
+            return Answer.JsonText(Json.Object(
+                "error", "This account has been locked.",
+                "action", "Please contact customer service.",
+                "state", "2",
+                "nickname", player.Nickname,
+                "uid", player.Uid));
+        }
+
+        string session = players.OpenSession(player);
+        bool isNew = player.IsNew;
+        player.IsNew = false;
+        long expires = (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalSeconds;
+        return Answer.JsonText(Json.Object(
+            "pid", player.Uid,
+            "name", player.Username,
+            "sex", player.Sex,
+            "golds", player.Golds.ToString(CultureInfo.InvariantCulture),
+            "cdnserver", httpUrl,
+            "appserver", httpUrl,
+            "sessionKey", session,
+            "newplayer", isNew ? "1" : "0",
+            "param", "/request.php?ac=param&sk=" + session,
+            "access_token", accessToken,
+            "expires", expires.ToString(CultureInfo.InvariantCulture)));
+    }
+
+    Answer GameInfoXml(Query query, bool mini)
+    {
+        PlayerRecord player = players.FindBySession(query["sk"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort));
+    }
+
+    // The query's key=value pairs in their order, values decoded ('+' is a space).
+    class Query
+    {
+        readonly List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
+
+        public Query(string raw)
+        {
+            foreach (string part in raw.Split('&'))
+            {
+                if (part.Length == 0) continue;
+                int eq = part.IndexOf('=');
+                string key = eq < 0 ? part : part.Substring(0, eq);
+                string value = eq < 0 ? string.Empty : part.Substring(eq + 1);
+                pairs.Add(new KeyValuePair<string, string>(Decode(key), Decode(value)));
+            }
+        }
+
+        // The first value of key; null when absent.
+        public string this[string key]
+        {
+            get
+            {
+                foreach (KeyValuePair<string, string> pair in pairs)
+                {
+                    if (pair.Key == key) return pair.Value;
+                }
+                return null;
+            }
+        }
+
+        public bool Has(string key) { return this[key] != null; }
+
+        // StringTools.EncryptLoginVars: the pairs before "ssid", sorted by key and escaped, joined with '&';
+        // "ssid" is the SHA-1 (hex) of that text. Pairs after it (the client's "_nocache") are not signed.
+        public bool SignatureMatches()
+        {
+            int at = pairs.FindIndex(pair => pair.Key == "ssid");
+            if (at < 0) return false;
+            IEnumerable<string> signed = pairs.Take(at)
+                .OrderBy(pair => pair.Key, StringComparer.Ordinal)
+                .Select(pair => Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value));
+            return Sha1Hex(string.Join("&", signed)) == pairs[at].Value;
+        }
+
+        static string Decode(string text)
+        {
+            return Uri.UnescapeDataString(text.Replace('+', ' '));
+        }
+
+        static string Sha1Hex(string text)
+        {
+            using (SHA1 sha1 = SHA1.Create())
+            {
+                byte[] hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(text));
+                var hex = new StringBuilder(hash.Length * 2);
+                foreach (byte b in hash) hex.Append(b.ToString("x2"));
+                return hex.ToString();
+            }
+        }
+    }
+}

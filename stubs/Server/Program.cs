@@ -1,0 +1,78 @@
+// The stand-in for the game's servers, as a program:
+//   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
+// A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
+using System;
+using System.Globalization;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        StandInServerOptions options;
+        try
+        {
+            options = Parse(args);
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine(e.Message);
+            Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
+                + "[--latest-version VERSION] [--force-update] [--locked NAME]...");
+            return 2;
+        }
+
+        var server = new StandInServer(options);
+        try
+        {
+            server.Start();
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine("cannot listen: " + e.Message);
+            return 1;
+        }
+        Console.WriteLine("http " + server.HttpUrl);
+        Console.WriteLine("game " + StandInServer.Host + ":" + server.GamePort);
+        Console.WriteLine("chat " + StandInServer.Host + ":" + server.ChatPort);
+        Console.Out.Flush();
+
+        // runs until the process is stopped
+        System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        return 0;
+    }
+
+    static StandInServerOptions Parse(string[] args)
+    {
+        var options = new StandInServerOptions();
+        for (int i = 0; i < args.Length; i++)
+        {
+            switch (args[i])
+            {
+                case "--http": options.HttpPort = Port(args, ++i); break;
+                case "--game": options.GamePort = Port(args, ++i); break;
+                case "--chat": options.ChatPort = Port(args, ++i); break;
+                case "--latest-version": options.LatestVersion = Value(args, ++i); break;
+                case "--force-update": options.ForceUpdate = true; break;
+                case "--locked": options.LockedAccounts.Add(Value(args, ++i)); break;
+                default: throw new ArgumentException("unknown option " + args[i]);
+            }
+        }
+        return options;
+    }
+
+    static string Value(string[] args, int i)
+    {
+        if (i >= args.Length) throw new ArgumentException(args[i - 1] + " needs a value");
+        return args[i];
+    }
+
+    static int Port(string[] args, int i)
+    {
+        int port;
+        if (!int.TryParse(Value(args, i), NumberStyles.None, CultureInfo.InvariantCulture, out port) || port > 65535)
+        {
+            throw new ArgumentException(args[i - 1] + ": not a port: " + args[i]);
+        }
+        return port;
+    }
+}

@@ -1,0 +1,206 @@
+// The stand-in for the game's servers: the HTTP app server (AppServer) and the TCP game and chat servers,
+// all on loopback (127.0.0.1), sharing one small in-memory state (PlayerStore).
+// Usage: var s = new StandInServer(options); s.Start(); ... s.Stop();
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+public class StandInServerOptions
+{
+    // 0: pick a free loopback port; StandInServer tells the chosen one after Start.
+    public int HttpPort { get; set; }
+    public int GamePort { get; set; }
+    public int ChatPort { get; set; }
+
+    // The version on offer to the version check; null: no new version.
+    public string LatestVersion { get; set; }
+
+    // The version on offer must be installed (the game quits if the player declines).
+    public bool ForceUpdate { get; set; }
+
+    // Accounts answered as locked at login: a player id, user name or nickname, a device id,
+    // a Facebook token, or an SDK user id or user name.
+    public List<string> LockedAccounts { get; set; } = new List<string>();
+}
+
+public class StandInServer : IDisposable
+{
+    public const string Host = "127.0.0.1";
+
+    readonly StandInServerOptions options;
+    readonly PlayerStore players = new PlayerStore();
+
+    HttpListener httpListener;
+    Thread httpThread;
+    AppServer app;
+
+    // The game and chat ports are held from Start on; their protocols come in later issues.
+    TcpListener gameListener;
+    TcpListener chatListener;
+    Thread gameThread;
+    Thread chatThread;
+
+    volatile bool running;
+
+    public StandInServer(StandInServerOptions options)
+    {
+        this.options = options ?? new StandInServerOptions();
+    }
+
+    public int HttpPort { get; private set; }
+    public int GamePort { get; private set; }
+    public int ChatPort { get; private set; }
+
+    // "http://127.0.0.1:<HttpPort>": the address the game's HTTP requests are pointed at.
+    public string HttpUrl { get { return "http://" + Host + ":" + HttpPort; } }
+
+    public void Start()
+    {
+        if (running) return;
+
+        try
+        {
+            gameListener = ListenTcp(options.GamePort);
+            GamePort = ((IPEndPoint)gameListener.LocalEndpoint).Port;
+            chatListener = ListenTcp(options.ChatPort);
+            ChatPort = ((IPEndPoint)chatListener.LocalEndpoint).Port;
+            StartHttp(options.HttpPort);
+        }
+        catch (Exception)
+        {
+            CloseListeners();
+            throw;
+        }
+        app = new AppServer(options, players, HttpUrl, GamePort);
+        running = true;
+
+        httpThread = StartThread("StandInServer http", ServeHttp);
+        gameThread = StartThread("StandInServer game", () => AcceptLoop(gameListener, ServeGameConnection));
+        chatThread = StartThread("StandInServer chat", () => AcceptLoop(chatListener, ServeChatConnection));
+    }
+
+    public void Stop()
+    {
+        if (!running) return;
+        running = false;
+        CloseListeners();
+
+        foreach (Thread thread in new[] { httpThread, gameThread, chatThread })
+        {
+            if (thread != null) thread.Join(2000);
+        }
+    }
+
+    public void Dispose()
+    {
+        Stop();
+    }
+
+    void CloseListeners()
+    {
+        if (httpListener != null) try { httpListener.Close(); } catch (Exception) { }
+        if (gameListener != null) try { gameListener.Stop(); } catch (Exception) { }
+        if (chatListener != null) try { chatListener.Stop(); } catch (Exception) { }
+    }
+
+    static TcpListener ListenTcp(int port)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        return listener;
+    }
+
+    // HttpListener cannot bind port 0: a free port is found first, and found again if it was taken meanwhile.
+    void StartHttp(int port)
+    {
+        for (int attempt = 0; ; attempt++)
+        {
+            int chosen = port != 0 ? port : FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://" + Host + ":" + chosen + "/");
+            try
+            {
+                listener.Start();
+                httpListener = listener;
+                HttpPort = chosen;
+                return;
+            }
+            catch (HttpListenerException)
+            {
+                listener.Close();
+                if (port != 0 || attempt >= 5) throw;
+            }
+        }
+    }
+
+    static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    static Thread StartThread(string name, ThreadStart body)
+    {
+        var thread = new Thread(body);
+        thread.IsBackground = true;
+        thread.Name = name;
+        thread.Start();
+        return thread;
+    }
+
+    // One request at a time: the game sends few, small requests.
+    void ServeHttp()
+    {
+        while (running)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = httpListener.GetContext();
+            }
+            catch (Exception)
+            {
+                if (!running) return;
+                continue;
+            }
+            app.Handle(context);
+        }
+    }
+
+    void AcceptLoop(TcpListener listener, Action<TcpClient> serve)
+    {
+        while (running)
+        {
+            TcpClient client;
+            try
+            {
+                client = listener.AcceptTcpClient();
+            }
+            catch (Exception)
+            {
+                if (!running) return;
+                continue;
+            }
+            serve(client);
+        }
+    }
+
+    // The game server (table rounds) comes in a later issue; until then a connection is closed at once.
+    void ServeGameConnection(TcpClient client)
+    {
+        Console.WriteLine("[server] game connection from " + client.Client.RemoteEndPoint + ": not served yet, closed");
+        client.Close();
+    }
+
+    // The chat/task server comes in a later issue; until then a connection is closed at once.
+    void ServeChatConnection(TcpClient client)
+    {
+        Console.WriteLine("[server] chat connection from " + client.Client.RemoteEndPoint + ": not served yet, closed");
+        client.Close();
+    }
+}
