@@ -305,6 +305,7 @@ public class LoginManager : MonoBehaviour
 		Log.Info ("Login Success.");
 		_loginStatus = LoginStatus.LOAD_GAME_INFO;
 		PlayerManager.LoadLoginInfo (data.ToString ());
+		if (IsLoginCanceled ()) return;
 
 		//登录成功调用加载游戏大厅模块
 		LoadGameMainModule ();

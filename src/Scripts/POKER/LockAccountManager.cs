@@ -19,7 +19,7 @@ public class LockAccountManager
         state = hashTable["state"].ToString();
         nickName = hashTable["nickname"].ToString();
         uid = hashTable["uid"].ToString();
-        TipsLoading.onlyOne.Dismiss();
+        TipsLoading.onlyOne.Dismiss(false);
         AlertDialogBuilder.Builde(GameObject.Find("Panel").transform).SetContent(error+"\n"+action)
         .SetNegativeButton(true, null).SetPositiveButton(true, delegate(GameObject go) {
             toJumpFeedBack(nickName,uid);

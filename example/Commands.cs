@@ -1,0 +1,131 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// The typed commands, one a line, run between frames:
+///   click &lt;path&gt;            taps the active object at that path (e.g. UI Root/Camera/Panel/LoginPanel/btn_guest)
+///   type &lt;path&gt; = &lt;text&gt;    selects the input at that path and sets its value
+///   back                    presses the back key
+///   wait &lt;seconds&gt;          runs the game for that long (in real time, as the program does)
+///   print                   prints the screen
+///   quit                    quits the game
+/// A path is the slash-separated names of active objects from a root; a name may contain spaces.
+/// </summary>
+public static class Commands
+{
+	/// <summary>Runs one command line; `wait` runs the frames itself.</summary>
+	public static void Run(string line)
+	{
+		string command = CommandOf(line);
+		string rest = ArgumentOf(line);
+		switch (command)
+		{
+			case "":
+				break;
+			case "click":
+				Click(rest);
+				break;
+			case "type":
+				Type(rest);
+				break;
+			case "wait":
+				Wait(rest);
+				break;
+			case "back":
+				Host.PressKey(KeyCode.Escape);
+				break;
+			case "print":
+				Console.Out.Write(ScreenText.Print());
+				Console.Out.Flush();
+				break;
+			case "quit":
+				Application.Quit();
+				break;
+			default:
+				Console.Out.WriteLine("unknown command: " + line.Trim() + " (click, type, back, wait, print, quit)");
+				break;
+		}
+	}
+
+	/// <summary>Runs the frames of that many seconds, paced to real time; stops early when the game quits.</summary>
+	public static void Wait(string seconds)
+	{
+		float s;
+		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s))
+		{
+			Console.Out.WriteLine("wait needs seconds, e.g. wait 1.5");
+			return;
+		}
+		int frames = Math.Max(1, (int)Math.Ceiling(s / Host.step - 1e-4));
+		for (int i = 0; i < frames && !Host.quit; i++) Program.RunFrame();
+	}
+
+	/// <summary>The active object at the path (names from a root, slash-separated), or null.</summary>
+	public static GameObject Find(string path)
+	{
+		string[] names = path.Trim().Trim('/').Split('/');
+		foreach (GameObject root in ScreenText.Roots())
+		{
+			if (root.name != names[0]) continue;
+			GameObject found = Descend(root, names, 1);
+			if (found != null) return found;
+		}
+		return null;
+	}
+
+	static GameObject Descend(GameObject go, string[] names, int index)
+	{
+		if (index == names.Length) return go;
+		foreach (Transform child in go.transform)
+		{
+			if (child.name != names[index] || !child.gameObject.activeSelf) continue;
+			GameObject found = Descend(child.gameObject, names, index + 1);
+			if (found != null) return found;
+		}
+		return null;
+	}
+
+	static void Click(string path)
+	{
+		GameObject target = Find(path);
+		if (target == null)
+		{
+			Console.Out.WriteLine("no active object at " + path);
+			return;
+		}
+		Host.Touch(target);
+	}
+
+	// As a player does: the input is selected (NGUI sends OnSelect), then the text is typed into it.
+	static void Type(string rest)
+	{
+		int eq = rest.IndexOf(" = ", StringComparison.Ordinal);
+		string path = eq < 0 ? rest.TrimEnd('=', ' ') : rest.Substring(0, eq);
+		string text = eq < 0 ? "" : rest.Substring(eq + 3);
+		GameObject target = Find(path);
+		UIInput input = target != null ? target.GetComponent<UIInput>() : null;
+		if (input == null)
+		{
+			Console.Out.WriteLine("no active input at " + path);
+			return;
+		}
+		UICamera.selectedObject = target;
+		input.value = text;
+	}
+
+	static string CommandOf(string line)
+	{
+		string s = (line ?? "").Trim();
+		if (s.StartsWith("#")) return "";
+		int space = s.IndexOf(' ');
+		return (space < 0 ? s : s.Substring(0, space)).ToLowerInvariant();
+	}
+
+	static string ArgumentOf(string line)
+	{
+		string s = (line ?? "").Trim();
+		int space = s.IndexOf(' ');
+		return space < 0 ? "" : s.Substring(space + 1).Trim();
+	}
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+/// <summary>
+/// The scenes of the game, as the host registers them: each scene's root objects and only the values its jobs
+/// need (the format is in the engine stand-in's Description.cs); the field filling makes the rest.
+/// </summary>
+public static class Scenes
+{
+	public const string LoginScene = """
+		"UI Root" : UIRoot SetupLocalization languages={res:English} curruntLanguage="English"
+		  Camera : Camera UICamera
+		    Panel : UIPanel tag="RootPanel"
+		      LoginPanel : LoginManager supportedLoginType={LOGIN_GUEST, LOGIN_PLATFORM}
+		        versionInfo : UILabel
+		        btn_guest : UISprite BoxCollider LoginButton loginType=LOGIN_GUEST
+		          label : UILabel text="Play as guest"
+		        btn_sdk : UISprite BoxCollider LoginButton loginType=LOGIN_PLATFORM
+		          label : UILabel text="Sign in"
+		        loginProgress : UIPanel TipsLoading inactive
+		          degreeLabel : UILabel
+		""";
+
+	public const string HallScene = """
+		"UI Root" : UIRoot
+		  Camera : Camera UICamera
+		    Panel : UIPanel tag="RootPanel"
+		      Hall : HallManager
+		        header
+		          playerName : UILabel
+		          playweAvatar : UITexture
+		          playerGolds : UILabel
+		          playerLevel : UILabel
+		          vipIcon : UISprite spriteName="icon_vip"
+		        bottomBar
+		          setting : UISprite BoxCollider UIEventListener
+		          store : UISprite BoxCollider UIEventListener
+		          vip : UISprite BoxCollider UIEventListener
+		          task : UISprite BoxCollider UIEventListener UIButton
+		          userInfo : UISprite BoxCollider UIEventListener
+		          giftBag : UISprite BoxCollider UIEventListener UIButton
+		          rankingList : UISprite BoxCollider UIEventListener
+		          roulette : UISprite BoxCollider UIEventListener
+		          slots : UISprite BoxCollider UIEventListener
+		          ladder : UISprite BoxCollider UIEventListener
+		          startGame : UISprite BoxCollider UIEventListener
+		          friendPanel : UISprite BoxCollider UIEventListener
+		          emailPanel : UISprite BoxCollider UIEventListener
+		          helpPanel : UISprite BoxCollider UIEventListener
+		          matchInfo : UISprite BoxCollider UIEventListener
+		        dailyBonus : DailyBonusFrame inactive
+		        rooms : RoomController roomWidgeList={@"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room1", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room2", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room3", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room4"}
+		          tradRoomList : UIGrid
+		            room1 : UISprite BoxCollider RoomWidget
+		              baseAnte : UILabel
+		              goldsLimit : UILabel
+		            room2 : UISprite BoxCollider RoomWidget
+		              baseAnte : UILabel
+		              goldsLimit : UILabel
+		            room3 : UISprite BoxCollider RoomWidget
+		              baseAnte : UILabel
+		              goldsLimit : UILabel
+		            room4 : UISprite BoxCollider RoomWidget
+		              baseAnte : UILabel
+		              goldsLimit : UILabel
+		""";
+
+	// Loaded additively over the hall, whose root panel stays the RootPanel.
+	public const string LoadingScene = """
+		"Loading Root" : UIRoot
+		  Camera : Camera UICamera
+		    Panel : UIPanel
+		      Loading : LoadingScene
+		""";
+
+	public const string GameScene = """
+		"UI Root" : UIRoot
+		  Camera : Camera UICamera
+		    Panel : UIPanel tag="RootPanel"
+		      Game : InGameScreen playerWidgets=[5]
+		      Jackpot : JackpotPercentAnimation
+		""";
+
+	public static void Register()
+	{
+		Host.RegisterScene("LoginScene", LoginScene);
+		Host.RegisterScene("HallScene", HallScene);
+		Host.RegisterScene("LoadingScene", LoadingScene);
+		Host.RegisterScene("GameScene", GameScene);
+	}
+}
