@@ -18,6 +18,7 @@ public static class Scenes
 		          label : UILabel text="Sign in"
 		        loginProgress : UIPanel TipsLoading inactive
 		          degreeLabel : UILabel
+		          btn_cancel : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/LoginPanel/loginProgress:Close"}
 		""";
 
 	public const string HallScene = """

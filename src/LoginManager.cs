@@ -394,7 +394,7 @@ public class LoginManager : MonoBehaviour
 						//登陆jpush
 						ExternalInterface.SetJPushAliasAndTags (PlayerManager.PlayerInfo.Uid, Localization.language,Configs.currPlatform,GameConfigs.version);
 						_loginStatus = LoginStatus.LOAD_SCENE_AFTER_LOGIN;
-						StartCoroutine (LoadHallSceneSync ("HallScene"));		
+						StartCoroutine ("LoadHallSceneSync", "HallScene");		
 				}
 			},
 			BGHttpRequest.RequestType.TEXT,false);

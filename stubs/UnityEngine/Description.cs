@@ -22,6 +22,8 @@
 //                 for a Quaternion (x, y, z) are Euler angles
 //            @Root/child/sub: the object at that path (the first part names a root of this description) or, for a
 //                 component-typed field, its component of that type; @"UI Root/Camera" if a name has spaces
+//            @Root/child:Method: for a value that calls a method (an EventDelegate), built by its
+//                 (MonoBehaviour target, string method) constructor with the object's script that has the method
 //            res:Prefabs/Foo: Resources.Load("Prefabs/Foo", <field type>)
 //            [N]: an array or list of length N (items kept, the rest null, then filled)
 //            {v1, v2, ...}: an array or list with these items
@@ -341,7 +343,13 @@ namespace UnityEngine
                 if (type == typeof(char)) return s.Length > 0 ? s[0] : '\0';
                 return Convert(s, type, current);
             }
-            if (token.StartsWith("@")) return Reference(PathOf(token.Substring(1)), type);
+            if (token.StartsWith("@"))
+            {
+                string path = PathOf(token.Substring(1));
+                int colon = path.LastIndexOf(':');
+                if (colon > 0 && !typeof(Object).IsAssignableFrom(type)) return Call(path.Substring(0, colon), path.Substring(colon + 1), type);
+                return Reference(path, type);
+            }
             if (token.StartsWith("res:"))
             {
                 string path = PathOf(token.Substring(4));
@@ -467,6 +475,18 @@ namespace UnityEngine
                 return c;
             }
             throw new FormatException("a reference cannot be stored in a " + type.Name);
+        }
+
+        // @path:Method, a value that calls a method (NGUI's EventDelegate in a button's onClick): built by the
+        // type's (MonoBehaviour target, string method) constructor, the target being the object's script that has it.
+        object Call(string path, string method, Type type)
+        {
+            var go = FindPath(path);
+            if (go == null) throw new FormatException("no object at @" + path);
+            foreach (var c in go.GetComponents<MonoBehaviour>())
+                if (c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+                    return Activator.CreateInstance(type, c, method);
+            throw new FormatException("@" + path + " has no script with a method " + method);
         }
 
         GameObject FindPath(string path)

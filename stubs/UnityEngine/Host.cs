@@ -11,8 +11,8 @@ namespace UnityEngine
         // Game seconds per frame (Time.deltaTime; realtimeSinceStartup advances by the same amount).
         public static float step = 0.02f;
 
-        // Application.Quit was called (the host then stops running frames).
-        public static bool quit { get; internal set; }
+        // Application.Quit was called (the host then stops running frames; a host that goes on clears it).
+        public static bool quit;
 
         // Receives Application.OpenURL's address.
         public static Action<string> onOpenURL = DefaultOpenURL;

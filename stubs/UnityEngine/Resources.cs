@@ -5,7 +5,8 @@
 //  - a TextAsset is the file P.txt, P.bytes (or P.xml, P.json, P.csv, or the exact file P).
 //  - art (Texture/Texture2D, AudioClip, Material, Font, Shader, other non-Component asset types, and a
 //    Component type whose name ends in "Atlas" or "Font") asked for by type is a blank placeholder named after
-//    the path's last part. Load(path) without a type gives the prefab, else the text, else null.
+//    the path's last part. Load(path) without a type gives the prefab, else the text, else a blank asset of
+//    the kind an (empty) art file at that path is (P.ogg: AudioClip, P.png: Texture2D, P.mat: Material), else null.
 // <base> is the directory of the UnityEngine assembly and the AppDomain base directory (both are tried, and
 // those in Host.resourceRoots first). Paths are matched without regard to case. Loads are cached per path
 // and type until Host.Reset.
@@ -20,6 +21,11 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static readonly string[] s_TextExtensions = { ".txt", ".bytes", ".xml", ".json", ".csv" };
+        static readonly Dictionary<string, Type> s_ArtExtensions = new Dictionary<string, Type>
+        {
+            { ".ogg", typeof(AudioClip) }, { ".wav", typeof(AudioClip) }, { ".mp3", typeof(AudioClip) },
+            { ".png", typeof(Texture2D) }, { ".jpg", typeof(Texture2D) }, { ".mat", typeof(Material) },
+        };
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -57,6 +63,12 @@ namespace UnityEngine
             {
                 var file = FindTextFile(path);
                 if (file != null) return new TextAsset(leaf, File.ReadAllBytes(file));
+            }
+            if (type == typeof(Object))
+            {
+                // no type asked: a blank asset of the kind an art file at that path is (Audio/Main_Bg.ogg)
+                foreach (var art in s_ArtExtensions)
+                    if (FindFile(path + art.Key) != null) return Placeholders.CreateAsset(art.Value, leaf);
             }
             if (wantGo || type == typeof(TextAsset) || type.IsAbstract) return null;
             if (wantComponent) return Placeholders.IsArtComponent(type) ? Placeholders.CreateArtComponent(type, leaf) : null;

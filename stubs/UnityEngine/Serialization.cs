@@ -306,15 +306,16 @@ namespace UnityEngine
         {
             if (ft == typeof(Object) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour))
                 return null;
+            // a GameObject or Transform field: an object of that name below the owner, else a new child
             if (ft == typeof(GameObject))
             {
-                var named = FindNamed(name, owner, null);
+                var named = FindNamedBelow(owner, name, null);
                 if (named != null) return named;
                 return depth < MaxDepth ? NewChild(owner, name, depth) : null;
             }
             if (ft == typeof(Transform))
             {
-                var named = FindNamed(name, owner, null);
+                var named = FindNamedBelow(owner, name, null);
                 if (named != null) return named.transform;
                 return depth < MaxDepth ? NewChild(owner, name, depth).transform : null;
             }

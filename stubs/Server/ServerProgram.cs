@@ -4,7 +4,7 @@
 using System;
 using System.Globalization;
 
-public static class Program
+public static class ServerProgram
 {
     public static int Main(string[] args)
     {

@@ -1,0 +1,12 @@
+// Replacement for NGUI 3.6: UIEventTrigger, which runs the EventDelegates a scene or prefab wires to the
+// NGUI messages its object receives (here only onSelect: the test-login form's name input takes its focus).
+
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIEventTrigger : MonoBehaviour
+{
+	public List<EventDelegate> onSelect = new List<EventDelegate>();
+
+	void OnSelect (bool selected) { if (selected) EventDelegate.Execute(onSelect); }
+}

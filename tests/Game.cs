@@ -1,0 +1,64 @@
+using System;
+using UnityEngine;
+
+/// <summary>The example's scenes run against the stand-in server, in the test process.</summary>
+static class Game
+{
+    public const string LoginPanel = "UI Root/Camera/Panel/LoginPanel";
+    public const string Hall = "UI Root/Camera/Panel/Hall";
+
+    static Game()
+    {
+        Scenes.Register();
+    }
+
+    /// <summary>Starts a server, then the game at its login scene as a player opens it.</summary>
+    public static StandInServer Start(StandInServerOptions options = null)
+    {
+        StandInServer server = new StandInServer(options ?? new StandInServerOptions());
+        server.Start();
+        Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
+        GameApplication.sHasCheckVersion = false;
+        Application.LoadLevel("LoginScene");
+        Until(() => GameApplication.CurScene == "LoginScene" && LoginManager.intance != null);
+        Host.Frames(5);
+        return server;
+    }
+
+    /// <summary>Runs frames paced to real time, as the example does, until the condition holds or the time runs out.</summary>
+    public static bool Until(Func<bool> done, float seconds = 10f)
+    {
+        for (float t = 0; t < seconds; t += Host.step)
+        {
+            if (done()) return true;
+            Program.RunFrame();
+        }
+        return done();
+    }
+
+    /// <summary>A typed command of the example (click, type, back...).</summary>
+    public static void Run(string command)
+    {
+        Commands.Run(command);
+    }
+
+    public static GameObject Find(string path)
+    {
+        return Commands.Find(path);
+    }
+
+    public static bool Shows(string path, float seconds = 5f)
+    {
+        return Until(() => Find(path) != null, seconds);
+    }
+
+    public static bool InHall()
+    {
+        return Until(() => GameApplication.IsInHall && Find(Hall) != null);
+    }
+
+    public static string Label(string path)
+    {
+        return Find(path).GetComponent<UILabel>().text;
+    }
+}
