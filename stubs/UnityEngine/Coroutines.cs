@@ -7,27 +7,17 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     // A running coroutine; yielding it from another coroutine waits until it has finished.
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
         internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal Scheduler.Wait m_Wait;
         internal int m_ResumeFrame;       // for Wait.NextFrame
-        internal double m_ResumeTime;     // for Wait.Seconds
         internal Func<bool> m_Until;      // for Wait.Until
         internal Coroutine m_WaitingFor;  // the coroutine it waits for (Wait.Until)
 
@@ -36,7 +26,7 @@ namespace UnityEngine
 
     internal static class Scheduler
     {
-        internal enum Wait { NextFrame, Seconds, EndOfFrame, Until }
+        internal enum Wait { NextFrame, EndOfFrame, Until }
 
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 
@@ -55,7 +45,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            var c = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner, m_MethodName = methodName };
             if (!owner || !owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (owner ? owner.name : "?") + "' is inactive!");
@@ -97,8 +87,6 @@ namespace UnityEngine
             c.m_Until = null;
             c.m_WaitingFor = null;
             if (y == null) { c.m_Wait = Wait.NextFrame; c.m_ResumeFrame = Time.frameCount + 1; return; }
-            var ws = y as WaitForSeconds;
-            if (ws != null) { c.m_Wait = Wait.Seconds; c.m_ResumeTime = Time.s_Time + ws.m_Seconds; c.m_ResumeFrame = Time.frameCount + 1; return; }
             if (y is WaitForEndOfFrame) { c.m_Wait = Wait.EndOfFrame; return; }
             var other = y as Coroutine;
             if (other != null) { c.m_Wait = Wait.Until; c.m_Until = () => other.m_Done; c.m_WaitingFor = other; return; }
@@ -135,7 +123,7 @@ namespace UnityEngine
             return !c.m_Owner || !c.m_Owner.gameObject || !c.m_Owner.gameObject.activeInHierarchy;
         }
 
-        // after Update: coroutines waiting for the next frame, for seconds or for something to be done
+        // after Update: coroutines waiting for the next frame or for something to be done
         internal static void ResumeCoroutines()
         {
             foreach (var c in s_Coroutines.ToArray())
@@ -146,7 +134,6 @@ namespace UnityEngine
                 switch (c.m_Wait)
                 {
                     case Wait.NextFrame: ready = Time.frameCount >= c.m_ResumeFrame; break;
-                    case Wait.Seconds: ready = Time.frameCount >= c.m_ResumeFrame && Time.Reached(c.m_ResumeTime); break;
                     case Wait.Until: ready = Ready(c); break;
                     default: ready = false; break;
                 }
@@ -197,13 +184,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => e.cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (var e in s_Invokes)
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            return false;
-        }
-
         // Invokes keep running while the object is inactive or disabled (as in Unity); they end when it is destroyed.
         internal static void RunInvokes()
         {
@@ -226,13 +206,6 @@ namespace UnityEngine
             StopAll(owner);
             foreach (var e in s_Invokes) if (ReferenceEquals(e.owner, owner)) e.cancelled = true;
             s_Invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static void Reset()
-        {
-            foreach (var c in s_Coroutines.ToArray()) Finish(c);
-            s_Coroutines.Clear();
-            s_Invokes.Clear();
         }
     }
 }

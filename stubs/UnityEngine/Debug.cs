@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Debug. Each log call writes one line to Console.Out ("[Log] ", "[Warning] ",
 // "[Error] ", "[Exception] " prefix; line breaks in a message are written as "\n"). Callable from any thread.
 using System;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -9,17 +8,9 @@ namespace UnityEngine
     {
         static readonly object s_Lock = new object();
 
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 
         public static void LogException(Exception exception) { LogException(exception, null); }
 
@@ -33,7 +24,7 @@ namespace UnityEngine
             for (var e = exception; e != null; e = e.InnerException)   // where the innermost one was thrown
                 where = FirstFrame(e) ?? where;
             if (where != null) text += " (at " + where + ")";
-            Emit(LogType.Exception, text, exception.ToString());
+            Emit(LogType.Exception, text);
         }
 
         // The first frame of the game's code (else the first frame) of e's stack.
@@ -53,28 +44,18 @@ namespace UnityEngine
             return first;
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
-
         static void Write(LogType type, object message)
         {
-            string text = message == null ? "Null" : message.ToString();
-            string stack = Application.HasLogCallback && type != LogType.Log ? new StackTrace(2, false).ToString() : "";
-            Emit(type, text, stack);
+            Emit(type, message == null ? "Null" : message.ToString());
         }
 
-        static void Emit(LogType type, string text, string stack)
+        static void Emit(LogType type, string text)
         {
             string prefix;
             switch (type)
             {
                 case LogType.Warning: prefix = "[Warning] "; break;
                 case LogType.Error: prefix = "[Error] "; break;
-                case LogType.Assert: prefix = "[Assert] "; break;
                 case LogType.Exception: prefix = "[Exception] "; break;
                 default: prefix = "[Log] "; break;
             }
@@ -83,7 +64,6 @@ namespace UnityEngine
             {
                 Console.Out.WriteLine(line);
                 Console.Out.Flush();
-                Application.CallLogCallback(text, stack, type);
             }
         }
     }

@@ -9,7 +9,7 @@
 //
 //   <name>        the GameObject's name (in double quotes if it has spaces).
 //   <Component>   a component type by simple name (global namespace or UnityEngine), e.g. UILabel, BoxCollider.
-//                 Components that a type requires ([RequireComponent]) are added too; a type is added once.
+//                 A type is added once.
 //   inactive      the object starts with SetActive(false).
 //   tag="T"       the GameObject's tag; layer=N its layer.
 //   Comp.member=v sets a field or property of the first component whose type (or a base type) is named Comp
@@ -18,7 +18,7 @@
 //   Values:  "text" (escapes \" \\ \n \t)  |  12  -3.5  |  true false  |  null
 //            an enum member: Center, UIWidget.Pivot.Center, or flags A|B
 //            a static property of the field's type: red (Color.red), one (Vector3.one)
-//            (x, y) (x, y, z) (x, y, z, w): a struct built by its constructor (Vector2/3/4, Color, Rect...);
+//            (x, y) (x, y, z) (x, y, z, w): a struct built by its constructor (Vector2/3/4, Color...);
 //                 for a Quaternion (x, y, z) are Euler angles
 //            @Root/child/sub: the object at that path (the first part names a root of this description) or, for a
 //                 component-typed field, its component of that type; @"UI Root/Camera" if a name has spaces
@@ -36,7 +36,7 @@
 //       btn_positive : BoxCollider UIEventListener
 //         btn_text : UILabel text="OK"
 //       btn_negative : BoxCollider UIEventListener inactive
-//   Camera : Camera UICamera tag="MainCamera" Camera.orthographicSize=1
+//   Camera : Camera UICamera tag="MainCamera" Transform.localPosition=(0, 0, -1)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -280,7 +280,7 @@ namespace UnityEngine
                 if (t.IsAbstract) { Error(node.line, "'" + typeName + "' is abstract"); continue; }
                 bool present = false;
                 foreach (var c in go.m_Components) if (c.GetType() == t) present = true;
-                if (!present) Engine.AddComponent(go, t, true);
+                if (!present) Engine.AddComponent(go, t);
             }
             foreach (var child in node.children) Create(child, go, template);
             return go;

@@ -23,16 +23,9 @@ namespace UnityEngine
             mClassName = className;
         }
 
-        internal string ClassName { get { return mClassName; } }
-
         public void Call(string methodName, params object[] args)
         {
             AndroidDevice.Invoke(mClassName, methodName, args);
-        }
-
-        public ReturnType Call<ReturnType>(string methodName, params object[] args)
-        {
-            return Convert<ReturnType>(AndroidDevice.Invoke(mClassName, methodName, args));
         }
 
         public void CallStatic(string methodName, params object[] args)
@@ -43,11 +36,6 @@ namespace UnityEngine
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
             return Convert<ReturnType>(AndroidDevice.Invoke(mClassName, methodName, args));
-        }
-
-        public FieldType Get<FieldType>(string fieldName)
-        {
-            return Convert<FieldType>(AndroidDevice.GetField(mClassName, fieldName));
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)

@@ -64,7 +64,7 @@ namespace UnityEngine
 
         // ---- components ----
 
-        internal static Component AddComponent(GameObject go, Type type, bool addRequired)
+        internal static Component AddComponent(GameObject go, Type type)
         {
             if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
             {
@@ -72,12 +72,6 @@ namespace UnityEngine
                 return null;
             }
             if (type == typeof(Transform)) return go.transform;
-            if (addRequired)
-            {
-                foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && !req.IsAbstract && go.GetComponent(req) == null) AddComponent(go, req, true);
-            }
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
@@ -276,18 +270,6 @@ namespace UnityEngine
                 "' has been destroyed but you are still trying to access it.");
         }
 
-        // Destroys everything (Host.Reset): roots first, with their messages.
-        internal static void DestroyAll()
-        {
-            foreach (var go in LiveGameObjects())
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
-            s_GameObjects.Clear();
-            s_Behaviours.Clear();
-            s_Destroys.Clear();
-            s_Deferred.Clear();
-            s_Suspend = 0;
-        }
-
         // Scene change: every root that is not a template and not DontDestroyOnLoad goes, immediately.
         internal static void DestroySceneObjects()
         {
@@ -376,14 +358,6 @@ namespace UnityEngine
             if (m == null) return;
             object ignored;
             Call(mb, m, arg, out ignored);
-        }
-
-        internal static void CallPlain(object target, string name)
-        {
-            var m = FindMethod(target.GetType(), name, 0);
-            if (m == null || m.GetParameters().Length != 0) return;
-            object ignored;
-            Call(target, m, null, out ignored);
         }
 
         internal static void Send(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)

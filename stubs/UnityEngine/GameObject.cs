@@ -25,11 +25,6 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
 
@@ -40,8 +35,6 @@ namespace UnityEngine
             get { return m_Tag; }
             set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         }
-
-        public bool CompareTag(string tag) { return m_Tag == tag; }
 
         // ---- active state ----
 
@@ -76,13 +69,6 @@ namespace UnityEngine
             Engine.Refresh(this);
         }
 
-        [Obsolete("gameObject.SetActiveRecursively() is obsolete. Use GameObject.SetActive(), which is now inherited by children.")]
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (var t in GetComponentsInChildren<Transform>(true)) t.m_GameObject.m_ActiveSelf = state;
-            Engine.Refresh(this);
-        }
-
         // ---- components ----
 
         public T AddComponent<T>() where T : Component
@@ -93,14 +79,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (m_Destroyed) { Engine.MissingReference(this); return null; }
-            return Engine.AddComponent(this, componentType, true);
-        }
-
-        public Component AddComponent(string className)
-        {
-            var t = TypeIndex.FindComponentType(className);
-            if (t == null) { Debug.LogError("AddComponent: no component type named '" + className + "'"); return null; }
-            return AddComponent(t);
+            return Engine.AddComponent(this, componentType);
         }
 
         public Component GetComponent(Type type)
@@ -111,21 +90,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components)
-                if (!c.m_Destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components)
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
         public T[] GetComponents<T>()
         {
@@ -164,8 +128,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -192,60 +154,15 @@ namespace UnityEngine
             return result;
         }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                foreach (var c in t.m_GameObject.m_Components)
-                    if (!c.m_Destroyed && c is T) list.Add((T)(object)c);
-            }
-            return list.ToArray();
-        }
-
         // ---- legacy component shortcuts (Unity 4) ----
 
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) { Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null, false, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Messages.Send(this, methodName, value, true, options); }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool found = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                found |= Messages.SendTo(t.m_GameObject, methodName, value, value != null);
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool found = false;
-            foreach (var t in GetComponentsInChildren<Transform>())
-                found |= Messages.SendTo(t.m_GameObject, methodName, parameter, parameter != null);
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
 
         // ---- finding ----
 
@@ -280,16 +197,6 @@ namespace UnityEngine
             foreach (var go in Engine.LiveGameObjects())
                 if (go.m_Tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Engine.LiveGameObjects())
-                if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 }

@@ -2,7 +2,6 @@
 // and the tests drive the engine through this class: they register scenes, run frames, feed input.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -19,15 +18,6 @@ namespace UnityEngine
 
         // The object the host's touch is on (the screen has no geometry: NGUI's raycast answers with it).
         public static GameObject pointerTarget;
-
-        public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-        // Application.persistentDataPath.
-        public static string persistentDataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersistentData");
-
-        // Extra directories searched (first) for Resources/...; null: only the defaults (see Resources.cs).
-        public static string[] resourceRoots;
 
         static bool s_InFrame;
         static readonly List<List<Action>> s_InputFrames = new List<List<Action>>();   // [0] = next frame
@@ -82,33 +72,10 @@ namespace UnityEngine
             Frames(n);
         }
 
-        public static bool inFrame { get { return s_InFrame; } }
-
         // ---- scenes ----
 
         // description: the scene's root objects in the format of Description.cs.
         public static void RegisterScene(string name, string description) { Scenes.Register(name, description); }
-
-        // A restart: destroys every object (DontDestroyOnLoad and Resources templates too), forgets the loaded
-        // scene, resets Time, Input, the screen and the quit flag, and makes PlayerPrefs reload its file.
-        // Registered scenes are kept.
-        public static void Reset()
-        {
-            if (s_InFrame) throw new InvalidOperationException("Host.Reset cannot run inside a frame");
-            Scenes.Reset();
-            Engine.DestroyAll();
-            Scenes.Reset();                       // a load asked from an OnDestroy is dropped too
-            Scheduler.Reset();
-            Resources.Reset();
-            Time.Reset();
-            Input.Reset();
-            s_InputFrames.Clear();
-            s_TouchFrames.Clear();
-            pointerTarget = null;
-            quit = false;
-            Screen.Set(1136, 640);
-            PlayerPrefs.Reload();
-        }
 
         // ---- input ----
 
@@ -128,23 +95,14 @@ namespace UnityEngine
                 pointerTarget = target;
                 Input.s_MousePosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
                 Input.s_MouseDown[0] = true;
-                Input.s_MouseHeld[0] = true;
             });
-            release.Add(() =>
-            {
-                Input.s_MouseUp[0] = true;
-                Input.s_MouseHeld[0] = false;
-            });
+            release.Add(() => Input.s_MouseUp[0] = true);
         }
 
         // GetKeyDown(key) is true during the next frame only.
         public static void PressKey(KeyCode key)
         {
-            InputFrame(0).Add(() =>
-            {
-                Input.s_KeysDown.Add(key);
-                Input.s_KeysHeld.Add(key);
-            });
+            InputFrame(0).Add(() => Input.s_KeysDown.Add(key));
         }
 
         static List<Action> InputFrame(int index)
@@ -162,11 +120,7 @@ namespace UnityEngine
     // The registered scenes and the level loads asked for (Application.LoadLevel...).
     internal static class Scenes
     {
-        static readonly List<string> s_Names = new List<string>();
         static readonly Dictionary<string, string> s_Descriptions = new Dictionary<string, string>();
-
-        internal static string loadedLevelName = "";
-        internal static int loadedLevel = -1;
 
         sealed class Load
         {
@@ -179,16 +133,7 @@ namespace UnityEngine
         static readonly List<Load> s_Pending = new List<Load>();   // loaded at the end of the frame
         static readonly List<Load> s_Async = new List<Load>();     // progressing
 
-        internal static int Count { get { return s_Names.Count; } }
-        internal static bool IsLoading { get { return s_Pending.Count + s_Async.Count > 0; } }
-
-        internal static string NameOf(int index) { return index >= 0 && index < s_Names.Count ? s_Names[index] : "#" + index; }
-
-        internal static void Register(string name, string description)
-        {
-            if (!s_Descriptions.ContainsKey(name)) s_Names.Add(name);
-            s_Descriptions[name] = description ?? "";
-        }
+        internal static void Register(string name, string description) { s_Descriptions[name] = description ?? ""; }
 
         static bool Check(string name)
         {
@@ -240,22 +185,8 @@ namespace UnityEngine
 
         static void LoadNow(string name, bool additive)
         {
-            if (!additive)
-            {
-                Engine.DestroySceneObjects();
-                loadedLevelName = name;
-                loadedLevel = s_Names.IndexOf(name);
-                Time.s_LevelLoadTime = Time.s_Time;
-            }
+            if (!additive) Engine.DestroySceneObjects();
             Description.BuildScene(s_Descriptions[name], "scene " + name);
-        }
-
-        internal static void Reset()
-        {
-            s_Pending.Clear();
-            s_Async.Clear();
-            loadedLevelName = "";
-            loadedLevel = -1;
         }
     }
 }

@@ -25,22 +25,16 @@ namespace UnityEngine
 
         volatile bool mDone;
         volatile bool mDisposed;
-        volatile bool mSent;
         string mError;
         byte[] mBytes = new byte[0];
         string mText;
         Encoding mEncoding = Encoding.UTF8;
-        Dictionary<string, string> mResponseHeaders = new Dictionary<string, string>();
-        long mReceived;
-        long mExpected = -1;
         WebRequest mRequest;
         Texture2D mTexture;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -53,35 +47,10 @@ namespace UnityEngine
             worker.Start();
         }
 
-        public string url { get { return mUrl; } }
         public bool isDone { get { return mDone; } }
-
-        public float progress
-        {
-            get
-            {
-                if (mDone) return 1f;
-                if (mExpected <= 0) return 0f;
-                return Mathf.Clamp01((float)Interlocked.Read(ref mReceived) / mExpected);
-            }
-        }
-
-        public float uploadProgress { get { return mDone || mSent ? 1f : 0f; } }
-        public int bytesDownloaded { get { return (int)Interlocked.Read(ref mReceived); } }
 
         // null while loading and on success; the HTTP status ("404 Not Found") or the failure's message otherwise.
         public string error { get { return mDone ? mError : null; } }
-
-        public byte[] bytes
-        {
-            get
-            {
-                CheckDone();
-                return mBytes;
-            }
-        }
-
-        public int size { get { return mDone ? mBytes.Length : 0; } }
 
         public string text
         {
@@ -98,11 +67,6 @@ namespace UnityEngine
             }
         }
 
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return mDone ? mResponseHeaders : new Dictionary<string, string>(); }
-        }
-
         // A new texture from the downloaded image (an 8x8 blank one when the data is no image it can read).
         public Texture2D texture
         {
@@ -116,12 +80,6 @@ namespace UnityEngine
                 }
                 return mTexture;
             }
-        }
-
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            CheckDone();
-            if (tex != null) tex.LoadImage(mBytes);
         }
 
         public void Dispose()
@@ -183,7 +141,6 @@ namespace UnityEngine
                         body.Write(mPostData, 0, mPostData.Length);
                     }
                 }
-                mSent = true;
 
                 WebResponse response;
                 try
@@ -221,30 +178,12 @@ namespace UnityEngine
 
         void ReadResponse(WebResponse response)
         {
-            var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            var http = response as HttpWebResponse;
-            if (http != null)
-            {
-                headers["STATUS"] = "HTTP/" + http.ProtocolVersion + " " + (int)http.StatusCode + " " + http.StatusDescription;
-            }
-            foreach (string name in response.Headers.AllKeys)
-            {
-                headers[name.ToUpperInvariant()] = response.Headers[name];
-            }
-            mResponseHeaders = headers;
             mEncoding = CharsetOf(response.ContentType);
-            mExpected = response.ContentLength;
 
             var buffer = new MemoryStream();
             using (Stream body = response.GetResponseStream())
             {
-                byte[] chunk = new byte[16384];
-                int n;
-                while ((n = body.Read(chunk, 0, chunk.Length)) > 0)
-                {
-                    buffer.Write(chunk, 0, n);
-                    Interlocked.Add(ref mReceived, n);
-                }
+                body.CopyTo(buffer);
             }
             mBytes = buffer.ToArray();
         }
@@ -312,36 +251,6 @@ namespace UnityEngine
             }
             return sb.ToString();
         }
-
-        public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-
-        public static string UnEscapeURL(string s, Encoding e)
-        {
-            if (s == null) return null;
-            if (s.IndexOf('%') < 0 && s.IndexOf('+') < 0) return s;
-            var bytes = new MemoryStream();
-            for (int i = 0; i < s.Length; i++)
-            {
-                char c = s[i];
-                if (c == '+') bytes.WriteByte((byte)' ');
-                else if (c == '%' && i + 2 < s.Length && IsHex(s[i + 1]) && IsHex(s[i + 2]))
-                {
-                    bytes.WriteByte((byte)Convert.ToInt32(s.Substring(i + 1, 2), 16));
-                    i += 2;
-                }
-                else
-                {
-                    byte[] b = e.GetBytes(c.ToString());
-                    bytes.Write(b, 0, b.Length);
-                }
-            }
-            return e.GetString(bytes.ToArray());
-        }
-
-        static bool IsHex(char c)
-        {
-            return (c >= '0' && c <= '9') || (c >= 'a' && c <= 'f') || (c >= 'A' && c <= 'F');
-        }
     }
 
     // Form fields for a POST: application/x-www-form-urlencoded, or multipart/form-data once binary data is added.
@@ -370,10 +279,6 @@ namespace UnityEngine
         }
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
@@ -453,8 +358,6 @@ namespace UnityEngine
             worker.Name = "Ping " + address;
             worker.Start();
         }
-
-        public string ip { get { return mIp; } }
 
         // True once the host answered; a host that never answers leaves it false (callers time out).
         public bool isDone { get { return mDone; } }

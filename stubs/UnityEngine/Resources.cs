@@ -3,13 +3,12 @@
 //    Description.cs); Load returns a template GameObject (inactive, in no scene, no Awake) that
 //    Instantiate copies into a live object. The template's root is named after the file.
 //  - a TextAsset is the file P.txt, P.bytes (or P.xml, P.json, P.csv, or the exact file P).
-//  - art (Texture/Texture2D, AudioClip, Material, Font, Shader, other non-Component asset types, and a
-//    Component type whose name ends in "Atlas" or "Font") asked for by type is a blank placeholder named after
-//    the path's last part. Load(path) without a type gives the prefab, else the text, else a blank asset of
-//    the kind an (empty) art file at that path is (P.ogg: AudioClip, P.png: Texture2D, P.mat: Material), else null.
-// <base> is the directory of the UnityEngine assembly and the AppDomain base directory (both are tried, and
-// those in Host.resourceRoots first). Paths are matched without regard to case. Loads are cached per path
-// and type until Host.Reset.
+//  - art (Texture/Texture2D, AudioClip, Material, other non-Component asset types, and a Component type
+//    whose name ends in "Atlas") asked for by type is a blank placeholder named after the path's last part.
+//    Load(path) without a type gives the prefab, else the text, else a blank asset of the kind an (empty)
+//    art file at that path is (P.ogg: AudioClip, P.png: Texture2D, P.mat: Material), else null.
+// <base> is the directory of the UnityEngine assembly and the AppDomain base directory (both are tried).
+// Paths are matched without regard to case. Loads are cached per path and type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,11 +74,7 @@ namespace UnityEngine
             return Placeholders.CreateAsset(type, leaf);
         }
 
-        public static Object[] LoadAll(string path) { return new Object[0]; }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         // ---- files ----
 
@@ -105,7 +100,6 @@ namespace UnityEngine
         {
             var seen = new HashSet<string>();
             var bases = new List<string>();
-            if (Host.resourceRoots != null) bases.AddRange(Host.resourceRoots);
             try { bases.Add(Path.GetDirectoryName(typeof(Object).Assembly.Location)); } catch { }
             bases.Add(AppDomain.CurrentDomain.BaseDirectory);
             foreach (var b in bases)
@@ -146,16 +140,14 @@ namespace UnityEngine
             catch (UnauthorizedAccessException) { }
             return null;
         }
-
-        internal static void Reset() { s_Cache.Clear(); }
     }
 
     internal static class Placeholders
     {
-        // NGUI's atlases and fonts are components on prefab assets
+        // NGUI's atlases are components on prefab assets
         internal static bool IsArtComponent(Type t)
         {
-            return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Name.EndsWith("Atlas") || t.Name.EndsWith("Font"));
+            return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Name.EndsWith("Atlas");
         }
 
         // The component on a blank asset object (a template: in no scene, never awake).
@@ -163,7 +155,7 @@ namespace UnityEngine
         {
             var holder = new GameObject(name);
             holder.m_IsTemplate = true;
-            return Engine.AddComponent(holder, t, true);
+            return Engine.AddComponent(holder, t);
         }
 
         // A blank asset of type t named name (Texture2D: 2x2).

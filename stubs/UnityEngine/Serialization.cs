@@ -17,7 +17,7 @@ namespace UnityEngine
         internal static bool IsEngineBase(Type t)
         {
             return t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) ||
-                   t == typeof(MonoBehaviour) || t == typeof(ScriptableObject);
+                   t == typeof(MonoBehaviour);
         }
 
         internal static bool IsFrameworkType(Type t)
@@ -28,7 +28,7 @@ namespace UnityEngine
         }
 
         // Serialized fields: public or [SerializeField], not static/readonly/const/[NonSerialized], from the
-        // most-derived class up to (not including) Object/Component/Behaviour/MonoBehaviour/ScriptableObject.
+        // most-derived class up to (not including) Object/Component/Behaviour/MonoBehaviour.
         // withEngine = false leaves out the fields declared by the engine's own classes.
         internal static List<FieldInfo> FieldsOf(Type type, bool withEngine)
         {
@@ -102,7 +102,7 @@ namespace UnityEngine
     {
         const int MaxNesting = 7;
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcComp = original as Component;
@@ -123,8 +123,6 @@ namespace UnityEngine
                 root = CopyTree(srcGo, null, map, pairs);
                 root.name = srcGo.name + "(Clone)";
                 foreach (var p in pairs) CopyFields(p.Key, p.Value, map, 0);
-                if (position.HasValue) root.transform.position = position.Value;
-                if (rotation.HasValue) root.transform.rotation = rotation.Value;
             }
             finally { Engine.Resume(); }
             if (srcComp == null) return root;
@@ -223,8 +221,8 @@ namespace UnityEngine
 
     // Fills the null serialized fields of the objects of a scene or prefab being built (DESIGN.md
     // "Serialized fields"). Placeholder objects it makes get their own fields filled, up to MaxDepth levels.
-// A Component type named *Atlas or *Font (NGUI's atlas and font, prefab assets in Unity) counts as art: when
-// none is in the hierarchy, the field gets a blank asset object outside it (as Resources gives).
+// A Component type named *Atlas (NGUI's atlas, a prefab asset in Unity) counts as art: when none is in the
+// hierarchy, the field gets a blank asset object outside it (as Resources gives).
     internal sealed class FieldFiller
     {
         const int MaxDepth = 4;
@@ -343,9 +341,9 @@ namespace UnityEngine
                 if (Placeholders.IsArtComponent(ft)) return Placeholders.CreateArtComponent(ft, name);
                 if (depth >= MaxDepth) return null;
                 var child = NewChild(owner, name, depth);
-                return Engine.AddComponent(child, ft, true);
+                return Engine.AddComponent(child, ft);
             }
-            // an asset (Texture, AudioClip, Material, Font, ScriptableObject...): a blank one
+            // an asset (Texture, AudioClip, Material...): a blank one
             if (ft.IsAbstract) return null;
             return Placeholders.CreateAsset(ft, name);
         }

@@ -1,6 +1,6 @@
-// Stand-in for Unity's Texture2D: a texture that holds real pixels (Color[], row 0 at the bottom as in Unity),
-// with LoadImage decoding PNG files (8/16-bit and low bit depths; gray, RGB, palette, gray+alpha, RGBA;
-// not interlaced) and EncodeToPNG writing a real RGBA PNG. Plus the enums TextureFormat, FilterMode and
+// Stand-in for Unity's Texture2D: a texture that holds real pixels (Color[], row 0 at the bottom as in Unity,
+// 8 bits per channel), with LoadImage decoding PNG files (8-bit gray, RGB, palette, gray+alpha, RGBA; not
+// interlaced) and EncodeToPNG writing a real RGBA PNG. Plus the enums TextureFormat, FilterMode and
 // TextureWrapMode.
 using System;
 using System.IO;
@@ -11,16 +11,12 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
     }
 
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
         Trilinear = 2,
     }
 
@@ -34,8 +30,6 @@ namespace UnityEngine
     {
         int mWidth;
         int mHeight;
-        TextureFormat mFormat;
-        bool mMipmap;
         Color[] mPixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -45,17 +39,11 @@ namespace UnityEngine
             if (width < 0 || height < 0) throw new ArgumentException("Texture2D: width and height must not be negative");
             mWidth = width;
             mHeight = height;
-            mFormat = format;
-            mMipmap = mipmap;
             mPixels = new Color[width * height];
         }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
-
         public override int width { get { return mWidth; } }
         public override int height { get { return mHeight; } }
-        public TextureFormat format { get { return mFormat; } }
-        public int mipmapCount { get { return mMipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(mWidth, mHeight)), 2)) : 1; } }
 
         public bool Resize(int width, int height)
         {
@@ -65,20 +53,7 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            mFormat = format;
-            mMipmap = hasMipMap;
-            return Resize(width, height);
-        }
-
-        // Out of range coordinates (here and in SetPixel) are clamped or repeated according to wrapMode, as in Unity.
-        public Color GetPixel(int x, int y)
-        {
-            if (mWidth == 0 || mHeight == 0) return Color.clear;
-            return mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)];
-        }
-
+        // Out of range coordinates in SetPixel are clamped or repeated according to wrapMode, as in Unity.
         int Wrap(int v, int size)
         {
             if (wrapMode == TextureWrapMode.Repeat)
@@ -89,25 +64,11 @@ namespace UnityEngine
             return v < 0 ? 0 : (v >= size ? size - 1 : v);
         }
 
-        public Color GetPixelBilinear(float u, float v)
-        {
-            if (mWidth == 0 || mHeight == 0) return Color.clear;
-            float fx = u * mWidth - 0.5f;
-            float fy = v * mHeight - 0.5f;
-            int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
-            float tx = fx - x0, ty = fy - y0;
-            Color bottom = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-            Color top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-            return Color.Lerp(bottom, top, ty);
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (mWidth == 0 || mHeight == 0) return;
             mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)] = Store(color);
         }
-
-        public Color[] GetPixels() { return GetPixels(0, 0, mWidth, mHeight); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -138,19 +99,6 @@ namespace UnityEngine
             }
         }
 
-        public Color32[] GetPixels32()
-        {
-            Color32[] result = new Color32[mPixels.Length];
-            for (int i = 0; i < mPixels.Length; i++) result[i] = mPixels[i];
-            return result;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length < mPixels.Length) throw new ArgumentException("SetPixels32: array size mismatch");
-            for (int i = 0; i < mPixels.Length; i++) mPixels[i] = Store(colors[i]);
-        }
-
         void CheckBlock(int x, int y, int blockWidth, int blockHeight)
         {
             if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > mWidth || y + blockHeight > mHeight)
@@ -160,22 +108,11 @@ namespace UnityEngine
             }
         }
 
-        // What the texture's format can hold: 8 bits per channel, no alpha in RGB24, only alpha in Alpha8.
-        Color Store(Color c)
-        {
-            Color32 q = c;
-            switch (mFormat)
-            {
-                case TextureFormat.RGB24: q.a = 255; break;
-                case TextureFormat.Alpha8: q.r = 255; q.g = 255; q.b = 255; break;
-            }
-            return q;
-        }
+        // What the texture's formats hold: 8 bits per channel.
+        static Color Store(Color c) { return (Color32)c; }
 
         // Pixels are always readable here; uploading to a GPU has nothing to do.
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // Replaces the texture's size and pixels with the PNG image's; false (texture unchanged) when the data is
         // not a PNG this decoder handles.
@@ -187,10 +124,6 @@ namespace UnityEngine
 
             mWidth = w;
             mHeight = h;
-            if (mFormat != TextureFormat.RGB24 && mFormat != TextureFormat.RGBA32 && mFormat != TextureFormat.ARGB32)
-            {
-                mFormat = TextureFormat.RGBA32;
-            }
             mPixels = new Color[w * h];
             for (int y = 0; y < h; y++)
             {
@@ -313,7 +246,7 @@ namespace UnityEngine
                 if (type == "IEND") break;
             }
 
-            if (width <= 0 || height <= 0 || interlace != 0) return null;
+            if (width <= 0 || height <= 0 || interlace != 0 || bitDepth != 8) return null;
             int channels;
             switch (colorType)
             {
@@ -324,13 +257,9 @@ namespace UnityEngine
                 case 6: channels = 4; break;
                 default: return null;
             }
-            bool depthOk = bitDepth == 8 || bitDepth == 16
-                || ((colorType == 0 || colorType == 3) && (bitDepth == 1 || bitDepth == 2 || bitDepth == 4));
-            if (!depthOk || (colorType == 3 && bitDepth == 16)) return null;
 
-            int bitsPerPixel = channels * bitDepth;
-            int bytesPerPixel = Math.Max(1, bitsPerPixel / 8);
-            int stride = (width * bitsPerPixel + 7) / 8;
+            int bytesPerPixel = channels;
+            int stride = width * channels;
             byte[] raw = ZlibDecompress(idat.ToArray(), height * (stride + 1));
             if (raw == null) return null;
 
@@ -363,71 +292,44 @@ namespace UnityEngine
 
                 for (int x = 0; x < width; x++)
                 {
-                    pixels[y * width + x] = ReadPixel(line, x, colorType, bitDepth, palette, transparency);
+                    pixels[y * width + x] = ReadPixel(line, x, colorType, palette, transparency);
                 }
                 byte[] swap = prev; prev = line; line = swap;
             }
             return pixels;
         }
 
-        static Color32 ReadPixel(byte[] line, int x, int colorType, int bitDepth, byte[] palette, byte[] trns)
+        // Pixel x of an unfiltered 8-bit row; tRNS gives gray and RGB a transparent colour (16-bit samples in the
+        // chunk) and palette entries their alpha.
+        static Color32 ReadPixel(byte[] line, int x, int colorType, byte[] palette, byte[] trns)
         {
             switch (colorType)
             {
                 case 0:
                 {
-                    int sample = Sample(line, x, 0, 1, bitDepth);
-                    byte gray = ToByte(sample, bitDepth);
-                    byte alpha = (trns != null && trns.Length >= 2 && sample == ((trns[0] << 8) | trns[1])) ? (byte)0 : (byte)255;
+                    byte gray = line[x];
+                    byte alpha = (trns != null && trns.Length >= 2 && gray == ((trns[0] << 8) | trns[1])) ? (byte)0 : (byte)255;
                     return new Color32(gray, gray, gray, alpha);
                 }
                 case 2:
                 {
-                    int r = Sample(line, x, 0, 3, bitDepth), g = Sample(line, x, 1, 3, bitDepth), b = Sample(line, x, 2, 3, bitDepth);
+                    byte r = line[x * 3], g = line[x * 3 + 1], b = line[x * 3 + 2];
                     bool keyed = trns != null && trns.Length >= 6
                         && r == ((trns[0] << 8) | trns[1]) && g == ((trns[2] << 8) | trns[3]) && b == ((trns[4] << 8) | trns[5]);
-                    return new Color32(ToByte(r, bitDepth), ToByte(g, bitDepth), ToByte(b, bitDepth), keyed ? (byte)0 : (byte)255);
+                    return new Color32(r, g, b, keyed ? (byte)0 : (byte)255);
                 }
                 case 3:
                 {
-                    int index = Sample(line, x, 0, 1, bitDepth);
+                    int index = line[x];
                     if (index * 3 + 2 >= palette.Length) return new Color32(0, 0, 0, 255);
                     byte alpha = (trns != null && index < trns.Length) ? trns[index] : (byte)255;
                     return new Color32(palette[index * 3], palette[index * 3 + 1], palette[index * 3 + 2], alpha);
                 }
                 case 4:
-                {
-                    byte gray = ToByte(Sample(line, x, 0, 2, bitDepth), bitDepth);
-                    return new Color32(gray, gray, gray, ToByte(Sample(line, x, 1, 2, bitDepth), bitDepth));
-                }
+                    return new Color32(line[x * 2], line[x * 2], line[x * 2], line[x * 2 + 1]);
                 default:
-                    return new Color32(
-                        ToByte(Sample(line, x, 0, 4, bitDepth), bitDepth),
-                        ToByte(Sample(line, x, 1, 4, bitDepth), bitDepth),
-                        ToByte(Sample(line, x, 2, 4, bitDepth), bitDepth),
-                        ToByte(Sample(line, x, 3, 4, bitDepth), bitDepth));
+                    return new Color32(line[x * 4], line[x * 4 + 1], line[x * 4 + 2], line[x * 4 + 3]);
             }
-        }
-
-        // One channel sample of pixel x, in its own bit depth.
-        static int Sample(byte[] line, int x, int channel, int channels, int bitDepth)
-        {
-            if (bitDepth == 8) return line[x * channels + channel];
-            if (bitDepth == 16)
-            {
-                int i = (x * channels + channel) * 2;
-                return (line[i] << 8) | line[i + 1];
-            }
-            int bitIndex = x * bitDepth;  // sub-byte depths only occur with one channel
-            int shift = 8 - bitDepth - (bitIndex % 8);
-            return (line[bitIndex / 8] >> shift) & ((1 << bitDepth) - 1);
-        }
-
-        static byte ToByte(int sample, int bitDepth)
-        {
-            if (bitDepth == 8) return (byte)sample;
-            if (bitDepth == 16) return (byte)(sample >> 8);
-            return (byte)(sample * 255 / ((1 << bitDepth) - 1));
         }
 
         static int Paeth(int a, int b, int c)

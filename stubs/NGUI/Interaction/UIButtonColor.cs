@@ -1,5 +1,5 @@
 // Replacement for NGUI 3.6: UIButtonColor, a control with a state (Normal, Hover, Pressed, Disabled)
-// that colours a target widget for each state. NGUI fades the colour over 'duration'; here it is set at once.
+// that colours a target widget for each state. NGUI fades the colour; here it is set at once.
 
 using UnityEngine;
 
@@ -19,9 +19,7 @@ public class UIButtonColor : UIWidgetContainer
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
 	public Color disabledColor = Color.grey;
-	public float duration = 0.2f;
 
-	[System.NonSerialized] protected Color mStartingColor;
 	[System.NonSerialized] protected Color mDefaultColor;
 	[System.NonSerialized] protected bool mInitDone = false;
 	[System.NonSerialized] protected UIWidget mWidget;
@@ -58,11 +56,7 @@ public class UIButtonColor : UIWidgetContainer
 		if (tweenTarget == null) tweenTarget = gameObject;
 		mWidget = tweenTarget.GetComponent<UIWidget>();
 
-		if (mWidget != null)
-		{
-			mDefaultColor = mWidget.color;
-			mStartingColor = mDefaultColor;
-		}
+		if (mWidget != null) mDefaultColor = mWidget.color;
 	}
 
 	/// <summary>As NGUI on a touch screen: a control that gets enabled shows its Normal state.</summary>

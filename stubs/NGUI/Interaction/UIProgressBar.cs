@@ -16,20 +16,6 @@ public class UIProgressBar : UIWidgetContainer
 	[HideInInspector][SerializeField] protected UIWidget mFG;
 	[HideInInspector][SerializeField] protected float mValue = 1f;
 
-	/// <summary>The widget showing the value.</summary>
-	public UIWidget foregroundWidget
-	{
-		get { return mFG; }
-		set
-		{
-			if (mFG != value)
-			{
-				mFG = value;
-				ForceUpdate();
-			}
-		}
-	}
-
 	/// <summary>The value, 0 to 1.</summary>
 	public float value
 	{

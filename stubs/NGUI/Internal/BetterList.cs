@@ -36,43 +36,13 @@ public class BetterList<T>
 		buffer = newList;
 	}
 
-	void Trim ()
-	{
-		if (size > 0)
-		{
-			if (size < buffer.Length)
-			{
-				T[] newList = new T[size];
-				for (int i = 0; i < size; ++i) newList[i] = buffer[i];
-				buffer = newList;
-			}
-		}
-		else buffer = null;
-	}
-
 	/// <summary>Empties the list; the buffer is kept.</summary>
 	public void Clear () { size = 0; }
-
-	/// <summary>Empties the list and drops the buffer.</summary>
-	public void Release () { size = 0; buffer = null; }
 
 	public void Add (T item)
 	{
 		if (buffer == null || size == buffer.Length) AllocateMore();
 		buffer[size++] = item;
-	}
-
-	public void Insert (int index, T item)
-	{
-		if (buffer == null || size == buffer.Length) AllocateMore();
-
-		if (index > -1 && index < size)
-		{
-			for (int i = size; i > index; --i) buffer[i] = buffer[i - 1];
-			buffer[index] = item;
-			++size;
-		}
-		else Add(item);
 	}
 
 	public bool Contains (T item)
@@ -107,9 +77,6 @@ public class BetterList<T>
 			buffer[size] = default(T);
 		}
 	}
-
-	/// <summary>As in NGUI: trims the buffer to the size and returns it (null when the list is empty).</summary>
-	public T[] ToArray () { Trim(); return buffer; }
 
 	/// <summary>NGUI's stable bubble sort.</summary>
 	public void Sort (CompareFunc comparer)

@@ -78,10 +78,4 @@ static public class Localization
 
 	[System.Obsolete("Use Localization.Get instead")]
 	static public string Localize (string key) { return Get(key); }
-
-	static public bool Exists (string key)
-	{
-		if (!localizationHasBeenSet) language = PlayerPrefs.GetString("Language", "English");
-		return key != null && mOldDictionary.ContainsKey(key);
-	}
 }

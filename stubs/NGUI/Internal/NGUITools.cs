@@ -23,12 +23,6 @@ static public class NGUITools
 		return comp;
 	}
 
-	static public T FindInParents<T> (Transform trans) where T : Component
-	{
-		if (trans == null) return null;
-		return FindInParents<T>(trans.gameObject);
-	}
-
 	/// <summary>Whether the behaviour is enabled and its object active in the hierarchy.</summary>
 	static public bool GetActive (Behaviour mb)
 	{

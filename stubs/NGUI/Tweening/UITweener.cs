@@ -66,19 +66,6 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
-	/// <summary>Where the tween is, 0 to 1 (before easing).</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
-	/// <summary>The direction the tween plays in.</summary>
-	public AnimationOrTween.Direction direction
-	{
-		get { return amountPerDelta < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; }
-	}
-
 	/// <summary>As NGUI: the first update happens at Start.</summary>
 	protected virtual void Start () { Update(); }
 
@@ -239,18 +226,6 @@ public abstract class UITweener : MonoBehaviour
 		if (!forward) mAmountPerDelta = -mAmountPerDelta;
 		enabled = true;
 		Update();
-	}
-
-	public void PlayForward () { Play(true); }
-
-	public void PlayReverse () { Play(false); }
-
-	/// <summary>Goes back to the start of the current direction (the end when playing backwards).</summary>
-	public void ResetToBeginning ()
-	{
-		mStarted = false;
-		mFactor = (amountPerDelta < 0f) ? 1f : 0f;
-		Sample(mFactor, false);
 	}
 
 	/// <summary>Plays backward from where it is if it has moved, else forward.</summary>

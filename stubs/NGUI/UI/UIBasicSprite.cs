@@ -7,18 +7,12 @@ public abstract class UIBasicSprite : UIWidget
 	public enum Type
 	{
 		Simple,
-		Sliced,
 		Tiled,
 		Filled,
-		Advanced,
 	}
 
 	public enum FillDirection
 	{
-		Horizontal,
-		Vertical,
-		Radial90,
-		Radial180,
 		Radial360,
 	}
 
@@ -26,7 +20,6 @@ public abstract class UIBasicSprite : UIWidget
 	[HideInInspector][SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
 	[Range(0f, 1f)]
 	[HideInInspector][SerializeField] protected float mFillAmount = 1.0f;
-	[HideInInspector][SerializeField] protected bool mInvert = false;
 
 	public virtual Type type
 	{
@@ -45,11 +38,5 @@ public abstract class UIBasicSprite : UIWidget
 	{
 		get { return mFillAmount; }
 		set { mFillAmount = Mathf.Clamp01(value); }
-	}
-
-	public bool invert
-	{
-		get { return mInvert; }
-		set { mInvert = value; }
 	}
 }

@@ -17,17 +17,11 @@ public class UICamera : MonoBehaviour
 	/// <summary>Called when the screen size changes.</summary>
 	static public OnScreenResize onScreenResize;
 
-	/// <summary>The UICamera sending the current event.</summary>
-	static public UICamera current = null;
-
 	/// <summary>The camera of the UICamera that handled the last event (set every frame by the event handler).</summary>
 	static public Camera currentCamera = null;
 
 	/// <summary>Screen position of the last touch or click.</summary>
 	static public Vector2 lastTouchPosition = Vector2.zero;
-
-	/// <summary>The object under the pointer at the last press or release.</summary>
-	static public GameObject hoveredObject;
 
 	/// <summary>ID of the touch being processed: -1 for the left mouse button, -100 when none.</summary>
 	static public int currentTouchID = -100;
@@ -146,7 +140,6 @@ public class UICamera : MonoBehaviour
 	{
 		if (!handlesEvents) return;
 
-		current = this;
 		currentCamera = cachedCamera;
 		lastTouchPosition = Input.mousePosition;
 
@@ -157,7 +150,6 @@ public class UICamera : MonoBehaviour
 		}
 		finally
 		{
-			current = null;
 			currentTouchID = -100;
 		}
 	}
@@ -187,7 +179,6 @@ public class UICamera : MonoBehaviour
 	{
 		currentTouchID = -1;
 		GameObject go = RaycastPointer();
-		hoveredObject = go;
 
 		// A press still held (a release that was never seen) ends first.
 		if (mPressed != null) Notify(mPressed, "OnPress", false);
@@ -203,7 +194,6 @@ public class UICamera : MonoBehaviour
 	{
 		currentTouchID = -1;
 		GameObject go = RaycastPointer();
-		hoveredObject = go;
 
 		GameObject pressed = mPressed;
 		mPressed = null;

@@ -9,7 +9,6 @@ public class UIInput : MonoBehaviour
 	public enum InputType
 	{
 		Standard,
-		AutoCorrect,
 		Password,
 	}
 
@@ -53,22 +52,6 @@ public class UIInput : MonoBehaviour
 	{
 		get { return value; }
 		set { this.value = value; }
-	}
-
-	/// <summary>The text shown while the input is empty.</summary>
-	public string defaultText
-	{
-		get
-		{
-			if (mDoInit) Init();
-			return mDefaultText;
-		}
-		set
-		{
-			if (mDoInit) Init();
-			mDefaultText = value;
-			UpdateLabel();
-		}
 	}
 
 	/// <summary>Whether the input is the selected object (the last one pressed).</summary>

@@ -11,7 +11,6 @@ public class UILabel : UIWidget
 	public enum Overflow
 	{
 		ShrinkContent,
-		ClampContent,
 		ResizeFreely,
 		ResizeHeight,
 	}

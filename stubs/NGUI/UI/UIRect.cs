@@ -5,11 +5,9 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-	protected GameObject mGo;
 	protected Transform mTrans;
 	protected bool mStarted = false;
 
-	public GameObject cachedGameObject { get { if (mGo == null) mGo = gameObject; return mGo; } }
 	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
 
 	/// <summary>Alpha of this rectangle (a widget's colour alpha, a panel's own alpha).</summary>
@@ -33,7 +31,6 @@ public abstract class UIRect : MonoBehaviour
 	protected virtual void Awake ()
 	{
 		mStarted = false;
-		mGo = gameObject;
 		mTrans = transform;
 	}
 

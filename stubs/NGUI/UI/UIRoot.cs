@@ -34,9 +34,6 @@ public class UIRoot : MonoBehaviour
 		}
 	}
 
-	/// <summary>UI units per screen pixel.</summary>
-	public float pixelSizeAdjustment { get { return GetPixelSizeAdjustment(Screen.height); } }
-
 	public float GetPixelSizeAdjustment (int height)
 	{
 		height = Mathf.Max(2, height);

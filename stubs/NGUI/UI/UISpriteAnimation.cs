@@ -63,8 +63,6 @@ public class UISpriteAnimation : MonoBehaviour
 		set { mSnap = value; }
 	}
 
-	public bool isPlaying { get { return mActive; } }
-
 	protected virtual void Start () { RebuildSpriteList(); }
 
 	protected virtual void Update ()

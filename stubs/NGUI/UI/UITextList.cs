@@ -27,12 +27,6 @@ public class UITextList : MonoBehaviour
 		Rebuild();
 	}
 
-	public void Clear ()
-	{
-		mParagraphs.Clear();
-		Rebuild();
-	}
-
 	void Rebuild ()
 	{
 		if (textLabel == null) return;
