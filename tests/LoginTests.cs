@@ -78,6 +78,23 @@ public class LoginTests
     }
 
     [Fact]
+    public void AFailedLoginClosesTheProgressAndLetsThePlayerTryAgain()
+    {
+        using (StandInServer server = Game.Start())
+        {
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", "http://127.0.0.1:1");
+            Game.Run("click " + Game.LoginPanel + "/btn_guest");
+            Assert.True(Game.Shows(Game.LoginPanel + "/loginProgress"));
+            Assert.True(Game.Until(() => Game.Find(Game.LoginPanel + "/loginProgress") == null));
+            Assert.Equal("LoginScene", GameApplication.CurScene);
+
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
+            Game.Run("click " + Game.LoginPanel + "/btn_guest");
+            Assert.True(Game.InHall());
+        }
+    }
+
+    [Fact]
     public void CancellingFromTheProgressDialogStopsTheLogin()
     {
         using (Game.Start())
