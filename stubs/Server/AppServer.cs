@@ -6,6 +6,8 @@
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
 //   /main/avataragent.php?id=<username>  avatar picture
+//   /request.php?ac=getProductList       the store's products (PlatformTools.GetProductList)
+//   /mobile/payandroid.php               a paid bill's notice from the device's billing: credits the product
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -103,11 +105,15 @@ public class AppServer
                         return GameInfoXml(query, false);
                     case "param_mini":
                         return GameInfoXml(query, true);
+                    case "getProductList":
+                        return ProductList(query);
                     default:
                         return null;
                 }
             case "/main/avataragent.php":
                 return new Answer { ContentType = "image/png", Body = AvatarPng };
+            case "/mobile/payandroid.php":
+                return PayNotice(query);
             default:
                 return null;
         }
@@ -203,6 +209,22 @@ public class AppServer
         PlayerRecord player = players.FindBySession(query["sk"]);
         if (player == null) return Answer.Error(403, "unknown session");
         return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort));
+    }
+
+    Answer ProductList(Query query)
+    {
+        if (players.FindBySession(query["sk"]) == null) return Answer.Error(403, "unknown session");
+        return Answer.JsonText(Products.ListJson());
+    }
+
+    // The billing's notice of a paid bill: the player (uid) gets the product (product_id).
+    Answer PayNotice(Query query)
+    {
+        PlayerRecord player = players.FindByUid(query["uid"]);
+        Product product = Products.Find(query["product_id"]);
+        if (player == null || product == null) return Answer.Error(400, "unknown player or product");
+        Products.Credit(player, product);
+        return Answer.JsonText(Json.Object("status", 1, "order_id", query["order_id"]));
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).

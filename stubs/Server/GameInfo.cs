@@ -76,7 +76,7 @@ public static class GameInfo
             "vip", player.Vip,
             "vip_point", 0,
             "vip_up_point", 100,
-            "vipdeadline", 0,
+            "vipdeadline", player.VipDeadline,
             "avatar", httpUrl + "/main/avataragent.php?id=" + player.Username,
             "sign", "",
             "show_type", 0,

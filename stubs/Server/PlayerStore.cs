@@ -21,6 +21,7 @@ public class PlayerRecord
     public long Exps = 0;
     public long UpExp = 100;
     public int Vip = 0;
+    public long VipDeadline = 0; // seconds since 1970
     public int Charms = 0;
     public int Rounds = 0;
     public int Wins = 0;
@@ -80,6 +81,18 @@ public class PlayerStore
         {
             PlayerRecord player;
             return bySession.TryGetValue(session, out player) ? player : null;
+        }
+    }
+
+    public PlayerRecord FindByUid(string uid)
+    {
+        lock (gate)
+        {
+            foreach (PlayerRecord player in byLogin.Values)
+            {
+                if (player.Uid == uid) return player;
+            }
+            return null;
         }
     }
 

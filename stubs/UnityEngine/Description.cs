@@ -15,7 +15,8 @@
 //   Comp.member=v sets a field or property of the first component whose type (or a base type) is named Comp
 //                 ("GameObject.tag" and "Transform.localPosition" work too).
 //   member=v      sets it on the first component that has such a field or settable property.
-//   Values:  "text" (escapes \" \\ \n \t)  |  12  -3.5  |  true false  |  null
+//   Values:  "text" (escapes \" \\ \n \t)  |  12  -3.5  |  true false  |  null (a field set to null stays empty,
+//            as None in the inspector; it gets no placeholder)
 //            an enum member: Center, UIWidget.Pivot.Center, or flags A|B
 //            a static property of the field's type: red (Color.red), one (Vector3.one)
 //            (x, y) (x, y, z) (x, y, z, w): a struct built by its constructor (Vector2/3/4, Color...);
@@ -62,6 +63,7 @@ namespace UnityEngine
 
         readonly string m_Source;
         readonly List<Node> m_Roots = new List<Node>();
+        readonly HashSet<string> m_SetNull = new HashSet<string>();   // fields given null: left empty, as None
 
         Description(string source) { m_Source = source; }
 
@@ -256,7 +258,7 @@ namespace UnityEngine
                     result.Add(go);
                 }
                 foreach (var r in m_Roots) ApplyValues(r);
-                FieldFiller.Fill(result);
+                FieldFiller.Fill(result, m_SetNull);
             }
             finally { Engine.Resume(); }
             return result;
@@ -320,6 +322,7 @@ namespace UnityEngine
                     continue;
                 }
                 m.Set(c, Convert(value, m.Type, m.Get(c)));
+                if (value == "null") m_SetNull.Add(c.GetInstanceID() + "." + member);
                 return;
             }
             throw new FormatException(target != null ? "the object has no component " + target : "no component has a settable '" + member + "'");

@@ -1,7 +1,8 @@
 // Stand-in for the Android device: the Java side that AndroidJavaClass/AndroidJavaObject reach
 // (UnityPlayer.currentActivity.unityCall and the static class com.gardevio.tools.ExternalCall), and SystemInfo.
 // A plain stand-in, not a rebuilt device: sign-in answers with this device's account (a stable id from the
-// machine and user name), billing answers unpaid (only a test may set AndroidDevice.billingPaid), and device
+// machine and user name), billing answers unpaid (only a test may set AndroidDevice.billingPaid; a paid bill is
+// first notified to its notify_uri, over HTTP routed as WWW routes it), and device
 // functions such as encryptSHA do the real computation. Answers come back as Android sends them: on the main
 // thread, at the next frame, through SendMessage to the GameObject "_EXTERN_AGENT" (androidCallBack for
 // commands that carry a callback id, ExternalCall for the SDK results 1003-1005). The engine's frame calls
@@ -9,8 +10,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -223,8 +226,31 @@ namespace UnityEngine
                 AnswerExternal(1004, "{\"status\":-1,\"data\":{" + order + ",\"error\":\"payment not completed\"}}");
                 return;
             }
-            AnswerExternal(1004, "{\"status\":1,\"data\":{" + order + "}}");
-            AnswerExternal(1005, "{\"status\":1,\"data\":{" + order + "}}");
+            // Paid: the billing notifies the bill's notify_uri (the game's server) of the order, then answers.
+            string notify = JsonField(data, "notify_uri") ?? "";
+            notify += (notify.IndexOf('?') < 0 ? "?" : notify.EndsWith("?") ? "" : "&")
+                + "product_id=" + Uri.EscapeDataString(productId) + "&order_id=" + Uri.EscapeDataString(orderId) + "&uid=" + Uri.EscapeDataString(JsonField(data, "app_user_id") ?? "");
+            var notifier = new Thread(() =>
+            {
+                try
+                {
+                    using (var client = new WebClient())
+                    {
+                        if (WWW.MapUrl(notify) != notify) client.Proxy = null;
+                        client.DownloadString(WWW.MapUrl(notify));
+                    }
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("Device: payment notice to " + notify + " failed: " + e.Message);
+                    AnswerExternal(1004, "{\"status\":-1,\"data\":{" + order + ",\"error\":\"payment notice failed\"}}");
+                    return;
+                }
+                AnswerExternal(1004, "{\"status\":1,\"data\":{" + order + "}}");
+                AnswerExternal(1005, "{\"status\":1,\"data\":{" + order + "}}");
+            });
+            notifier.IsBackground = true;
+            notifier.Start();
         }
 
         static string PriceList()

@@ -99,7 +99,7 @@ namespace UnityEngine
         }
 
         // The URL the request really goes to: GAME_HTTP_SERVER's scheme, host and port with the URL's path and query.
-        static string MapUrl(string url)
+        internal static string MapUrl(string url)
         {
             string server = Environment.GetEnvironmentVariable(ServerVariable);
             if (string.IsNullOrEmpty(server)) return url;

@@ -231,9 +231,12 @@ namespace UnityEngine
         readonly List<GameObject> m_Built = new List<GameObject>();
         readonly Dictionary<GameObject, int> m_Depth = new Dictionary<GameObject, int>();
 
-        internal static void Fill(IEnumerable<GameObject> roots)
+        HashSet<string> m_SetNull;   // "<component id>.<field>" given null by the description
+
+        internal static void Fill(IEnumerable<GameObject> roots, HashSet<string> setNull = null)
         {
             var f = new FieldFiller();
+            f.m_SetNull = setNull ?? new HashSet<string>();
             foreach (var r in roots) f.AddTree(r, 0);
             for (int i = 0; i < f.m_Built.Count; i++)
             {
@@ -260,7 +263,7 @@ namespace UnityEngine
                 var cur = f.GetValue(target);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (Object.IsAlive(cur as Object)) continue;
+                    if (Object.IsAlive(cur as Object) || m_SetNull.Contains((target is Object ? ((Object)target).GetInstanceID() : 0) + "." + f.Name)) continue;
                     var v = Resolve(ft, f.Name, owner, depth, false);
                     if (v != null) f.SetValue(target, v);
                     continue;
