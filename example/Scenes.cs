@@ -38,7 +38,7 @@ public static class Scenes
 		          vip : UISprite BoxCollider UIEventListener
 		          task : UISprite BoxCollider UIEventListener UIButton
 		          userInfo : UISprite BoxCollider UIEventListener
-		          giftBag : UISprite BoxCollider UIEventListener UIButton
+		          giftBag : UISprite BoxCollider UIEventListener UIButton spriteName="btn_lvl_bonus"
 		          rankingList : UISprite BoxCollider UIEventListener
 		          roulette : UISprite BoxCollider UIEventListener
 		          slots : UISprite BoxCollider UIEventListener
@@ -48,7 +48,14 @@ public static class Scenes
 		          emailPanel : UISprite BoxCollider UIEventListener
 		          helpPanel : UISprite BoxCollider UIEventListener
 		          matchInfo : UISprite BoxCollider UIEventListener
-		        dailyBonus : DailyBonusFrame inactive
+		        dailyBonus : UIPanel DailyBonusFrame inactive
+		          vipSelection : UISprite
+		          vipBonusDesc : UILabel
+		          generalBonusDesc : UILabel
+		          btn_accept : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/dailyBonus:AcceptBonus"}
+		          btn_close : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/dailyBonus:Dismiss"}
+		        obtainGoldAnim : UIPanel ObtainBonusAnim inactive panel=@"UI Root/Camera/Panel/Hall/obtainGoldAnim"
+		          goldDesc : UILabel
 		        rooms : RoomController roomWidgeList={@"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room1", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room2", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room3", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room4"}
 		          tradRoomList : UIGrid
 		            room1 : UISprite BoxCollider RoomWidget

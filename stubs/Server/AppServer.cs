@@ -6,6 +6,7 @@
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
 //   /main/avataragent.php?id=<username>  avatar picture
+//   /main/daily.php, /request.php?ac=turnPlate|level_bonus, /activity/exchange/index.php   bonuses (Bonuses.cs)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -103,11 +104,25 @@ public class AppServer
                         return GameInfoXml(query, false);
                     case "param_mini":
                         return GameInfoXml(query, true);
+                    case "turnPlate":
+                        return Bonus(query, player => Bonuses.Spin(player, Math.Max(1, Number(query["stones"]))));
+                    case "level_bonus":
+                        return Bonus(query, player => Bonuses.ClaimLevelBonus(player, query["level"]));
                     default:
                         return null;
                 }
             case "/main/avataragent.php":
                 return new Answer { ContentType = "image/png", Body = AvatarPng };
+            case "/main/daily.php":
+                switch (query["ac"])
+                {
+                    case "config": return Bonus(query, Bonuses.DailyConfig);
+                    case "getbonus": return Bonus(query, Bonuses.DailyBonus);
+                    case "turnplate": return Bonus(query, player => Bonuses.Spin(player, 0));
+                    default: return null;
+                }
+            case "/activity/exchange/index.php":
+                return query["ac"] == "exchange" ? Bonus(query, player => Bonuses.ExchangeKey(player, query["code"])) : null;
             default:
                 return null;
         }
@@ -182,6 +197,13 @@ public class AppServer
 
         string session = players.OpenSession(player);
         bool isNew = player.IsNew;
+        if (isNew)
+        {
+            player.Golds = options.Golds;
+            player.Stones = options.Stars;
+            player.Level = options.Level;
+            player.ShowCDKey = options.ShowCDKey;
+        }
         player.IsNew = false;
         long expires = (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalSeconds;
         return Answer.JsonText(Json.Object(
@@ -203,6 +225,20 @@ public class AppServer
         PlayerRecord player = players.FindBySession(query["sk"]);
         if (player == null) return Answer.Error(403, "unknown session");
         return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort));
+    }
+
+    // A bonus request's JSON answer for the session's player.
+    Answer Bonus(Query query, Func<PlayerRecord, string> answer)
+    {
+        PlayerRecord player = players.FindBySession(query["sk"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        return Answer.JsonText(answer(player));
+    }
+
+    static int Number(string text)
+    {
+        int n;
+        return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : 0;
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).

@@ -40,9 +40,9 @@ public static class GameInfo
             Item("pkey", player.GameKey),
             Item("shortpkey", player.ChatKey),
             Item("is_ver", "0"),
-            Item("levelBonus", Json.Object("level", 5, "Show_CDKey", 0)),
+            Item("levelBonus", Bonuses.LevelBonus(player)),
             Item("dailyBonus", Json.Object(
-                "general", "Log in every day for up to 5,000 golds",
+                "general", "Log in every day for " + Bonuses.DailyGolds.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture) + " golds",
                 "vip", "VIP players get twice as much")),
         });
     }
@@ -84,7 +84,7 @@ public static class GameInfo
             "wins", player.Wins,
             "roundwingolds", 0,
             "pumpingrate", 0,
-            "Show_CDKey", 0);
+            "Show_CDKey", player.ShowCDKey ? 1 : 0);
     }
 
     // "amount" items by product id; 16 is the speakers.

@@ -26,6 +26,13 @@ public class PlayerRecord
     public int Wins = 0;
     public bool IsNew = true;   // until its first login has been answered
 
+    // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
+    public DateTime DailyBonusDay;
+    public DateTime FreeSpinDay;
+    public int GiftLevel = Bonuses.GiftStep;
+    public bool ShowCDKey;
+    public List<string> UsedKeys = new List<string>();
+
     // The keys the game and chat servers are logged in with (game info "pkey" and "shortpkey").
     public string GameKey;
     public string ChatKey;

@@ -23,6 +23,12 @@ public class StandInServerOptions
     // Accounts answered as locked at login: a player id, user name or nickname, a device id,
     // a Facebook token, or an SDK user id or user name.
     public List<string> LockedAccounts { get; set; } = new List<string>();
+
+    // A new player's golds, stars and level, and whether the gift pack shows the CD-key tab.
+    public long Golds { get; set; } = PlayerRecord.StartingGolds;
+    public long Stars { get; set; } = 20;
+    public int Level { get; set; } = 1;
+    public bool ShowCDKey { get; set; }
 }
 
 public class StandInServer : IDisposable

@@ -23,7 +23,8 @@
 //            @Root/child/sub: the object at that path (the first part names a root of this description) or, for a
 //                 component-typed field, its component of that type; @"UI Root/Camera" if a name has spaces
 //            @Root/child:Method: for a value that calls a method (an EventDelegate), built by its
-//                 (MonoBehaviour target, string method) constructor with the object's script that has the method
+//                 (MonoBehaviour target, string method) constructor with the object's script that has the method;
+//                 @Root/child:Method(@Root/a, @Root/b:name) with the inspector's arguments: an object, or its field
 //            res:Prefabs/Foo: Resources.Load("Prefabs/Foo", <field type>)
 //            [N]: an array or list of length N (items kept, the rest null, then filled)
 //            {v1, v2, ...}: an array or list with these items
@@ -346,7 +347,7 @@ namespace UnityEngine
             if (token.StartsWith("@"))
             {
                 string path = PathOf(token.Substring(1));
-                int colon = path.LastIndexOf(':');
+                int colon = path.LastIndexOf(':', path.IndexOf('(') < 0 ? path.Length - 1 : path.IndexOf('('));
                 if (colon > 0 && !typeof(Object).IsAssignableFrom(type)) return Call(path.Substring(0, colon), path.Substring(colon + 1), type);
                 return Reference(path, type);
             }
@@ -479,13 +480,33 @@ namespace UnityEngine
 
         // @path:Method, a value that calls a method (NGUI's EventDelegate in a button's onClick): built by the
         // type's (MonoBehaviour target, string method) constructor, the target being the object's script that has it.
+        // @path:Method(@arg, @arg:field): with the inspector's arguments (Parameter(Object obj, string field) items in
+        // its mParameters): the object at each path, as the method's parameter type asks, or that object's field.
         object Call(string path, string method, Type type)
         {
             var go = FindPath(path);
             if (go == null) throw new FormatException("no object at @" + path);
+            int open = method.IndexOf('(');
+            var args = open < 0 ? null : SplitList(method.Substring(open + 1, method.Length - open - 2));
+            if (open >= 0) method = method.Substring(0, open);
             foreach (var c in go.GetComponents<MonoBehaviour>())
-                if (c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-                    return Activator.CreateInstance(type, c, method);
+                foreach (var m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (m.Name != method || args != null && m.GetParameters().Length != args.Count) continue;
+                    var call = Activator.CreateInstance(type, c, method);
+                    if (args == null) return call;
+                    var pt = type.GetNestedType("Parameter");
+                    var items = Array.CreateInstance(pt, args.Count);
+                    for (int i = 0; i < args.Count; i++)
+                    {
+                        string arg = PathOf(args[i].Substring(1));
+                        int colon = arg.LastIndexOf(':');
+                        var obj = colon > 0 ? Reference(arg.Substring(0, colon), typeof(GameObject)) : Reference(arg, m.GetParameters()[i].ParameterType);
+                        items.SetValue(Activator.CreateInstance(pt, obj, colon > 0 ? arg.Substring(colon + 1) : null), i);
+                    }
+                    Member.Find(type, "mParameters").Set(call, items);
+                    return call;
+                }
             throw new FormatException("@" + path + " has no script with a method " + method);
         }
 

@@ -92,6 +92,7 @@ public class LevelBonusFrame : UIFrame {
             Log.Error("There is nothing in the bonus gift bag!!!");
         } else {
             GameObject template = giftList.transform.GetChild(0).gameObject;
+            int oldCount = giftList.transform.childCount;
 
             foreach(var des in gifts) {
                 string desContent = des as string;
@@ -110,7 +111,7 @@ public class LevelBonusFrame : UIFrame {
             }
 
             template.SetActive(false);
-            DestroyImmediate(template);
+            for(int i = oldCount - 1; i >= 0; i--) DestroyImmediate(giftList.transform.GetChild(i).gameObject);
 
             giftList.enabled = true;
             giftList.Reposition();

@@ -69,6 +69,7 @@ public class RouletteFrame : UIFrame
 
     void ShowPayRoulette()
     {
+        starList.gameObject.SetActive(true);
     }
 
     public void OnClickStart()
@@ -80,6 +81,7 @@ public class RouletteFrame : UIFrame
             {
                 AlertDialogBuilder.Builde(transform).SetNegativeButton(false).SetPositiveButton(true, delegate(GameObject go) {
                 }).SetContent(Localization.Get("lack_for_star")).Show();
+                startBtn.enabled = true;
 
                 return;
             }
@@ -96,6 +98,7 @@ public class RouletteFrame : UIFrame
         float angle = mStartAngle;
         float speed = mStartSpeed;
         UITweener tween = null;
+        hasQueryEnd = false;
        
        tween = TweenFunc.Begin(rouletteTable.gameObject,mRotationTime, delegate (float factor,bool isFinished) {
                
