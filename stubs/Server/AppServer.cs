@@ -8,6 +8,7 @@
 //   /main/avataragent.php?id=<username>  avatar picture
 //   /request.php?ac=getProductList       the store's products (PlatformTools.GetProductList)
 //   /mobile/payandroid.php               a paid bill's notice from the device's billing: credits the product
+//   /main/daily.php, /request.php?ac=turnPlate|level_bonus, /activity/exchange/index.php   bonuses (Bonuses.cs)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -107,6 +108,10 @@ public class AppServer
                         return GameInfoXml(query, true);
                     case "getProductList":
                         return ProductList(query);
+                    case "turnPlate":
+                        return Bonus(query, player => Bonuses.Spin(player, Math.Max(1, Number(query["stones"]))));
+                    case "level_bonus":
+                        return Bonus(query, player => Bonuses.ClaimLevelBonus(player, query["level"]));
                     default:
                         return null;
                 }
@@ -114,6 +119,16 @@ public class AppServer
                 return new Answer { ContentType = "image/png", Body = AvatarPng };
             case "/mobile/payandroid.php":
                 return PayNotice(query);
+            case "/main/daily.php":
+                switch (query["ac"])
+                {
+                    case "config": return Bonus(query, Bonuses.DailyConfig);
+                    case "getbonus": return Bonus(query, Bonuses.DailyBonus);
+                    case "turnplate": return Bonus(query, player => Bonuses.Spin(player, 0));
+                    default: return null;
+                }
+            case "/activity/exchange/index.php":
+                return query["ac"] == "exchange" ? Bonus(query, player => Bonuses.ExchangeKey(player, query["code"])) : null;
             default:
                 return null;
         }
@@ -188,6 +203,13 @@ public class AppServer
 
         string session = players.OpenSession(player);
         bool isNew = player.IsNew;
+        if (isNew)
+        {
+            player.Golds = options.Golds;
+            player.Stones = options.Stars;
+            player.Level = options.Level;
+            player.ShowCDKey = options.ShowCDKey;
+        }
         player.IsNew = false;
         long expires = (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalSeconds;
         return Answer.JsonText(Json.Object(
@@ -225,6 +247,20 @@ public class AppServer
         if (player == null || product == null) return Answer.Error(400, "unknown player or product");
         Products.Credit(player, product);
         return Answer.JsonText(Json.Object("status", 1, "order_id", query["order_id"]));
+    }
+
+    // A bonus request's JSON answer for the session's player.
+    Answer Bonus(Query query, Func<PlayerRecord, string> answer)
+    {
+        PlayerRecord player = players.FindBySession(query["sk"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        return Answer.JsonText(answer(player));
+    }
+
+    static int Number(string text)
+    {
+        int n;
+        return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : 0;
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).
