@@ -49,7 +49,18 @@ public static class Scenes
 		          helpPanel : UISprite BoxCollider UIEventListener
 		          matchInfo : UISprite BoxCollider UIEventListener
 		        dailyBonus : DailyBonusFrame inactive
-		        rooms : RoomController roomWidgeList={@"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room1", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room2", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room3", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room4"}
+		        rooms : RoomController roomWidgeList={@"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room1", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room2", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room3", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room4"} bottomBar=@"UI Root/Camera/Panel/Hall/bottomBar"
+		          roomSelector : SelectorWidget switchStyle=Custom customSwitch=@"UI Root/Camera/Panel/Hall/rooms:DoSwitching" selectedItem=@"UI Root/Camera/Panel/Hall/rooms/roomSelector/traditional"
+		            traditional : BoxCollider SelectorItem isChange=true index=0
+		              title : UILabel text="Rooms"
+		            recommended : BoxCollider SelectorItem isChange=true index=1
+		              title : UILabel text="Recommended"
+		          tradRoomContent
+		            tradBgTable : UISprite
+		          scrollView : UIScrollView
+		          recrRoomContent inactive
+		            fastStart : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/rooms/roomSelector/recommended:SetRoomList"}
+		              label : UILabel text="Play now"
 		          tradRoomList : UIGrid
 		            room1 : UISprite BoxCollider RoomWidget
 		              baseAnte : UILabel

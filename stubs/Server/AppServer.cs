@@ -6,6 +6,7 @@
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
 //   /main/avataragent.php?id=<username>  avatar picture
+//   /main/activity_rank.php              ranking boards (RankingFrame.LoadRankingData)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -108,6 +109,8 @@ public class AppServer
                 }
             case "/main/avataragent.php":
                 return new Answer { ContentType = "image/png", Body = AvatarPng };
+            case "/main/activity_rank.php":
+                return RankingBoards(query);
             default:
                 return null;
         }
@@ -203,6 +206,24 @@ public class AppServer
         PlayerRecord player = players.FindBySession(query["sk"]);
         if (player == null) return Answer.Error(403, "unknown session");
         return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort));
+    }
+
+    // The three boards RankingFrame reads, best first: the players' golds won (above the starting golds),
+    // rounds won and charms; a player with none is not on that board.
+    Answer RankingBoards(Query query)
+    {
+        if (players.FindBySession(query["sk"]) == null) return Answer.Error(403, "unknown session");
+        List<PlayerRecord> all = players.All();
+        return Answer.JsonText(Json.Object("result", new Json.Raw(Json.Object(
+            "winner_gold_list", new Json.Raw(Board(all, "changes", player => player.Golds - players.StartingGolds)),
+            "win_list", new Json.Raw(Board(all, "wins", player => player.Wins)),
+            "charms_list", new Json.Raw(Board(all, "charms", player => player.Charms))))));
+    }
+
+    static string Board(List<PlayerRecord> all, string key, Func<PlayerRecord, long> value)
+    {
+        return Json.Array(all.Where(player => value(player) > 0).OrderByDescending(value).Take(10).Select(player =>
+            Json.Object("username", player.Username, "nickname", player.Nickname, key, value(player).ToString(CultureInfo.InvariantCulture))));
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).

@@ -37,6 +37,9 @@ public class PlayerStore
     readonly Dictionary<string, PlayerRecord> byLogin = new Dictionary<string, PlayerRecord>();
     readonly Dictionary<string, PlayerRecord> bySession = new Dictionary<string, PlayerRecord>();
     int nextUid = 10001;
+    int nextOtherUid = 90001;
+
+    public long StartingGolds = PlayerRecord.StartingGolds;
 
     // The player who logs in with loginKey ("device:<id>", "token:<token>", "sdk:<platform>:<user id>"),
     // made on first use: user name namePrefix + id ("guest10001"), nickname as given or else from the prefix
@@ -52,6 +55,7 @@ public class PlayerStore
             player = new PlayerRecord();
             player.Uid = uid.ToString();
             player.Username = namePrefix + uid;
+            player.Golds = StartingGolds;
             player.Nickname = string.IsNullOrEmpty(nickname)
                 ? char.ToUpperInvariant(namePrefix[0]) + namePrefix.Substring(1) + " " + uid
                 : nickname;
@@ -70,6 +74,29 @@ public class PlayerStore
             player.GameKey = NewKey();
             player.ChatKey = NewKey().Substring(0, 16);
             return session;
+        }
+    }
+
+    // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS".
+    public void AddOther(string description)
+    {
+        string[] parts = description.Split(':');
+        lock (gate)
+        {
+            var player = new PlayerRecord { Uid = (nextOtherUid++).ToString(), Nickname = parts[0], IsNew = false };
+            player.Username = "player" + player.Uid;
+            player.Golds = long.Parse(parts[1]);
+            player.Wins = int.Parse(parts[2]);
+            player.Charms = int.Parse(parts[3]);
+            byLogin.Add("other:" + player.Uid, player);
+        }
+    }
+
+    public List<PlayerRecord> All()
+    {
+        lock (gate)
+        {
+            return new List<PlayerRecord>(byLogin.Values);
         }
     }
 

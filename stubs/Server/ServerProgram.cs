@@ -1,7 +1,9 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
+//                   [--golds N] [--players NICKNAME:GOLDS:WINS:CHARMS,...]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 public static class ServerProgram
@@ -17,7 +19,8 @@ public static class ServerProgram
         {
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
-                + "[--latest-version VERSION] [--force-update] [--locked NAME]...");
+                + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
+                + "[--golds N] [--players NICKNAME:GOLDS:WINS:CHARMS,...]");
             return 2;
         }
 
@@ -54,6 +57,8 @@ public static class ServerProgram
                 case "--latest-version": options.LatestVersion = Value(args, ++i); break;
                 case "--force-update": options.ForceUpdate = true; break;
                 case "--locked": options.LockedAccounts.Add(Value(args, ++i)); break;
+                case "--golds": options.StartingGolds = long.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
+                case "--players": options.OtherPlayers = new List<string>(Value(args, ++i).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

@@ -23,6 +23,12 @@ public class StandInServerOptions
     // Accounts answered as locked at login: a player id, user name or nickname, a device id,
     // a Facebook token, or an SDK user id or user name.
     public List<string> LockedAccounts { get; set; } = new List<string>();
+
+    // The golds a new player starts with.
+    public long StartingGolds { get; set; } = PlayerRecord.StartingGolds;
+
+    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS" (the ranking boards are made of all players).
+    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
 }
 
 public class StandInServer : IDisposable
@@ -47,6 +53,8 @@ public class StandInServer : IDisposable
     public StandInServer(StandInServerOptions options)
     {
         this.options = options ?? new StandInServerOptions();
+        players.StartingGolds = this.options.StartingGolds;
+        foreach (string other in this.options.OtherPlayers) players.AddOther(other);
     }
 
     public int HttpPort { get; private set; }

@@ -1,0 +1,106 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class RoomAndRankingTests
+{
+    const string Rooms = Game.Hall + "/rooms/";
+    const string Ranking = Game.Hall + "/RankingPanel(Clone)/";
+    const string Loading = "Loading Root/Camera/Panel/Loading";
+
+    static void LogIn()
+    {
+        Game.Run("click " + Game.LoginPanel + "/btn_guest");
+        Assert.True(Game.InHall());
+        Host.Frames(10);
+    }
+
+    static string Label(Transform item, string child)
+    {
+        return item.FindChild(child).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void TheRankingTabsShowTheServersPlayersAndAnEmptyBoardShowsTheHint()
+    {
+        var options = new StandInServerOptions { OtherPlayers = new List<string> { "Asha:180000:25:0", "Ravi:95000:12:0" } };
+        using (Game.Start(options))
+        {
+            LogIn();
+            // the boards are kept for the program's life: load this server's, as the loading screen does
+            Hashtable before = RankingFrame.RankingData;
+            RankingFrame.LoadRankingData(null);
+            Assert.True(Game.Until(() => RankingFrame.RankingData != before));
+
+            Game.Run("click " + Game.Hall + "/bottomBar/rankingList");
+            Assert.True(Game.Shows(Ranking + "goldsRanking/RankingItem(Clone)(Clone)"));
+            Transform golds = Game.Find(Ranking + "goldsRanking").transform;
+            Assert.Equal(2, golds.childCount);
+            Assert.Equal("Asha", Label(golds.GetChild(0), "nickname"));
+            Assert.Equal("Golds: $130,000", Label(golds.GetChild(0), "record"));
+            Assert.True(Game.Until(() => golds.GetChild(1).FindChild("avatar").GetComponent<UITexture>().mainTexture != null));
+
+            Game.Run("click " + Ranking + "tabSelector/tab_wins");
+            Assert.True(Game.Shows(Ranking + "winsRanking"));
+            Transform wins = Game.Find(Ranking + "winsRanking").transform;
+            Assert.Equal("Ravi", Label(wins.GetChild(1), "nickname"));
+            Assert.Equal("Wins: 12", Label(wins.GetChild(1), "record"));
+            Assert.Null(Game.Find(Ranking + "noDataHint"));
+
+            Game.Run("click " + Ranking + "tabSelector/tab_charm");
+            Assert.True(Game.Shows(Ranking + "noDataHint"));
+            Assert.Equal(0, Game.Find(Ranking + "charmRanking").transform.childCount);
+        }
+    }
+
+    [Fact]
+    public void QuickStartLoadsTheTableForTheFirstRoomTheGoldsFit()
+    {
+        using (Game.Start())
+        {
+            LogIn();
+            PlayerPrefs.DeleteKey("room_record");
+            Game.Run("click " + Game.Hall + "/bottomBar/startGame");
+            Assert.True(Game.Shows(Loading));
+            Assert.Equal("1", GameApplication.sRoomData.pengdingRoomId);
+            Assert.NotNull(Game.Find(Game.Hall));
+        }
+    }
+
+    [Fact]
+    public void QuickStartWithGoldsForNoRoomShowsTheLimitAlert()
+    {
+        const string alert = Game.Hall + "/AlertDialog(Clone)";
+        using (Game.Start(new StandInServerOptions { StartingGolds = 500 }))
+        {
+            LogIn();
+            Game.Run("click " + Game.Hall + "/bottomBar/startGame");
+            Assert.True(Game.Shows(alert));
+            Assert.Equal(Localization.Get("enter_room_limit2"), Game.Label(alert + "/Dialog/label_msg"));
+            Assert.Null(Game.Find(Loading));
+        }
+    }
+
+    [Fact]
+    public void TheRoomSelectorSwitchesViewsAndItsFastStartLoadsRoomOne()
+    {
+        using (Game.Start())
+        {
+            LogIn();
+            Game.Run("click " + Rooms + "roomSelector/recommended");
+            Assert.True(Game.Until(() => Game.Find(Rooms + "tradRoomContent") == null));
+            Assert.NotNull(Game.Find(Rooms + "recrRoomContent"));
+
+            Game.Run("click " + Rooms + "roomSelector/traditional");
+            Assert.True(Game.Until(() => Game.Find(Rooms + "recrRoomContent") == null));
+            Assert.NotNull(Game.Find(Rooms + "tradRoomContent"));
+
+            Game.Run("click " + Rooms + "roomSelector/recommended");
+            Assert.True(Game.Until(() => Game.Find(Rooms + "tradRoomContent") == null));
+            Game.Run("click " + Rooms + "recrRoomContent/fastStart");
+            Assert.True(Game.Shows(Loading));
+            Assert.Equal("1", GameApplication.sRoomData.pengdingRoomId);
+        }
+    }
+}
