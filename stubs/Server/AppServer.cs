@@ -9,6 +9,7 @@
 //   /request.php?ac=getProductList       the store's products (PlatformTools.GetProductList)
 //   /mobile/payandroid.php               a paid bill's notice from the device's billing: credits the product
 //   /main/daily.php, /request.php?ac=turnPlate|level_bonus, /activity/exchange/index.php   bonuses (Bonuses.cs)
+//   /main/activity_rank.php              ranking boards (RankingFrame.LoadRankingData)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -129,6 +130,8 @@ public class AppServer
                 }
             case "/activity/exchange/index.php":
                 return query["ac"] == "exchange" ? Bonus(query, player => Bonuses.ExchangeKey(player, query["code"])) : null;
+            case "/main/activity_rank.php":
+                return RankingBoards(query);
             default:
                 return null;
         }
@@ -261,6 +264,24 @@ public class AppServer
     {
         int n;
         return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : 0;
+    }
+
+    // The three boards RankingFrame reads, best first: the players' golds won (above the starting golds),
+    // rounds won and charms; a player with none is not on that board.
+    Answer RankingBoards(Query query)
+    {
+        if (players.FindBySession(query["sk"]) == null) return Answer.Error(403, "unknown session");
+        List<PlayerRecord> all = players.All();
+        return Answer.JsonText(Json.Object("result", new Json.Raw(Json.Object(
+            "winner_gold_list", new Json.Raw(Board(all, "changes", player => player.Golds - options.Golds)),
+            "win_list", new Json.Raw(Board(all, "wins", player => player.Wins)),
+            "charms_list", new Json.Raw(Board(all, "charms", player => player.Charms))))));
+    }
+
+    static string Board(List<PlayerRecord> all, string key, Func<PlayerRecord, long> value)
+    {
+        return Json.Array(all.Where(player => value(player) > 0).OrderByDescending(value).Take(10).Select(player =>
+            Json.Object("username", player.Username, "nickname", player.Nickname, key, value(player).ToString(CultureInfo.InvariantCulture))));
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).

@@ -1,8 +1,9 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
-//                   [--golds N] [--stars N] [--level N] [--cdkey]
+//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 public static class ServerProgram
@@ -18,7 +19,8 @@ public static class ServerProgram
         {
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
-                + "[--latest-version VERSION] [--force-update] [--locked NAME]... [--golds N] [--stars N] [--level N] [--cdkey]");
+                + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
+                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...]");
             return 2;
         }
 
@@ -59,6 +61,7 @@ public static class ServerProgram
                 case "--stars": options.Stars = long.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--level": options.Level = int.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--cdkey": options.ShowCDKey = true; break;
+                case "--players": options.OtherPlayers = new List<string>(Value(args, ++i).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

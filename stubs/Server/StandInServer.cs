@@ -29,6 +29,8 @@ public class StandInServerOptions
     public long Stars { get; set; } = 20;
     public int Level { get; set; } = 1;
     public bool ShowCDKey { get; set; }
+    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS" (the ranking boards are made of all players).
+    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
 }
 
 public class StandInServer : IDisposable
@@ -53,6 +55,7 @@ public class StandInServer : IDisposable
     public StandInServer(StandInServerOptions options)
     {
         this.options = options ?? new StandInServerOptions();
+        foreach (string other in this.options.OtherPlayers) players.AddOther(other);
     }
 
     public int HttpPort { get; private set; }
