@@ -6,6 +6,7 @@ using UnityEngine;
 /// The typed commands, one a line, run between frames:
 ///   click &lt;path&gt;            taps the active object at that path (e.g. UI Root/Camera/Panel/LoginPanel/btn_guest)
 ///   type &lt;path&gt; = &lt;text&gt;    selects the input at that path and sets its value
+///   slide &lt;path&gt; = &lt;value&gt;  drags the slider at that path to the value (0 to 1)
 ///   back                    presses the back key
 ///   wait &lt;seconds&gt;          runs the game for that long (in real time, as the program does)
 ///   print                   prints the screen
@@ -29,6 +30,9 @@ public static class Commands
 			case "type":
 				Type(rest);
 				break;
+			case "slide":
+				Slide(rest);
+				break;
 			case "wait":
 				Wait(rest);
 				break;
@@ -43,7 +47,7 @@ public static class Commands
 				Application.Quit();
 				break;
 			default:
-				Console.Out.WriteLine("unknown command: " + line.Trim() + " (click, type, back, wait, print, quit)");
+				Console.Out.WriteLine("unknown command: " + line.Trim() + " (click, type, slide, back, wait, print, quit)");
 				break;
 		}
 	}
@@ -112,6 +116,21 @@ public static class Commands
 		}
 		UICamera.selectedObject = target;
 		input.value = text;
+	}
+
+	// As a drag does: the slider's value is set, which runs its onChange.
+	static void Slide(string rest)
+	{
+		int eq = rest.IndexOf(" = ", StringComparison.Ordinal);
+		GameObject target = eq < 0 ? null : Find(rest.Substring(0, eq));
+		UISlider slider = target != null ? target.GetComponent<UISlider>() : null;
+		float value;
+		if (slider == null || !float.TryParse(rest.Substring(eq + 3), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+		{
+			Console.Out.WriteLine("slide needs an active slider and a value, e.g. slide <path> = 0.5");
+			return;
+		}
+		slider.value = value;
 	}
 
 	static string CommandOf(string line)

@@ -43,6 +43,8 @@ public static class ScreenText
 		if (input != null) sb.Append(" input=").Append(Quote(input.value));
 		UIToggle toggle = go.GetComponent<UIToggle>();
 		if (toggle != null) sb.Append(" toggle=").Append(toggle.value ? "on" : "off");
+		ToggleButton toggleButton = go.GetComponent<ToggleButton>();
+		if (toggleButton != null) sb.Append(" toggle=").Append(toggleButton.state == ToggleButton.State.ON ? "on" : "off");
 		UIProgressBar slider = go.GetComponent<UIProgressBar>();
 		if (slider != null) sb.Append(" slider=").Append(slider.value.ToString("0.##", CultureInfo.InvariantCulture));
 		return sb.ToString();

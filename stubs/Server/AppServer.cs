@@ -1,11 +1,13 @@
-// The stand-in for the game's servers: the HTTP app server. All the game's requests are GETs, routed here
-// by path and by the "ac" query parameter:
+// The stand-in for the game's servers: the HTTP app server. The game's requests (GETs, and one POSTed form) are
+// routed by path and by the "ac" query parameter:
 //   /api/version/info                    version check (GameApplication.CheckGameVersion)
 //   /facebook/mobile.php                 guest login, Facebook-token login, Google SDK login
 //   /request.php (no ac, signed)         other SDK (platform) logins (PlatformTools.PlaceHttpLogin)
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
 //   /main/avataragent.php?id=<username>  avatar picture
+//   /mobile/rateapp.php                  the rate code (RateFrame)
+//   /mobile/feedback_post (POST form)    a bug report (HelpFrame), kept with the player
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -60,7 +62,7 @@ public class AppServer
         {
             int mark = rawUrl.IndexOf('?');
             string path = mark < 0 ? rawUrl : rawUrl.Substring(0, mark);
-            Query query = new Query(mark < 0 ? string.Empty : rawUrl.Substring(mark + 1));
+            Query query = new Query((mark < 0 ? string.Empty : rawUrl.Substring(mark + 1)) + "&" + FormOf(context.Request));
             answer = Route(path, query) ?? Answer.Error(404, "not found");
         }
         catch (Exception e)
@@ -108,6 +110,10 @@ public class AppServer
                 }
             case "/main/avataragent.php":
                 return new Answer { ContentType = "image/png", Body = AvatarPng };
+            case "/mobile/rateapp.php":
+                return RateCode(query);
+            case "/mobile/feedback_post":
+                return BugReport(query);
             default:
                 return null;
         }
@@ -202,7 +208,31 @@ public class AppServer
     {
         PlayerRecord player = players.FindBySession(query["sk"]);
         if (player == null) return Answer.Error(403, "unknown session");
-        return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort));
+        return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort, options.MobileNotice));
+    }
+
+    // The code the player quotes in a store rating: from the player and the session.
+    Answer RateCode(Query query)
+    {
+        PlayerRecord player = players.FindBySession(query["sk"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        return Answer.JsonText(Json.Object("sign", Query.Sha1Hex(player.Uid + ":" + query["sk"]).Substring(0, 8).ToUpperInvariant()));
+    }
+
+    // A bug report: kept with the player the form names; "status" 1 when kept.
+    Answer BugReport(Query query)
+    {
+        PlayerRecord player = players.FindByUid(query["uid"]);
+        if (player == null) return Answer.JsonText(Json.Object("status", 0, "msg", "Unknown player."));
+        lock (player.BugReports) player.BugReports.Add(query["txtText"]);
+        return Answer.JsonText(Json.Object("status", 1));
+    }
+
+    // The fields of a POSTed form (application/x-www-form-urlencoded), as query text.
+    static string FormOf(HttpListenerRequest request)
+    {
+        if (!request.HasEntityBody || request.ContentType != "application/x-www-form-urlencoded") return string.Empty;
+        using (var reader = new System.IO.StreamReader(request.InputStream, Encoding.UTF8)) return reader.ReadToEnd();
     }
 
     // The query's key=value pairs in their order, values decoded ('+' is a space).
@@ -254,7 +284,7 @@ public class AppServer
             return Uri.UnescapeDataString(text.Replace('+', ' '));
         }
 
-        static string Sha1Hex(string text)
+        public static string Sha1Hex(string text)
         {
             using (SHA1 sha1 = SHA1.Create())
             {

@@ -28,8 +28,11 @@ public static class GameInfo
         new RoomConfig { RoomType = 4, Name = "Royal", Boot = 10000, MinGolds = 500000, MaxGolds = 0, EntryText = "Min 500K" },
     };
 
+    // The store page the rate frame opens.
+    public const string RateUrl = "http://www.game-portal.example/rate";
+
     // ac=param: everything the hall needs.
-    public static string FullXml(PlayerRecord player, string httpUrl, int gamePort)
+    public static string FullXml(PlayerRecord player, string httpUrl, int gamePort, string mobileNotice)
     {
         return Xml(new[]
         {
@@ -44,6 +47,8 @@ public static class GameInfo
             Item("dailyBonus", Json.Object(
                 "general", "Log in every day for up to 5,000 golds",
                 "vip", "VIP players get twice as much")),
+            Item("rateurl", RateUrl),
+            Item("mobile_notice", mobileNotice),
         });
     }
 

@@ -25,6 +25,7 @@ public class PlayerRecord
     public int Rounds = 0;
     public int Wins = 0;
     public bool IsNew = true;   // until its first login has been answered
+    public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
 
     // The keys the game and chat servers are logged in with (game info "pkey" and "shortpkey").
     public string GameKey;
@@ -80,6 +81,18 @@ public class PlayerStore
         {
             PlayerRecord player;
             return bySession.TryGetValue(session, out player) ? player : null;
+        }
+    }
+
+    public PlayerRecord FindByUid(string uid)
+    {
+        lock (gate)
+        {
+            foreach (PlayerRecord player in byLogin.Values)
+            {
+                if (player.Uid == uid) return player;
+            }
+            return null;
         }
     }
 

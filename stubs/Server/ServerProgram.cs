@@ -1,5 +1,5 @@
 // The stand-in for the game's servers, as a program:
-//   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
+//   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]... [--mobile-notice TEXT]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
 using System.Globalization;
@@ -17,7 +17,7 @@ public static class ServerProgram
         {
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
-                + "[--latest-version VERSION] [--force-update] [--locked NAME]...");
+                + "[--latest-version VERSION] [--force-update] [--locked NAME]... [--mobile-notice TEXT]");
             return 2;
         }
 
@@ -54,6 +54,7 @@ public static class ServerProgram
                 case "--latest-version": options.LatestVersion = Value(args, ++i); break;
                 case "--force-update": options.ForceUpdate = true; break;
                 case "--locked": options.LockedAccounts.Add(Value(args, ++i)); break;
+                case "--mobile-notice": options.MobileNotice = Value(args, ++i); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

@@ -23,6 +23,9 @@ public class StandInServerOptions
     // Accounts answered as locked at login: a player id, user name or nickname, a device id,
     // a Facebook token, or an SDK user id or user name.
     public List<string> LockedAccounts { get; set; } = new List<string>();
+
+    // The game info's "mobile_notice" (e.g. "RateStar": the hall opens the rate frame); null: none.
+    public string MobileNotice { get; set; }
 }
 
 public class StandInServer : IDisposable
@@ -55,6 +58,9 @@ public class StandInServer : IDisposable
 
     // "http://127.0.0.1:<HttpPort>": the address the game's HTTP requests are pointed at.
     public string HttpUrl { get { return "http://" + Host + ":" + HttpPort; } }
+
+    // The in-memory state the requests change.
+    public PlayerStore Players { get { return players; } }
 
     public void Start()
     {

@@ -20,10 +20,13 @@
 //            a static property of the field's type: red (Color.red), one (Vector3.one)
 //            (x, y) (x, y, z) (x, y, z, w): a struct built by its constructor (Vector2/3/4, Color...);
 //                 for a Quaternion (x, y, z) are Euler angles
+//            (member=v, ...): an item of a [Serializable] class with these members set, e.g. (name="a")
 //            @Root/child/sub: the object at that path (the first part names a root of this description) or, for a
 //                 component-typed field, its component of that type; @"UI Root/Camera" if a name has spaces
 //            @Root/child:Method: for a value that calls a method (an EventDelegate), built by its
 //                 (MonoBehaviour target, string method) constructor with the object's script that has the method
+//            @Root/child:Method(@Root/arg, ...): the same with the arguments an inspector sets (the objects at
+//                 those paths, as the method's parameters want them)
 //            res:Prefabs/Foo: Resources.Load("Prefabs/Foo", <field type>)
 //            [N]: an array or list of length N (items kept, the rest null, then filled)
 //            {v1, v2, ...}: an array or list with these items
@@ -345,9 +348,16 @@ namespace UnityEngine
             }
             if (token.StartsWith("@"))
             {
+                List<string> args = null;
+                int open = token.IndexOf('(', Math.Max(0, token.LastIndexOf(':')));
+                if (open > 0 && token.LastIndexOf(':') > 0 && token.EndsWith(")"))
+                {
+                    args = SplitList(token.Substring(open + 1, token.Length - open - 2));
+                    token = token.Substring(0, open);
+                }
                 string path = PathOf(token.Substring(1));
                 int colon = path.LastIndexOf(':');
-                if (colon > 0 && !typeof(Object).IsAssignableFrom(type)) return Call(path.Substring(0, colon), path.Substring(colon + 1), type);
+                if (colon > 0 && !typeof(Object).IsAssignableFrom(type)) return Call(path.Substring(0, colon), path.Substring(colon + 1), type, args);
                 return Reference(path, type);
             }
             if (token.StartsWith("res:"))
@@ -430,6 +440,19 @@ namespace UnityEngine
         {
             if (type == typeof(Quaternion) && parts.Count == 3)
                 return Quaternion.Euler(ParseFloat(parts[0]), ParseFloat(parts[1]), ParseFloat(parts[2]));
+            if (Serialization.IsSerializableClass(type) && parts.TrueForAll(part => part.Contains("=")))
+            {
+                // (member=v, ...): a [Serializable] class item with these members set
+                var item = Serialization.NewInstance(type);
+                foreach (var part in parts)
+                {
+                    int eq = part.IndexOf('=');
+                    var m = Member.Find(type, part.Substring(0, eq).Trim());
+                    if (m == null) throw new FormatException(type.Name + " has no member " + part.Substring(0, eq));
+                    m.Set(item, Convert(part.Substring(eq + 1).Trim(), m.Type, m.Get(item)));
+                }
+                return item;
+            }
             foreach (var ctor in type.GetConstructors())
             {
                 var ps = ctor.GetParameters();
@@ -479,14 +502,31 @@ namespace UnityEngine
 
         // @path:Method, a value that calls a method (NGUI's EventDelegate in a button's onClick): built by the
         // type's (MonoBehaviour target, string method) constructor, the target being the object's script that has it.
-        object Call(string path, string method, Type type)
+        object Call(string path, string method, Type type, List<string> args)
         {
             var go = FindPath(path);
             if (go == null) throw new FormatException("no object at @" + path);
             foreach (var c in go.GetComponents<MonoBehaviour>())
-                if (c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-                    return Activator.CreateInstance(type, c, method);
+            {
+                var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (m == null) continue;
+                var call = Activator.CreateInstance(type, c, method);
+                if (args != null) SetArguments(call, m, args);
+                return call;
+            }
             throw new FormatException("@" + path + " has no script with a method " + method);
+        }
+
+        // The arguments set in the inspector: the call's serialized mParameters, each item made by its
+        // (Object obj, string field) constructor with the object at @path as the method's parameter wants it.
+        void SetArguments(object call, MethodInfo m, List<string> args)
+        {
+            var field = call.GetType().GetField("mParameters", BindingFlags.Instance | BindingFlags.NonPublic);
+            var ps = m.GetParameters();
+            var items = Array.CreateInstance(field.FieldType.GetElementType(), args.Count);
+            for (int i = 0; i < args.Count; i++)
+                items.SetValue(Activator.CreateInstance(items.GetType().GetElementType(), Convert(args[i], ps[i].ParameterType, null), null), i);
+            field.SetValue(call, items);
         }
 
         GameObject FindPath(string path)

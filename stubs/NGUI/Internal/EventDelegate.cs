@@ -16,6 +16,9 @@ public class EventDelegate
 		public Object obj;
 		public string field;
 
+		public Parameter () { }
+		public Parameter (Object obj, string field) { this.obj = obj; this.field = field; }
+
 		public object value
 		{
 			get
