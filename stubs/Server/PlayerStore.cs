@@ -26,6 +26,7 @@ public class PlayerRecord
     public int Rounds = 0;
     public int Wins = 0;
     public bool IsNew = true;   // until its first login has been answered
+    public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
 
     // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
     public DateTime DailyBonusDay;

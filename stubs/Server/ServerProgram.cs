@@ -1,6 +1,6 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
-//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...]
+//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ public static class ServerProgram
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
                 + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
-                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...]");
+                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]");
             return 2;
         }
 
@@ -62,6 +62,7 @@ public static class ServerProgram
                 case "--level": options.Level = int.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--cdkey": options.ShowCDKey = true; break;
                 case "--players": options.OtherPlayers = new List<string>(Value(args, ++i).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
+                case "--mobile-notice": options.MobileNotice = Value(args, ++i); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

@@ -31,6 +31,8 @@ public class StandInServerOptions
     public bool ShowCDKey { get; set; }
     // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS" (the ranking boards are made of all players).
     public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
+    // The game info's "mobile_notice" (e.g. "RateStar": the hall opens the rate frame); null: none.
+    public string MobileNotice { get; set; }
 }
 
 public class StandInServer : IDisposable
@@ -64,6 +66,9 @@ public class StandInServer : IDisposable
 
     // "http://127.0.0.1:<HttpPort>": the address the game's HTTP requests are pointed at.
     public string HttpUrl { get { return "http://" + Host + ":" + HttpPort; } }
+
+    // The in-memory state the requests change.
+    public PlayerStore Players { get { return players; } }
 
     public void Start()
     {

@@ -21,6 +21,7 @@
 //            a static property of the field's type: red (Color.red), one (Vector3.one)
 //            (x, y) (x, y, z) (x, y, z, w): a struct built by its constructor (Vector2/3/4, Color...);
 //                 for a Quaternion (x, y, z) are Euler angles
+//            (member=v, ...): an item of a [Serializable] class with these members set, e.g. (name="a")
 //            @Root/child/sub: the object at that path (the first part names a root of this description) or, for a
 //                 component-typed field, its component of that type; @"UI Root/Camera" if a name has spaces
 //            @Root/child:Method: for a value that calls a method (an EventDelegate), built by its
@@ -434,6 +435,19 @@ namespace UnityEngine
         {
             if (type == typeof(Quaternion) && parts.Count == 3)
                 return Quaternion.Euler(ParseFloat(parts[0]), ParseFloat(parts[1]), ParseFloat(parts[2]));
+            if (Serialization.IsSerializableClass(type) && parts.TrueForAll(part => part.Contains("=")))
+            {
+                // (member=v, ...): a [Serializable] class item with these members set
+                var item = Serialization.NewInstance(type);
+                foreach (var part in parts)
+                {
+                    int eq = part.IndexOf('=');
+                    var m = Member.Find(type, part.Substring(0, eq).Trim());
+                    if (m == null) throw new FormatException(type.Name + " has no member " + part.Substring(0, eq));
+                    m.Set(item, Convert(part.Substring(eq + 1).Trim(), m.Type, m.Get(item)));
+                }
+                return item;
+            }
             foreach (var ctor in type.GetConstructors())
             {
                 var ps = ctor.GetParameters();
