@@ -26,6 +26,7 @@ public class PlayerRecord
     public int Rounds = 0;
     public int Wins = 0;
     public bool IsNew = true;   // until its first login has been answered
+    public int RoomType;        // the room (type) of the game port's table the player sits at; 0: none
     public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
 
     // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
@@ -104,6 +105,22 @@ public class PlayerStore
         {
             return new List<PlayerRecord>(byLogin.Values);
         }
+    }
+
+    // Raised when a player sits down at a table or leaves it, with the room type it sat in before.
+    public event Action<PlayerRecord, int> RoomChanged;
+
+    // The game server seats the player in a room (type), or takes him out of it (0).
+    public void SetRoom(PlayerRecord player, int roomType)
+    {
+        int before;
+        lock (gate)
+        {
+            before = player.RoomType;
+            player.RoomType = roomType;
+        }
+        Action<PlayerRecord, int> changed = RoomChanged;
+        if (before != roomType && changed != null) changed(player, before);
     }
 
     public PlayerRecord FindBySession(string session)

@@ -200,7 +200,9 @@ public class StandInServer : IDisposable
                 if (!running) return;
                 continue;
             }
-            serve(client);
+            var thread = new Thread(() => serve(client));
+            thread.IsBackground = true;
+            thread.Start();
         }
     }
 
