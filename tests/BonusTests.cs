@@ -74,6 +74,23 @@ public class BonusTests
     }
 
     [Fact]
+    public void TheBackKeyDismissesThePopupThenClosesTheRouletteAndStaysInTheHall()
+    {
+        using (LogIn())
+        {
+            Assert.True(Game.Shows(Daily));
+            Game.Run("back");
+            Assert.True(Game.Until(() => Game.Find(Daily) == null));
+            Game.Run("click " + Game.Hall + "/bottomBar/roulette");
+            Assert.True(Game.Shows(Roulette));
+            Host.Frames(30);
+            Game.Run("back");
+            Assert.True(Game.Until(() => Game.Find(Roulette) == null));
+            Assert.True(GameApplication.IsInHall);
+        }
+    }
+
+    [Fact]
     public void TheRouletteSpinsFreeOnceADayThenForTheChosenStars()
     {
         using (LogIn())

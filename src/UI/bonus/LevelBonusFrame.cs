@@ -32,6 +32,7 @@ public class LevelBonusFrame : UIFrame {
 
     // Use this for initialization
     private void Start() {
+        base.Start();
         SetupLevelBonus();
 
         SetUserLevel();

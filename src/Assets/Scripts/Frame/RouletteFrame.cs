@@ -32,6 +32,7 @@ public class RouletteFrame : UIFrame
 
     private void Start()
     {
+        base.Start();
         mStartAngle = UnityEngine.Random.Range(0, Mathf.PI * 2);   
            
         rouletteTable.localRotation = GameUtils.QuatFromAngleAxis(mStartAngle, Vector3.forward);

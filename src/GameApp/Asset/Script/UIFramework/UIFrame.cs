@@ -37,7 +37,7 @@ public class UIFrame : MonoBehaviour
     /// <summary>
     /// 初始化
     /// </summary>
-    private void Start() 
+    protected void Start() 
     {
         if (framePanel == null)
         {

@@ -10,6 +10,19 @@ public class DailyBonusFrame : UIFrame
 	public UILabel generalBonusDesc;
 
 	bool mIsShowing = false;
+
+	// the popup is a scene object, not a shown frame: the back key dismisses it
+	void Start()
+	{
+		MonoApplication.RegisteOnBackKeyListener(OnBackKey);
+	}
+
+	bool OnBackKey()
+	{
+		Dismiss();
+		return false;
+	}
+
 	public void Show()
 	{
 		mIsShowing = true;
@@ -111,7 +124,7 @@ public class DailyBonusFrame : UIFrame
 	public void Dismiss()
 	{
 		mIsShowing = false;
-		MonoApplication.UnregisteOnBackKeyListener(CloseFrame);
+		MonoApplication.UnregisteOnBackKeyListener(OnBackKey);
 		gameObject.SetActive(false);
 		UnityEngine.Object.Destroy(gameObject);
 	}
