@@ -5,7 +5,9 @@
 //   /request.php (no ac, signed)         other SDK (platform) logins (PlatformTools.PlaceHttpLogin)
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
-//   /main/avataragent.php?id=<username>  avatar picture
+//   /main/avataragent.php?id=<username>  avatar picture (the uploaded one, else a blank one)
+//   /request.php?ac=modify_user_info     profile changes (UserInfoFrame.OnClose); a nickname another player has is refused
+//   /request.php?ac=modify_avatar (POST multipart)   a new avatar picture (AvatarUploader, the device's photo upload)
 //   /request.php?ac=getProductList       the store's products (PlatformTools.GetProductList)
 //   /mobile/payandroid.php               a paid bill's notice from the device's billing: credits the product
 //   /main/daily.php, /request.php?ac=turnPlate|level_bonus, /activity/exchange/index.php   bonuses (Bonuses.cs)
@@ -67,6 +69,7 @@ public class AppServer
             int mark = rawUrl.IndexOf('?');
             string path = mark < 0 ? rawUrl : rawUrl.Substring(0, mark);
             Query query = new Query((mark < 0 ? string.Empty : rawUrl.Substring(mark + 1)) + "&" + FormOf(context.Request));
+            query.File = FileOf(context.Request);
             answer = Route(path, query) ?? Answer.Error(404, "not found");
         }
         catch (Exception e)
@@ -115,11 +118,16 @@ public class AppServer
                         return Bonus(query, player => Bonuses.Spin(player, Math.Max(1, Number(query["stones"]))));
                     case "level_bonus":
                         return Bonus(query, player => Bonuses.ClaimLevelBonus(player, query["level"]));
+                    case "modify_user_info":
+                        return ModifyUserInfo(query);
+                    case "modify_avatar":
+                        return ModifyAvatar(query);
                     default:
                         return null;
                 }
             case "/main/avataragent.php":
-                return new Answer { ContentType = "image/png", Body = AvatarPng };
+                PlayerRecord owner = players.All().Find(player => player.Username == query["id"]);
+                return new Answer { ContentType = "image/png", Body = owner != null && owner.Avatar != null ? owner.Avatar : AvatarPng };
             case "/mobile/payandroid.php":
                 return PayNotice(query);
             case "/main/daily.php":
@@ -259,6 +267,50 @@ public class AppServer
         return Answer.JsonText(Json.Object("status", 1));
     }
 
+    // The profile's changes (the session is "sessionKey"): "error" 0, or 1 when the nickname is another player's
+    // (then nothing changes).
+    Answer ModifyUserInfo(Query query)
+    {
+        PlayerRecord player = players.FindBySession(query["sessionKey"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        string nickname = query["nickname"];
+        if (nickname != null && players.All().Exists(other => other != player && other.Nickname == nickname))
+            return Answer.JsonText(Json.Object("error", 1));
+        if (!string.IsNullOrEmpty(nickname)) player.Nickname = nickname;
+        if (query["sex"] == "m" || query["sex"] == "f") player.Sex = query["sex"];
+        if (query.Has("sign")) player.Sign = query["sign"];
+        if (query.Has("show_type")) player.ShowType = Number(query["show_type"]);
+        return Answer.JsonText(Json.Object("error", 0));
+    }
+
+    // A new avatar, the PNG file of the POSTed form, kept for the session's player.
+    Answer ModifyAvatar(Query query)
+    {
+        PlayerRecord player = players.FindBySession(query["sessionKey"]);
+        if (player == null) return Answer.Error(403, "unknown session");
+        if (query.File == null) return Answer.Error(400, "no picture");
+        player.Avatar = query.File;
+        return Answer.JsonText(Json.Object("status", 0));
+    }
+
+    // The first file of a POSTed multipart/form-data body; null when there is none.
+    static byte[] FileOf(HttpListenerRequest request)
+    {
+        string type = request.ContentType ?? string.Empty;
+        int at = type.IndexOf("boundary=", StringComparison.Ordinal);
+        if (!request.HasEntityBody || !type.StartsWith("multipart/form-data") || at < 0) return null;
+        var body = new System.IO.MemoryStream();
+        request.InputStream.CopyTo(body);
+        byte[] bytes = body.ToArray();
+        string text = Encoding.GetEncoding(28591).GetString(bytes);   // one char a byte
+        string boundary = "--" + type.Substring(at + 9).Trim('"');
+        int file = text.IndexOf("filename=", StringComparison.Ordinal);
+        int start = file < 0 ? -1 : text.IndexOf("\r\n\r\n", file, StringComparison.Ordinal);
+        int end = start < 0 ? -1 : text.IndexOf("\r\n" + boundary, start, StringComparison.Ordinal);
+        if (end < 0) return null;
+        return bytes.Skip(start + 4).Take(end - start - 4).ToArray();
+    }
+
     // The fields of a POSTed form (application/x-www-form-urlencoded), as query text.
     static string FormOf(HttpListenerRequest request)
     {
@@ -318,6 +370,9 @@ public class AppServer
     class Query
     {
         readonly List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
+
+        // The file of a POSTed multipart form, or null.
+        public byte[] File;
 
         public Query(string raw)
         {

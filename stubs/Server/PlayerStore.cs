@@ -14,6 +14,9 @@ public class PlayerRecord
     public string Username;     // account name, also the avatar id
     public string Nickname;     // the name shown in the game
     public string Sex = "m";
+    public string Sign = "";    // the profile's signature
+    public int ShowType = 0;    // the comparison effect chosen in the profile
+    public byte[] Avatar;       // the uploaded avatar picture (PNG); null: the blank one
     public long Golds = StartingGolds;
     public long Stones = 20;
     public long Speakers = 3;

@@ -158,11 +158,12 @@ namespace UnityEngine
             return Engine.AddComponent(holder, t);
         }
 
-        // A blank asset of type t named name (Texture2D: 2x2).
+        // A blank asset of type t named name (Texture2D: 2x2; Material: with a blank 2x2 main texture).
         internal static Object CreateAsset(Type t, string name)
         {
             Object o;
             if (t == typeof(Texture2D)) o = new Texture2D(2, 2);
+            else if (t == typeof(Material)) o = new Material { mainTexture = new Texture2D(2, 2) };
             else
             {
                 try { o = (Object)Activator.CreateInstance(t, true); }

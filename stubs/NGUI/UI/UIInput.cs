@@ -1,7 +1,8 @@
 // Replacement for NGUI 3.6: UIInput, a text field. There is no keyboard here: the host types by setting
 // 'value'. The label shows the value (stars for passwords), or the default text when the value is empty and
-// the input is not selected.
+// the input is not selected. Setting the value runs onChange.
 
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -19,6 +20,9 @@ public class UIInput : MonoBehaviour
 
 	/// <summary>Colour of the label while it shows the value.</summary>
 	public Color activeTextColor = Color.white;
+
+	/// <summary>Run when the value changes.</summary>
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[HideInInspector][SerializeField] protected string mValue;
 
@@ -43,6 +47,7 @@ public class UIInput : MonoBehaviour
 			{
 				mValue = value;
 				UpdateLabel();
+				EventDelegate.Execute(onChange);
 			}
 		}
 	}

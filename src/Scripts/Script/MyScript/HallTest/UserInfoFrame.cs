@@ -129,11 +129,11 @@ public class UserInfoFrame : UIFrame
             }
             if (_userInfo.Stars != 0)
             {
-                userStarMoney.text = _userInfo.Speakers.ToString("#,###");
+                userStarMoney.text = _userInfo.Stars.ToString("#,###");
             }
             else
             {
-                userStarMoney.text = _userInfo.Speakers.ToString();
+                userStarMoney.text = _userInfo.Stars.ToString();
             }
             userLevel.text = "LV." + _userInfo.Level;
             if (userExp != null)
@@ -437,7 +437,8 @@ public class UserInfoFrame : UIFrame
                     {
                         if (hasChangedName)
                         {
-                            ShowFrame(Res.Prefabs.CHANGE_NAME_ERROR, transform, ShowStyle.STYLE_DROP_DOWN_UP);
+                            ShowFrame(Res.Prefabs.CHANGE_NAME_ERROR, GameUtils.GetRootPanel().transform, ShowStyle.STYLE_DROP_DOWN_UP);
+                            PlayerManager.AsyncUserInfoIfNeed();
                             _hasNameChanged = false;
                             hasChanged = false;
                             hasChangedName = false;
