@@ -1,7 +1,8 @@
 // Stand-in for the Android device: the Java side that AndroidJavaClass/AndroidJavaObject reach
 // (UnityPlayer.currentActivity.unityCall and the static class com.gardevio.tools.ExternalCall), and SystemInfo.
 // A plain stand-in, not a rebuilt device: sign-in answers with this device's account (a stable id from the
-// machine and user name), billing answers unpaid (only a test may set AndroidDevice.billingPaid; a paid bill is
+// machine and user name), the photo picker holds one blank picture and uploads it to the address it is handed,
+// billing answers unpaid (only a test may set AndroidDevice.billingPaid; a paid bill is
 // first notified to its notify_uri, over HTTP routed as WWW routes it), and device
 // functions such as encryptSHA do the real computation. Answers come back as Android sends them: on the main
 // thread, at the next frame, through SendMessage to the GameObject "_EXTERN_AGENT" (androidCallBack for
@@ -148,8 +149,8 @@ namespace UnityEngine
 
             switch (cmd)
             {
-                case 5:     // pick and upload an avatar picture: this device has no picture to choose
-                    AnswerCallback(cmdid, "{\"status\":\"-1\"}");
+                case 5:     // pick and upload an avatar picture: the device's one photo
+                    UploadPhoto(cmdid, JsonField(data, "uploadurl") ?? "");
                     break;
                 case 6:     // GET_IAP_LIST: the store's prices
                     AnswerCallback(cmdid, PriceList());
@@ -251,6 +252,35 @@ namespace UnityEngine
             });
             notifier.IsBackground = true;
             notifier.Start();
+        }
+
+        // The device's one photo, a blank PNG, POSTed as the game posts an avatar (a multipart form, routed as WWW
+        // routes it): status "0" when the server took it, "-1" when the upload failed.
+        static void UploadPhoto(int cmdid, string uploadUrl)
+        {
+            var uploader = new Thread(() =>
+            {
+                string status = "0";
+                try
+                {
+                    var form = new WWWForm();
+                    form.AddBinaryData("avatar", new Texture2D(48, 48).EncodeToPNG(), "photo.png", "image/png");
+                    using (var client = new WebClient())
+                    {
+                        if (WWW.MapUrl(uploadUrl) != uploadUrl) client.Proxy = null;
+                        foreach (KeyValuePair<string, string> header in form.headers) client.Headers[header.Key] = header.Value;
+                        client.UploadData(WWW.MapUrl(uploadUrl), "POST", form.data);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("Device: photo upload to " + uploadUrl + " failed: " + e.Message);
+                    status = "-1";
+                }
+                AnswerCallback(cmdid, "{\"status\":\"" + status + "\"}");
+            });
+            uploader.IsBackground = true;
+            uploader.Start();
         }
 
         static string PriceList()
