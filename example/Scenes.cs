@@ -36,7 +36,7 @@ public static class Scenes
 		          setting : UISprite BoxCollider UIEventListener
 		          store : UISprite BoxCollider UIEventListener
 		          vip : UISprite BoxCollider UIEventListener
-		          task : UISprite BoxCollider UIEventListener UIButton
+		          task : UISprite BoxCollider UIEventListener UIButton Animation m_ClipNames={"Anim_Task"} m_Clips={res:Anim_Task}
 		          userInfo : UISprite BoxCollider UIEventListener
 		          giftBag : UISprite BoxCollider UIEventListener UIButton spriteName="btn_lvl_bonus"
 		          rankingList : UISprite BoxCollider UIEventListener
@@ -69,18 +69,46 @@ public static class Scenes
 		            fastStart : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/rooms/roomSelector/recommended:SetRoomList"}
 		              label : UILabel text="Play now"
 		          tradRoomList : UIGrid
-		            room1 : UISprite BoxCollider RoomWidget
+		            room1 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
 		              goldsLimit : UILabel
-		            room2 : UISprite BoxCollider RoomWidget
+		              hotObj inactive
+		              lineHeads0 : UISprite type=Filled
+		              lineHeads1 : UISprite type=Filled
+		              lineHeads2 : UISprite type=Filled
+		              lineHeads3 : UISprite type=Filled
+		              lineHeads4 : UISprite type=Filled
+		              lineHeads5 : UISprite type=Filled
+		            room2 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
 		              goldsLimit : UILabel
-		            room3 : UISprite BoxCollider RoomWidget
+		              hotObj inactive
+		              lineHeads0 : UISprite type=Filled
+		              lineHeads1 : UISprite type=Filled
+		              lineHeads2 : UISprite type=Filled
+		              lineHeads3 : UISprite type=Filled
+		              lineHeads4 : UISprite type=Filled
+		              lineHeads5 : UISprite type=Filled
+		            room3 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
 		              goldsLimit : UILabel
-		            room4 : UISprite BoxCollider RoomWidget
+		              hotObj inactive
+		              lineHeads0 : UISprite type=Filled
+		              lineHeads1 : UISprite type=Filled
+		              lineHeads2 : UISprite type=Filled
+		              lineHeads3 : UISprite type=Filled
+		              lineHeads4 : UISprite type=Filled
+		              lineHeads5 : UISprite type=Filled
+		            room4 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
 		              goldsLimit : UILabel
+		              hotObj inactive
+		              lineHeads0 : UISprite type=Filled
+		              lineHeads1 : UISprite type=Filled
+		              lineHeads2 : UISprite type=Filled
+		              lineHeads3 : UISprite type=Filled
+		              lineHeads4 : UISprite type=Filled
+		              lineHeads5 : UISprite type=Filled
 		""";
 
 	// Loaded additively over the hall, whose root panel stays the RootPanel.

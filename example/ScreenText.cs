@@ -36,6 +36,8 @@ public static class ScreenText
 		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" label=").Append(Quote(label.text));
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" sprite=").Append(sprite.spriteName);
+		if (sprite != null && sprite.type == UIBasicSprite.Type.Filled)
+			sb.Append(" fill=").Append(sprite.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
 		UITexture texture = go.GetComponent<UITexture>();
 		if (texture != null && texture.mainTexture != null)
 			sb.Append(" texture=").Append(texture.mainTexture.width).Append('x').Append(texture.mainTexture.height);

@@ -367,6 +367,7 @@ public class LoginManager : MonoBehaviour
 								GameApplication.sChatConnKey = node.InnerText;
 							} else if (key.Equals ("offline")) {
 							} else if (key.Equals ("ChatServices")) {
+								GameApplication.LoadChatServerInfo (node.InnerText, false);
 							} else if (key.Equals ("sysboard")) {
 								GameApplication.SysBoardNotice = string.Empty;
 							} else if (key.Equals ("is_ver")) {

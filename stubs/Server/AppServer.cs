@@ -12,6 +12,7 @@
 //   /main/activity_rank.php              ranking boards (RankingFrame.LoadRankingData)
 //   /mobile/rateapp.php                  the rate code (RateFrame)
 //   /mobile/feedback_post (POST form)    a bug report (HelpFrame), kept with the player
+//   /main/task.php                       the progress of the player's tasks (Tasks.cs; TaskFrame)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -32,9 +33,11 @@ public class AppServer
     readonly PlayerStore players;
     readonly string httpUrl;
     readonly int gamePort;
+    readonly int chatPort;
 
-    public AppServer(StandInServerOptions options, PlayerStore players, string httpUrl, int gamePort)
+    public AppServer(StandInServerOptions options, PlayerStore players, string httpUrl, int gamePort, int chatPort)
     {
+        this.chatPort = chatPort;
         this.options = options;
         this.players = players;
         this.httpUrl = httpUrl;
@@ -138,6 +141,8 @@ public class AppServer
                 return RateCode(query);
             case "/mobile/feedback_post":
                 return BugReport(query);
+            case "/main/task.php":
+                return Bonus(query, Tasks.PhpJson);
             default:
                 return null;
         }
@@ -239,7 +244,7 @@ public class AppServer
     {
         PlayerRecord player = players.FindBySession(query["sk"]);
         if (player == null) return Answer.Error(403, "unknown session");
-        return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort, options.MobileNotice));
+        return Answer.XmlText(mini ? GameInfo.MiniXml(player, httpUrl) : GameInfo.FullXml(player, httpUrl, gamePort, chatPort, options.MobileNotice));
     }
 
     // The code the player quotes in a store rating: from the player and the session.

@@ -32,7 +32,7 @@ public static class GameInfo
     public const string RateUrl = "http://www.game-portal.example/rate";
 
     // ac=param: everything the hall needs.
-    public static string FullXml(PlayerRecord player, string httpUrl, int gamePort, string mobileNotice)
+    public static string FullXml(PlayerRecord player, string httpUrl, int gamePort, int chatPort, string mobileNotice)
     {
         return Xml(new[]
         {
@@ -40,6 +40,7 @@ public static class GameInfo
             Item("initdata", InitDataJson(player)),
             Item("RoomServices", Json.Array(new[] { Json.Object("host", StandInServer.Host, "port", gamePort.ToString()) })),
             Item("Channels", Json.Array(Rooms.Select(RoomJson))),
+            Item("ChatServices", Json.Array(new[] { Json.Object("host", StandInServer.Host, "port", chatPort.ToString()) })),
             Item("pkey", player.GameKey),
             Item("shortpkey", player.ChatKey),
             Item("is_ver", "0"),

@@ -36,6 +36,11 @@ public class PlayerRecord
     public bool ShowCDKey;
     public List<string> UsedKeys = new List<string>();
 
+    // Tasks (Tasks.cs): the rewards paid, by task id, and the day the daily tasks count from, with the rounds before it.
+    public List<int> TasksPaid = new List<int>();
+    public DateTime TaskDay;
+    public int TaskRoundsBefore;
+
     // The keys the game and chat servers are logged in with (game info "pkey" and "shortpkey").
     public string GameKey;
     public string ChatKey;
@@ -84,7 +89,7 @@ public class PlayerStore
         }
     }
 
-    // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS".
+    // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS[:ROOM]", ROOM the room type he sits in.
     public void AddOther(string description)
     {
         string[] parts = description.Split(':');
@@ -95,6 +100,7 @@ public class PlayerStore
             player.Golds = long.Parse(parts[1]);
             player.Wins = int.Parse(parts[2]);
             player.Charms = int.Parse(parts[3]);
+            if (parts.Length > 4) player.RoomType = int.Parse(parts[4]);
             byLogin.Add("other:" + player.Uid, player);
         }
     }

@@ -1,6 +1,6 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
-//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]
+//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ public static class ServerProgram
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
                 + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
-                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]");
+                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT]");
             return 2;
         }
 

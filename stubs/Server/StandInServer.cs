@@ -29,8 +29,9 @@ public class StandInServerOptions
     public long Stars { get; set; } = 20;
     public int Level { get; set; } = 1;
     public bool ShowCDKey { get; set; }
-    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS" (the ranking boards are made of all players).
-    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
+    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS[:ROOM]" (the ranking boards are made of all
+    // players; ROOM: the room type he sits in, counted online there).
+    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40:3", "Ravi:95000:12:15:2", "Meera:62000:6:3:2" };
     // The game info's "mobile_notice" (e.g. "RateStar": the hall opens the rate frame); null: none.
     public string MobileNotice { get; set; }
 }
@@ -41,6 +42,7 @@ public class StandInServer : IDisposable
 
     readonly StandInServerOptions options;
     readonly PlayerStore players = new PlayerStore();
+    readonly ChatServer chat;
 
     HttpListener httpListener;
     Thread httpThread;
@@ -58,6 +60,7 @@ public class StandInServer : IDisposable
     {
         this.options = options ?? new StandInServerOptions();
         foreach (string other in this.options.OtherPlayers) players.AddOther(other);
+        chat = new ChatServer(players);
     }
 
     public int HttpPort { get; private set; }
@@ -69,6 +72,9 @@ public class StandInServer : IDisposable
 
     // The in-memory state the requests change.
     public PlayerStore Players { get { return players; } }
+
+    // The chat/task server (ChatServer), served on the chat port.
+    public ChatServer Chat { get { return chat; } }
 
     public void Start()
     {
@@ -87,7 +93,7 @@ public class StandInServer : IDisposable
             CloseListeners();
             throw;
         }
-        app = new AppServer(options, players, HttpUrl, GamePort);
+        app = new AppServer(options, players, HttpUrl, GamePort, ChatPort);
         running = true;
 
         httpThread = StartThread("StandInServer http", ServeHttp);
@@ -100,6 +106,7 @@ public class StandInServer : IDisposable
         if (!running) return;
         running = false;
         CloseListeners();
+        chat.Stop();
 
         foreach (Thread thread in new[] { httpThread, gameThread, chatThread })
         {
@@ -213,10 +220,8 @@ public class StandInServer : IDisposable
         client.Close();
     }
 
-    // The chat/task server comes in a later issue; until then a connection is closed at once.
     void ServeChatConnection(TcpClient client)
     {
-        Console.WriteLine("[server] chat connection from " + client.Client.RemoteEndPoint + ": not served yet, closed");
-        client.Close();
+        chat.Serve(client);
     }
 }

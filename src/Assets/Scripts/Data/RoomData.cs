@@ -99,9 +99,17 @@ public class RoomData
         LoadServerAddrs(data, true);
     }
 
+    List<RoomHostAddr> _chatAddrs = new List<RoomHostAddr>();
+
     public void LoadChatServerAddrs(String data)
     {
+        _chatAddrs.Clear();
+        LoadServerAddrs(data, false);
+    }
 
+    public RoomHostAddr GetAvailableChatConnAddr()
+    {
+        return _chatAddrs.Count > 0 ? _chatAddrs[0] : GetAvailableRoomConnAddr();
     }
 
     public void LoadServerAddrs(String innerText, bool isRoomServer)
@@ -137,6 +145,10 @@ public class RoomData
             if (isRoomServer)
             {
                 _roomAddrs.Add(new RoomHostAddr(host, port));
+            }
+            else
+            {
+                _chatAddrs.Add(new RoomHostAddr(host, port));
             }
         }
     }

@@ -383,7 +383,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 			if (_mPendingSocketAddr == null || _mPendingSocketAddr.isDumped)
 			{
 				//Just Get any addr,  chat can be server by any gate server
-				_mPendingSocketAddr = GameApplication.sRoomData.GetAvailableRoomConnAddr();
+				_mPendingSocketAddr = GameApplication.sRoomData.GetAvailableChatConnAddr();
 			}
 		}
 		if (_mPendingSocketAddr == null)

@@ -200,9 +200,6 @@ public class TaskFrame : UIFrame
             return;
         else
             _sIsLoading = true;
-
-        if(GameApplication.sChatServerNotifier != null)
-            GameApplication.sChatServerNotifier.LoadTaskList();
     }
 
     private void LoadingTimeOut()
