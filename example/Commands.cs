@@ -11,7 +11,8 @@ using UnityEngine;
 ///   wait &lt;seconds&gt;          runs the game for that long (in real time, as the program does)
 ///   print                   prints the screen
 ///   quit                    quits the game
-/// A path is the slash-separated names of active objects from a root; a name may contain spaces.
+/// A path is the slash-separated names of active objects from a root; a name may contain spaces; name#N is the
+/// N-th active child of that name.
 /// </summary>
 public static class Commands
 {
@@ -78,12 +79,15 @@ public static class Commands
 		return null;
 	}
 
+	// A name may end in #N: the N-th active child of that name (rows of a list share one).
 	static GameObject Descend(GameObject go, string[] names, int index)
 	{
 		if (index == names.Length) return go;
+		int hash = names[index].LastIndexOf('#'), nth, seen = 0;
+		if (hash < 0 || !int.TryParse(names[index].Substring(hash + 1), out nth)) { hash = names[index].Length; nth = 0; }
 		foreach (Transform child in go.transform)
 		{
-			if (child.name != names[index] || !child.gameObject.activeSelf) continue;
+			if (child.name != names[index].Substring(0, hash) || !child.gameObject.activeSelf || (nth > 0 && ++seen != nth)) continue;
 			GameObject found = Descend(child.gameObject, names, index + 1);
 			if (found != null) return found;
 		}

@@ -46,6 +46,7 @@ public static class Scenes
 		          startGame : UISprite BoxCollider UIEventListener
 		          friendPanel : UISprite BoxCollider UIEventListener
 		          emailPanel : UISprite BoxCollider UIEventListener
+		            newMailHint : UISprite inactive spriteName="icon_new_mail"
 		          helpPanel : UISprite BoxCollider UIEventListener
 		          matchInfo : UISprite BoxCollider UIEventListener
 		        dailyBonus : UIPanel DailyBonusFrame inactive
@@ -56,6 +57,47 @@ public static class Scenes
 		          btn_close : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/dailyBonus:Dismiss"}
 		        obtainGoldAnim : UIPanel ObtainBonusAnim inactive panel=@"UI Root/Camera/Panel/Hall/obtainGoldAnim"
 		          goldDesc : UILabel
+		        mailController : MailController mailToReply=null mailIcon=@"UI Root/Camera/Panel/Hall/bottomBar/emailPanel" newMailHint=@"UI Root/Camera/Panel/Hall/bottomBar/emailPanel/newMailHint"
+		          mailPanel : UIPanel inactive
+		            tabs : SelectorWidget selectedItem=@"UI Root/Camera/Panel/Hall/mailController/mailPanel/tabs/tab_mails"
+		              tab_mails : BoxCollider SelectorItem isChange=true index=0 content=@"UI Root/Camera/Panel/Hall/mailController/mailPanel/listPage" onSelectTab=@"UI Root/Camera/Panel/Hall/mailController:OnSelectViewMailTab"
+		                title : UILabel text="Mails"
+		                sprite : UISprite
+		              tab_send : BoxCollider SelectorItem isChange=true index=1 content=@"UI Root/Camera/Panel/Hall/mailController/mailPanel/sendPage" onSelectTab=@"UI Root/Camera/Panel/Hall/mailController/mailPanel/sendPage:OnShowSendPage"
+		                title : UILabel text="Write"
+		                sprite : UISprite
+		            listPage
+		              mailContainer : UIGrid
+		              noMailHint : UILabel inactive text="You have no mail."
+		              mailViewer : MailViewPage inactive mailController=@"UI Root/Camera/Panel/Hall/mailController"
+		                senderAvatar : UITexture
+		                senderName : UILabel
+		                mailTitle : UILabel
+		                senderDate : UILabel
+		                senderTime : UILabel
+		                mailContent : UILabel
+		                mailGolds : UILabel
+		                acceptBtn : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/listPage/mailViewer:AcceptGolds"}
+		                replyBtn : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/listPage/mailViewer:Replay"}
+		                btn_back : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/listPage/mailViewer:BackToMailLIst"}
+		                btn_delete : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/listPage/mailViewer:DeleteMail"}
+		            sendPage : MailSendPage mailCtrl=@"UI Root/Camera/Panel/Hall/mailController"
+		              noReceiverHint : UILabel inactive text="Add a friend to write to."
+		              receiverInfo : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/sendPage:ShowReceiverChooser"}
+		                toAvatar : UITexture
+		                toName : UILabel
+		              receiverChooser inactive
+		                receiverList : UIGrid
+		                btn_close : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/sendPage:CloseReceiverChooser"}
+		              title : UIInput BoxCollider
+		                label : UILabel text="Title"
+		              content : UIInput BoxCollider
+		                label : UILabel text="Message"
+		              sendBtn : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController/mailPanel/sendPage:SendMail"}
+		              loading : WhirlyProgress
+		            loadingProgress : WhirlyProgress
+		            enditObj : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController:EditMails"}
+		            btn_close : UISprite BoxCollider UIButton onClick={@"UI Root/Camera/Panel/Hall/mailController:Dismiss"}
 		        rooms : RoomController roomWidgeList={@"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room1", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room2", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room3", @"UI Root/Camera/Panel/Hall/rooms/tradRoomList/room4"} bottomBar=@"UI Root/Camera/Panel/Hall/bottomBar"
 		          roomSelector : SelectorWidget switchStyle=Custom customSwitch=@"UI Root/Camera/Panel/Hall/rooms:DoSwitching" selectedItem=@"UI Root/Camera/Panel/Hall/rooms/roomSelector/traditional"
 		            traditional : BoxCollider SelectorItem isChange=true index=0

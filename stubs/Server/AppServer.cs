@@ -12,6 +12,7 @@
 //   /main/activity_rank.php              ranking boards (RankingFrame.LoadRankingData)
 //   /mobile/rateapp.php                  the rate code (RateFrame)
 //   /mobile/feedback_post (POST form)    a bug report (HelpFrame), kept with the player
+//   /main/friendlist.php, /main/mail.php, /request.php?ac=mailList   friends and mail (Social.cs)
 // Anything else is answered 404 and logged; later issues add the rest (user data, mail, friends, ranking,
 // bonuses, roulette, tasks, store, feedback) in Route.
 using System;
@@ -115,6 +116,8 @@ public class AppServer
                         return Bonus(query, player => Bonuses.Spin(player, Math.Max(1, Number(query["stones"]))));
                     case "level_bonus":
                         return Bonus(query, player => Bonuses.ClaimLevelBonus(player, query["level"]));
+                    case "mailList":
+                        return Bonus(query, Social.MailList);
                     default:
                         return null;
                 }
@@ -138,6 +141,24 @@ public class AppServer
                 return RateCode(query);
             case "/mobile/feedback_post":
                 return BugReport(query);
+            case "/main/friendlist.php":
+                switch (query["ac"])
+                {
+                    case "list": return Bonus(query, player => Social.FriendList(player, players));
+                    case "search": return Bonus(query, player => Social.Search(players.All(), query["item"]));
+                    case "addfriend": return Bonus(query, player => Social.AddFriend(player, players.FindByUid(query["uid"])));
+                    case "delinfriend": return Bonus(query, player => Social.DeleteFriend(player, query["uid"]));
+                    default: return null;
+                }
+            case "/main/mail.php":
+                switch (query["ac"])
+                {
+                    case "read": return Bonus(query, player => Social.ReadMail(player, query["pid"]));
+                    case "delete": return Bonus(query, player => Social.DeleteMails(player, query["pids"]));
+                    case "getgolds": return Bonus(query, player => Social.TakeGolds(player, query["pid"]));
+                    case "sendout": return Bonus(query, player => Social.SendMail(player, players.FindByUid(query["toid"]), query["title"], query["ps"]));
+                    default: return null;
+                }
             default:
                 return null;
         }
@@ -218,6 +239,7 @@ public class AppServer
             player.Stones = options.Stars;
             player.Level = options.Level;
             player.ShowCDKey = options.ShowCDKey;
+            Social.Welcome(player);
         }
         player.IsNew = false;
         long expires = (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalSeconds;

@@ -28,6 +28,9 @@ public class PlayerRecord
     public bool IsNew = true;   // until its first login has been answered
     public int RoomType;        // the room (type) of the game port's table the player sits at; 0: none
     public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
+    public string Sign = string.Empty;                              // the signature
+    public readonly List<string> Friends = new List<string>();      // the friends' player ids (Social.cs)
+    public readonly List<Mail> Mails = new List<Mail>();            // the mailbox (Social.cs)
 
     // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
     public DateTime DailyBonusDay;

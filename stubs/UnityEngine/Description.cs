@@ -498,7 +498,8 @@ namespace UnityEngine
         // @path:Method, a value that calls a method (NGUI's EventDelegate in a button's onClick): built by the
         // type's (MonoBehaviour target, string method) constructor, the target being the object's script that has it.
         // @path:Method(@arg, @arg:field): with the inspector's arguments (Parameter(Object obj, string field) items in
-        // its mParameters): the object at each path, as the method's parameter type asks, or that object's field.
+        // its mParameters): the object at each path, as the method's parameter type asks, or that object's (or its
+        // component's) field.
         object Call(string path, string method, Type type)
         {
             var go = FindPath(path);
@@ -519,6 +520,10 @@ namespace UnityEngine
                         string arg = PathOf(args[i].Substring(1));
                         int colon = arg.LastIndexOf(':');
                         var obj = colon > 0 ? Reference(arg.Substring(0, colon), typeof(GameObject)) : Reference(arg, m.GetParameters()[i].ParameterType);
+                        // a field the object lacks is its component's (e.g. an input's value)
+                        if (colon > 0 && Member.Find(typeof(GameObject), arg.Substring(colon + 1)) == null)
+                            foreach (var co in ((GameObject)obj).GetComponents<Component>())
+                                if (Member.Find(co.GetType(), arg.Substring(colon + 1)) != null) { obj = co; break; }
                         items.SetValue(Activator.CreateInstance(pt, obj, colon > 0 ? arg.Substring(colon + 1) : null), i);
                     }
                     Member.Find(type, "mParameters").Set(call, items);

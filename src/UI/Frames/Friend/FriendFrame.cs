@@ -248,7 +248,7 @@ public class FriendFrame : UIFrame
         
             if (searchLoading.IsShowing())
             {
-                searchLoading.Dismiss();
+                searchLoading.Dismiss(false);
             }
 
             Assertor.Assert(data != null);

@@ -203,7 +203,7 @@ public class MailController : MonoBehaviour
     private void ReBuildMailList()
     {
         if (loadingProgress.IsShowing())
-            loadingProgress.Dismiss();
+            loadingProgress.Dismiss(false);
         if (mailList.Count <= 0)
         {
             noMailHint.SetActive(true);
@@ -240,6 +240,7 @@ public class MailController : MonoBehaviour
             gameObject.SetActive(true);
         });
         _isShowingMailPanel = true;
+        MonoApplication.RegisteOnBackKeyListener(OnBackKey);
         if (mailList.Count <= 0)
         {
             loadingProgress.Show();
@@ -250,9 +251,15 @@ public class MailController : MonoBehaviour
             ReBuildMailList();
         }
     }
+    private bool OnBackKey()
+    {
+        Dismiss();
+        return false;
+    }
     public void Dismiss()
     {
         _isShowingMailPanel = false;
+        MonoApplication.UnregisteOnBackKeyListener(OnBackKey);
 		TweenPosition _tw = TweenPosition.Begin(gameObject, Common.Constants.COMMON_FRAME_ANIM_DURATION, _originPos);
 		_tw.method = UITweener.Method.EaseInOut;
         _tw.SetOnFinished(
@@ -260,7 +267,7 @@ public class MailController : MonoBehaviour
         {
             mailPanel.SetActive(false);
             if (loadingProgress.IsShowing())
-                loadingProgress.Dismiss();
+                loadingProgress.Dismiss(false);
         });
     }
     public void ShowUnReadIcon(bool show)
@@ -296,7 +303,7 @@ public class MailController : MonoBehaviour
                     item.MailInfo = mail;
                     mailViewer.MailItem = item;
                     if (loadingProgress.IsShowing())
-                        loadingProgress.Dismiss();
+                        loadingProgress.Dismiss(false);
                 }
             }), BGHttpRequest.RequestType.TEXT, false);
 
@@ -371,7 +378,7 @@ public class MailController : MonoBehaviour
                 }
             }), BGHttpRequest.RequestType.TEXT, false);
     }
-    private MailItem GetMailItemById(string mailId)
+    public MailItem GetMailItemById(string mailId)
     {
         foreach (MailItem m in mailItemList)
         {

@@ -45,7 +45,7 @@ public class MailSendPage : MonoBehaviour
             return;
         }
         if (loading.IsShowing())
-            loading.Dismiss();
+            loading.Dismiss(false);
         int childCount = receiverList.transform.childCount;
         for (int i = childCount - 1; i >= 0; i--)
         {
@@ -60,10 +60,11 @@ public class MailSendPage : MonoBehaviour
             toAvatar.mainTexture = mailCtrl.mailToReply.senderAvatar.mainTexture;
             toName.text = mailCtrl.mailToReply.MailInfo.senderNickName;
             curReceiverId = mailCtrl.mailToReply.MailInfo.senderId;
+            mailCtrl.mailToReply = null;
         }
         if (PlayerManager.friendList.Count <= 0)
         {
-            ShowNoReceiverHint(true);
+            ShowNoReceiverHint(string.IsNullOrEmpty(curReceiverId));
             return;
         }
         Object obj = Resources.Load("Prefabs/Panels/Email/MailSenderItem");

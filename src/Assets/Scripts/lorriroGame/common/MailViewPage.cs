@@ -4,6 +4,7 @@ using System.Collections;
 public class MailViewPage : MonoBehaviour
 {
     private MailItem _mailItem;
+    private string _mailId; // the mail shown: the list's poll may give its item another mail
     public MailController mailController;
     public UITexture senderAvatar;
     public UILabel senderName;
@@ -22,6 +23,7 @@ public class MailViewPage : MonoBehaviour
             _mailItem = value;
             if (_mailItem != null)
             {
+                _mailId = _mailItem.MailInfo.mailId;
                 senderAvatar.mainTexture = _mailItem.senderAvatar.mainTexture;
                 senderName.text = _mailItem.senderName.text;
                 mailTitle.text = _mailItem.mailTitle.text;
@@ -43,13 +45,13 @@ public class MailViewPage : MonoBehaviour
     }
     public void DeleteMail()
     {
-        mailController.DeleteMail(_mailItem);
+        mailController.DeleteMail(mailController.GetMailItemById(_mailId));
         mailController.ViewMailList();
     }
     public void AcceptGolds()
     {
         string acceptGoldUrl = MailController.GetActionUrl(MailController.EmailAction.AC_ACCEPT_GOLD, 
-            "pid=" + _mailItem.MailInfo.mailId);
+            "pid=" + _mailId);
         GameUtils.ExecQuery(acceptGoldUrl, new HttpRequestCallBack((System.Object data) =>
         {
             Log.Debug("On Get Gold From Email:" + data.ToString());
@@ -86,6 +88,6 @@ public class MailViewPage : MonoBehaviour
 
     public void Replay()
     {
-        mailController.ReplyMail(_mailItem.MailInfo.mailId);
+        mailController.ReplyMail(_mailId);
     }
 }
