@@ -143,6 +143,8 @@ public class FriendTests
             Assert.Equal(UIButtonColor.State.Disabled, Game.Find(View + "addBtn").GetComponent<UIButton>().state);
             Assert.Contains(asha.Uid, Me(server).Friends);
             Assert.Contains(PlayerManager.friendList, f => f.Uid == asha.Uid);
+            Host.Frames(300);   // the toast's time runs out
+            Assert.Null(Game.Find("UI Root/Camera/Toast(Clone)"));
         }
     }
 }

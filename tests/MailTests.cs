@@ -187,6 +187,8 @@ public class MailTests
             Game.Run("click " + Send + "sendBtn");
             Assert.True(Game.Shows("UI Root/Camera/Toast(Clone)"));
             Assert.Equal(Localization.Get("mail_send_failed_without_title"), Game.Label("UI Root/Camera/Toast(Clone)/contentLabel"));
+            Host.Frames(500);   // the toast's time runs out
+            Assert.Null(Game.Find("UI Root/Camera/Toast(Clone)"));
 
             Game.Run("type " + Send + "title = No content");
             Game.Run("type " + Send + "content = ");
