@@ -23,7 +23,8 @@ public class ThreadHelper
             {
                 if (!_canStopAfterFinishQueue)
                 {
-                    _thread.Suspend();
+                    // waits for AddWorkItem's pulse (a Suspend here would miss an item queued meanwhile)
+                    lock (_workQueue) { if (_workQueue.Count == 0) Monitor.Wait(_workQueue); }
                 }
                 else
                 {
@@ -34,7 +35,8 @@ public class ThreadHelper
 
             if (_workQueue.Count > 0)
             {
-                WorkItem item = (WorkItem)_workQueue.Dequeue();
+                WorkItem item;
+                lock (_workQueue) item = (WorkItem)_workQueue.Dequeue();
                 item.Run();
             }
         }
@@ -72,15 +74,11 @@ public class ThreadHelper
             return;
         }
 
-        _workQueue.Enqueue(workItem);
+        lock (_workQueue) { _workQueue.Enqueue(workItem); Monitor.Pulse(_workQueue); }
 
         if (_thread.ThreadState == ThreadState.Unstarted)
         {
             _thread.Start();
-        }
-        else if (_thread.ThreadState == ThreadState.Suspended)
-        {
-            _thread.Resume();
         }
     }
 }

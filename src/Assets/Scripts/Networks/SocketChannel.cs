@@ -155,7 +155,8 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 				{
 					if (!_canStopAfterFinishQueue)
 					{
-						_thread.Suspend();
+						// waits for AddWorkItem's pulse (a Suspend here would miss an item queued meanwhile)
+						lock (_workQueue) { if (_workQueue.Count == 0) Monitor.Wait(_workQueue); }
 					}
 					else
 					{
@@ -166,7 +167,8 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 				}
 				if (_workQueue.Count > 0)
 				{
-					WorkItem workItem = (WorkItem)_workQueue.Dequeue();
+					WorkItem workItem;
+					lock (_workQueue) workItem = (WorkItem)_workQueue.Dequeue();
 					workItem.Run();
 				}
 			}
@@ -214,14 +216,10 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 				Log.Error("Thread should be Stoped, You can not add more WorkItem");
 				return;
 			}
-			_workQueue.Enqueue(workItem);
+			lock (_workQueue) { _workQueue.Enqueue(workItem); Monitor.Pulse(_workQueue); }
 			if (_thread.ThreadState == ThreadState.Unstarted)
 			{
 				_thread.Start();
-			}
-			else if (_thread.ThreadState == ThreadState.Suspended)
-			{
-				_thread.Resume();
 			}
 		}
 	}
