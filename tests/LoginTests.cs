@@ -41,7 +41,9 @@ public class LoginTests
             Host.Frames(30);
             Game.Run("click UI Root/Camera/Panel/AlertDialog(Clone)/Dialog/btn_positive");
             Assert.True(Game.Until(() => Host.quit));
+            // the program would end here: the next test starts it again
             Host.quit = false;
+            MonoApplication.IsApplicationRunning = true;
         }
     }
 
