@@ -118,7 +118,7 @@ public class UserInfoTests
             Assert.NotNull(Game.Find(Chooser + "avatar1/selectionIndicator"));
             Click(Chooser + "btn_cancel");
             Assert.Null(Game.Find(Chooser + "btn_cancel"));
-            Assert.Equal("64x64", Texture(Profile + "userAvatar"));
+            Assert.True(Game.Until(() => Texture(Profile + "userAvatar") == "64x64"));
             Assert.Null(Me(server).Avatar);
 
             Click(Profile + "avatarChangebtn");
