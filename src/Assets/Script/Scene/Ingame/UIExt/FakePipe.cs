@@ -4,9 +4,9 @@ using System.Threading;
 
 // An in-process stand-in for named pipes, joining the offline LocalGameServer to OfflineGameProxy.
 // A ServerPipe is found by its name; a ClientPipe of that name connects to it. Messages keep their
-// bounds: each Read returns what one Write of the other side gave. Read blocks until a message comes,
-// and returns null once the pipe is closed (a client also when its server closes, after the messages
-// already sent).
+// bounds: each Read returns what one Write of the other side gave. Read blocks until a message comes;
+// a server's Read returns null once it is closed, a client's, once it or its server is closed (after the
+// messages already sent), blocks until its reader is aborted (OfflineGameProxy reads until Disconnect).
 namespace FakePipe
 {
     // A blocking queue of whole messages.
@@ -228,7 +228,7 @@ namespace FakePipe
         }
 
         /// <summary>
-        /// The next message from the server. Blocks; returns null once this pipe or its server is closed.
+        /// The next message from the server. Blocks; once this pipe or its server is closed, until the reader is aborted.
         /// </summary>
         public byte[] Read()
         {
@@ -237,7 +237,12 @@ namespace FakePipe
             {
                 queue = _fromServer;
             }
-            return queue.Take();
+            byte[] message = queue.Take();
+            if (message == null)
+            {
+                Thread.Sleep(Timeout.Infinite);
+            }
+            return message;
         }
 
         /// <summary>

@@ -31,6 +31,8 @@ public class LocalGameServer
     LSPlayer _user;
     LSNpc[] _localNPCs;
     int rNameIndex = 0;
+    Random _random = new Random();
+    ArrayList _deck;
 
     private LocalGameServer()
     {
@@ -109,26 +111,34 @@ public class LocalGameServer
             string[] userInfo = param.Split('|');
 
             _user = new LSPlayer();
-            _user.playerInfo.uid = int.Parse(userInfo[0]);
-            _user.playerInfo.sex = userInfo[1];
-            _user.playerInfo.allGolds = long.Parse(userInfo[2]);
-            _user.playerInfo.username = userInfo[13];
+            // LoadingScene sends key|1|game id|room id|room index|0: the key is the logged-in player's
+            Player me = PlayerManager.PlayerInfo;
+            _user.playerInfo.uid = int.Parse(me.Uid);
+            _user.playerInfo.sex = me.Sex;
+            _user.playerInfo.allGolds = me.Golds;
+            _user.playerInfo.username = me.Username;
 
             //注入房间信息
-            CreateRoom(userInfo[16]);
+            CreateRoom(userInfo[3]);
             //构造响应：
             //消息名称：游戏房间的状态信息
             Hashtable roomState = new Hashtable();
             roomState.Add("result", (int)0);
-            roomState.Add("rid", 1);   
+            roomState.Add("rid", _curRoom.roomId);   
             
             SendData(134230785, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
             //游戏状态信息
             //发牌后，返回敲定的庄座位
-            roomState.Add("state", (int)1);
-            roomState.Add("banker_seat", "3");
+            Hashtable room = new Hashtable();
+            room.Add("roomId", _curRoom.roomId);
+            room.Add("baseAnte", _curRoom.blind);
+            Hashtable game = new Hashtable();
+            game.Add("gameState", (int)1);
+            game.Add("boss", "3");
+            roomState.Add("room", room);
+            roomState.Add("game", game);
             SendData(134230786, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
@@ -143,10 +153,11 @@ public class LocalGameServer
             
             //玩家自己的座位：客户端需要根据自己的座位对玩家进行排位
             _user.playerInfo.seat = 0;
+            _user.playerInfo.golds = me.Golds;
+            userInfos.Add(_user.playerInfo);
 
             //对座位进行一次随机
-            Random ran = new Random();  
-            int randomOffset = ran.Next(0, 4);
+            int randomOffset = _random.Next(0, 4);
 
             _user.playerInfo.seat = ReSeatPlayers(_user.playerInfo.seat, randomOffset);
             foreach (LSNpc robot in _localNPCs)
@@ -155,13 +166,8 @@ public class LocalGameServer
             }
 
             //seet end;
-            roomState.Add("seat", _user.playerInfo.seat);
-            roomState.Add("goldsInGame", _user.playerInfo.golds);
-            roomState.Add("others", MiniJSON.jsonEncode(userInfos));
-
             //服务器返回：入座
-            SendData(134230787, MiniJsonExtensions.toJson(roomState));
-            roomState.Clear();
+            SendData(134230787, MiniJSON.jsonEncode(userInfos));
             
             Thread.Sleep(2000);
 
@@ -185,6 +191,11 @@ public class LocalGameServer
     void StartGame()
     {
         ArrayList playersCards = new ArrayList();
+        _deck = new ArrayList();
+        for (int card = 0; card < 52; card++)
+        {
+            _deck.Add(card / 13 * 16 + card % 13 + 1);
+        }
 
         //自己的
         Hashtable seatCard = new Hashtable();
@@ -253,9 +264,7 @@ public class LocalGameServer
 
     long RandomRobotGolds()
     {
-        Random random = new Random();
-
-        return 10000 * random.Next(1,10);
+        return 10000 * _random.Next(1,10);
     }
 
     int ReSeatPlayers(int seat,int offset)
@@ -276,8 +285,8 @@ public class LocalGameServer
 
     int ChooseBanker()
     {
-        Random rand = new Random();
-        int index = rand.Next(0, _localNPCs.Length - 1);
+        Random rand = _random;
+        int index = rand.Next(0, _localNPCs.Length);
 
         LSNpc npc = _localNPCs[index];
 
@@ -291,15 +300,14 @@ public class LocalGameServer
 
     ArrayList GetCards()
     {
-        Random r = new Random();
         ArrayList cards = new ArrayList();
 
         for (int index = 0; index < 3; index++)
         {
-            //生成卡牌值:colar type + number
-            int colorType = r.Next(0, 3);
-            int random = r.Next(1, 13);
-            cards.Add(colorType * 16 + random);
+            //生成卡牌值:colar type + number, drawn from the deck
+            int random = _random.Next(0, _deck.Count);
+            cards.Add(_deck[random]);
+            _deck.RemoveAt(random);
         }
 
         return cards;

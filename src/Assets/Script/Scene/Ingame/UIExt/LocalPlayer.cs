@@ -31,20 +31,20 @@ public class LSPlayerInfo : DependencyBean
     public int seat
     {
         get{
-            return GET<int>("seat", 0);
+            return GET<int>("pos", 0);
         }
         set{
-            SET("seat", value);
+            SET("pos", value);
         }
     }
 
     public long golds
     {
         get{
-             return long.Parse(GET<int>("goldInGame", 0).ToString());
+             return long.Parse(GET<int>("nCoins", 0).ToString());
         }
         set{
-            SET("goldInGame", value);
+            SET("nCoins", value);
         }
     }
 
@@ -52,10 +52,10 @@ public class LSPlayerInfo : DependencyBean
     public string username
     {
         get{
-            return GET<string>("username", string.Empty);
+            return GET<string>("un", string.Empty);
         }
         set{
-            SET("username", value);
+            SET("un", value);
         }
     }
 
@@ -82,10 +82,10 @@ public class LSPlayerInfo : DependencyBean
     public string sex
     {
         get{
-            return GET<string>("sex", "m");
+            return GET<string>("csex", "m");
         }
         set{
-            SET("sex", value);
+            SET("csex", value);
         }
     }
    
