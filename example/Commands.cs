@@ -11,6 +11,7 @@ using UnityEngine;
 ///   wait &lt;seconds&gt;          runs the game for that long (in real time, as the program does)
 ///   print                   prints the screen
 ///   quit                    quits the game
+///   offline &lt;room id&gt;       enters that room of the offline table (see Offline)
 /// A path is the slash-separated names of active objects from a root; a name may contain spaces; name#N is the
 /// N-th active child of that name.
 /// </summary>
@@ -46,6 +47,9 @@ public static class Commands
 				break;
 			case "quit":
 				Application.Quit();
+				break;
+			case "offline":
+				Offline.Run(rest);
 				break;
 			default:
 				Console.Out.WriteLine("unknown command: " + line.Trim() + " (click, type, slide, back, wait, print, quit)");
