@@ -14,7 +14,8 @@ public class UserInfoTests
         StandInServer server = Game.Start(options);
         Game.Run("click " + Game.LoginPanel + "/btn_guest");
         Assert.True(Game.InHall());
-        Host.Frames(10);
+        // the profile shows the avatar the hall has downloaded by then
+        Assert.True(Game.Until(() => Game.Find(Header + "playweAvatar").GetComponent<UITexture>().mainTexture != null));
         Game.Run("click " + Game.Hall + "/bottomBar/userInfo");
         Assert.True(Game.Shows(Profile + "btn_close"));
         Host.Frames(5);
@@ -118,7 +119,7 @@ public class UserInfoTests
             Assert.NotNull(Game.Find(Chooser + "avatar1/selectionIndicator"));
             Click(Chooser + "btn_cancel");
             Assert.Null(Game.Find(Chooser + "btn_cancel"));
-            Assert.True(Game.Until(() => Texture(Profile + "userAvatar") == "64x64"));
+            Assert.Equal("64x64", Texture(Profile + "userAvatar"));
             Assert.Null(Me(server).Avatar);
 
             Click(Profile + "avatarChangebtn");
