@@ -91,13 +91,105 @@ public static class Scenes
 		      Loading : LoadingScene
 		""";
 
-	public const string GameScene = """
+	// The table: seat0 is the player's own, seat1..seat4 the others clockwise (the same seat, five times).
+	const string G = "\"UI Root/Camera/Panel/Game";
+	const string Seat = """
+		      seatN : InGamePlayerWidget bettor=(bettorStub=@S/jettons/stub", jettonsPool=@S/jettons/pool") playerInfoWidget=(playerName=@S/name", playerGolds=@S/golds") cardsSet=@S/cards" anteCounter=@S/bet/anteCounter" actMessager=@S/hint" actionObj=@S/action" actionLabel=@S/action/label" bankerIndicator=@S/banker" cardIndicator=@S/badge"
+		        name : UILabel AutoScrollingLabel
+		        golds : UILabel AutoScrollingLabel
+		        banker : UISprite spriteName="icon_banker" inactive
+		        badge : UISprite inactive
+		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal") checkedCards=(cardsContainer=@S/cards/checked") takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D"
+		          normal
+		            c0 : UISprite
+		            c1 : UISprite
+		            c2 : UISprite
+		          checked
+		            c0 : UISprite
+		            c1 : UISprite
+		            c2 : UISprite
+		          takenHands inactive
+		          showHands inactive
+		          pokerType : UISprite inactive
+		          camera3D : Camera inactive
+		        jettons
+		          stub : UISprite inactive
+		          pool : UIWidget width=120 height=60
+		        bet inactive
+		          anteCounter : UILabel
+		        action inactive
+		          label : UILabel
+		        hint : UILabel inactive
+		        prop : GameProp UIButton
+
+		""";
+
+	static string Seats()
+	{
+		string seats = "";
+		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("@S/", "@" + G + "/seat" + i + "/");
+		return seats;
+	}
+
+	public static readonly string GameScene = """
 		"UI Root" : UIRoot
 		  Camera : Camera UICamera
 		    Panel : UIPanel tag="RootPanel"
-		      Game : InGameScreen playerWidgets=[5]
+		      Game : InGameScreen playerWidgets={@G/seat0", @G/seat1", @G/seat2", @G/seat3", @G/seat4"} dealer=@G/Dealer" showCardBtn=@G/btn_see" requestCompare=@G/requestCompare"
+		""".Replace("@G/", "@" + G + "/") + "\n" + Seats() + """
+		      Dealer : Dealer anteCounter=@G/Dealer/pot/anteCounter" chipsCount=@G/Dealer/pot/chipsCount" chipsBG=@G/Dealer/pot/chipsBG" bezierAnchors=[5] shuffleAnim=@G/Dealer/shuffle" ticker=@G/Dealer/ticker" gameCountDown=@G/Dealer/countdown" compareAnim=@G/Dealer/compare" winAnim=@G/Dealer/winAnim" winPokerType=@G/Dealer/winPokerType" winJackPot=@G/Dealer/winJackPot" actionHint=(gameObject=@G/Dealer/actionHint", content=@G/Dealer/actionHint/content") flyChips=@G/Dealer/flyChips" broadcaster=@G/Dealer/broadcaster" allinObj=@G/Dealer/allin"
+		        broadcaster : UILabel inactive
+		        pot inactive
+		          anteCounter : TicketDigits
+		          chipsCount : UILabel
+		          chipsBG : UISprite
+		        flyChips : UILabel inactive
+		        allin inactive
+		        shuffle : ShuffleAnim dealer=@G/Dealer" cardsHeap=@G/Dealer/shuffle/heap" cardProto=@G/Dealer/shuffle/card"
+		          heap : UISprite inactive
+		          card : UISprite spriteName="poker_unknow" inactive
+		        ticker : GameTicker ticketSprite=@G/Dealer/ticker/time" inactive
+		          time : UISprite
+		        countdown : GameStartCountDown countNum=@G/Dealer/countdown/seconds" inactive
+		          seconds : UILabel
+		        compare : UIPanel CompAnim defeatEffect=@G/Dealer/compare/effect" toPlayer=@G/Dealer/compare/toPlayer" inactive
+		          fromPlayer : UITexture Animation
+		          toPlayer : UIGrid Animation
+		            p1 : UITexture
+		            p2 : UITexture
+		            p3 : UITexture
+		            p4 : UITexture
+		          effect : UISprite CardEffect framesPerSecond=10 atlas=res:Atlas/CompEffects
+		          movingRays : MovingRays maxRays=1
+		        winAnim inactive
+		          Inner_light : UISprite
+		          Outer_light : UISprite
+		          border : UISprite
+		          Win_Num : UILabel
+		        winPokerType : UITexture inactive
+		        winJackPot inactive
+		          Jackpot_num : UILabel
+		          JackpotMiddlePos
+		        actionHint inactive
+		          content : UILabel
+		      requestCompare : RequestCompare inactive
+		      btn_see : UISprite BoxCollider UIButton onClick={@G:MiddleDoubleClickToCheckCard"} inactive
+		        Label : UILabel text="SEE"
+		      chips : ShowChipsManager minusChipsObj=@G/chips/minus" addChipsObj=@G/chips/add" chipsNumLabel=@G/chips/stake"
+		        minus : UISprite BoxCollider UIButton onClick={@G/chips:MinusChipsClick"}
+		          Label : UILabel text="-"
+		        stake : UILabel
+		        add : UISprite BoxCollider UIButton onClick={@G/chips:AddChipsClick"}
+		          Label : UILabel text="+"
+		      OptButtons
+		        btn_chaal : UISprite BoxCollider OptButton action=ACT_CALL
+		          Label : UILabel text="BLIND"
+		        btn_show : UISprite BoxCollider OptButton action=ACT_COMPARE
+		          Label : UILabel text="SIDE SHOW"
+		        btn_pack : UISprite BoxCollider OptButton action=ACT_FOLD
+		          Label : UILabel text="PACK"
 		      Jackpot : JackpotPercentAnimation
-		""";
+		""".Replace("@G", "@" + G);
 
 	public static void Register()
 	{

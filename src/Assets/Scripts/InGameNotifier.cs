@@ -189,6 +189,8 @@ public class InGameNotifier {
 
             long baseAnte = long.Parse(GameUtils.GetJsonStringSafely (param0, "baseAnte", string.Empty));
             InGameScreen.baseAnte = baseAnte;
+            InGameScreen.blindMaxAnte = GameUtils.GetJsonLongSafely (param0, "blindMaxAnte");
+            InGameScreen.potMaxAnte = GameUtils.GetJsonLongSafely (param0, "potMaxAnte");
 
             Hashtable param1 = args [1] as Hashtable;
             _serverGameState = (GameState)GameUtils.GetJsonIntSafely(param1, "gameState", 0);
@@ -473,7 +475,7 @@ public class InGameNotifier {
 				if (itemCards != null)
 					PokerCache[item.Player] = (string[]) itemCards.Clone();
 
-                if ((item.State & InGamePlayerWidget.PState.LOST) > 0) {
+                if ((item.State & InGamePlayerWidget.PState.WIN) > 0) {
                     loser = item.Player;
                 }
             }

@@ -168,6 +168,7 @@ public class LoadingScene : MonoBehaviour
     {
         intance = this;
         GameApplication.SetCurScene("LoadingScene");
+        MonoApplication.RegisteOnBackKeyListener(OnBackKey);
         mState = LoadingState.STATE_IDEL;
 
         //Register State_Switch event.
@@ -305,6 +306,12 @@ public class LoadingScene : MonoBehaviour
         LoginManager.intance.ReLoadPkey();
     }
 
+    bool OnBackKey()
+    {
+        CancleLoading();
+        return false;
+    }
+
     void OnEnterRoom(int tag, object[] args)
     {
         if (tag != 0) return;
@@ -374,7 +381,7 @@ public class LoadingScene : MonoBehaviour
                 else
                 {
                     AlertDialogBuilder.Builde(transform).SetContent(string.Format(Localization.Localize("enter_room_failed"), (int)result))
-                        .SetNegativeButton(true, Localization.Localize("btn_ok"), null).SetPositiveButton(false, null).Show();
+                        .SetNegativeButton(true, Localization.Localize("btn_ok"), delegate { LoadingScene.result = (int)result; }).SetPositiveButton(false, null).Show();
                 }
                 GameApplication.sGameProxy.Disconnect();
             }
@@ -392,6 +399,7 @@ public class LoadingScene : MonoBehaviour
     void OnDestroy()
     {
         Log.Error("LoadSecene => OnDestroy()");
+        MonoApplication.UnregisteOnBackKeyListener(OnBackKey);
         //Unregiste EnterRoom event handler.
         string nextScene = GameApplication.LoadingScene;
         if ("GameScene".Equals(nextScene))

@@ -30,6 +30,7 @@ public class GameTicker : MonoBehaviour
         }
         ticketSprite.spriteName = TICKET_SPRITE_NORMAL;
         _duration = duration;
+        timeOutDelegate = onTimeOut;
         _factor = 0;
         _startTicking = true;
 	}

@@ -333,7 +333,7 @@ public class InGameScreen : MonoBehaviour
 
     public void MiddleDoubleClickToCheckCard()
     {
-        InGamePlayerWidget player = playerWidgets[(int)InGamePlayerWidget.PDirection.BOTTOM_CENTER];
+        InGamePlayerWidget player = playerWidgets[_gameNotifier.UserMeLocalSeat];
         if (!player.HasCheckedCard)
         {
             PlaceTableAction(OptButton.Action.ACT_CHECK);
@@ -406,7 +406,7 @@ public class InGameScreen : MonoBehaviour
                         break;
 
                     case GameState.GS_DEAL:
-                        if ((_gState | State.STATE_GAME_END) > 0 && (_gState | State.DONE) <= 0)
+                        if ((_gState & State.STATE_GAME_END) > 0 && (_gState & State.DONE) <= 0)
                         {
                             base.CancelInvoke("DelayCleanGameState");
                             JettonPond.StopPouringIfNeed();
@@ -1033,7 +1033,7 @@ public class InGameScreen : MonoBehaviour
                         if (data != null)
                         {
                             int turn = GameUtils.GetJsonIntSafely(data, "turn");
-                            if (_gameNotifier.GetPlayerLocalSeat(turn) == (int)InGamePlayerWidget.PDirection.BOTTOM_CENTER)
+                            if (_gameNotifier.GetPlayerLocalSeat(turn) == _gameNotifier.UserMeLocalSeat)
                             {
                                 FrameDelayCall.AddTime(delegate
                                 {
@@ -1614,7 +1614,7 @@ public class InGameScreen : MonoBehaviour
         _canOperate = false;
 		string content = string.Empty;
         string actionStr = ((int)action).ToString().PadLeft(4, '0');
-        InGamePlayerWidget player = playerWidgets[(int)InGamePlayerWidget.PDirection.BOTTOM_CENTER];
+        InGamePlayerWidget player = playerWidgets[_gameNotifier.UserMeLocalSeat];
         if (player == null || !player.IsPlaying)
         {
             Log.Error("Player is not in game.");
@@ -1758,7 +1758,7 @@ public class InGameScreen : MonoBehaviour
         long result = Math.Max(ante, _refAnte);
         if (!_hasAllIn)
         {
-            result = Math.Min(result, playerWidgets[(int)InGamePlayerWidget.PDirection.BOTTOM_CENTER].HasCheckedCard ? _maxAnte * 2 : _maxAnte);
+            result = Math.Min(result, playerWidgets[_gameNotifier.UserMeLocalSeat].HasCheckedCard ? _maxAnte * 2 : _maxAnte);
         }
         return result;
     }
@@ -1808,7 +1808,7 @@ public class InGameScreen : MonoBehaviour
 
     public void LeaveGame(bool forceToLeave = false)
     {
-        if (playerWidgets[(int)InGamePlayerWidget.PDirection.BOTTOM_CENTER].IsPlaying)
+        if (playerWidgets[_gameNotifier.UserMeLocalSeat].IsPlaying)
         {
             if (!forceToLeave)
             {
