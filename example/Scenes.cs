@@ -88,18 +88,30 @@ public static class Scenes
 		"Loading Root" : UIRoot
 		  Camera : Camera UICamera
 		    Panel : UIPanel
-		      Loading : LoadingScene
+		      Loading : LoadingScene loading=@"Loading Root/Camera/Panel/Loading/loading" picWall=(gameObject=@"Loading Root/Camera/Panel/Loading/picWall", pic=@"Loading Root/Camera/Panel/Loading/picWall/pic", name=@"Loading Root/Camera/Panel/Loading/picWall/name", golds=@"Loading Root/Camera/Panel/Loading/picWall/golds") reconnHint=@"Loading Root/Camera/Panel/Loading/reconnHint"
+		        loading : UIPanel TipsLoading degreeLabel=@"Loading Root/Camera/Panel/Loading/loading/degree"
+		          degree : UILabel
+		        picWall inactive
+		          pic : UITexture
+		          name : UILabel
+		          golds : UILabel
+		        reconnHint : UILabel inactive
 		""";
 
 	// The table: seat0 is the player's own, seat1..seat4 the others clockwise (the same seat, five times).
-	const string G = "\"UI Root/Camera/Panel/Game";
+	const string G = "\"UI Root/Camera/Panel";
 	const string Seat = """
-		      seatN : InGamePlayerWidget bettor=(bettorStub=@S/jettons/stub", jettonsPool=@S/jettons/pool") playerInfoWidget=(playerName=@S/name", playerGolds=@S/golds") cardsSet=@S/cards" anteCounter=@S/bet/anteCounter" actMessager=@S/hint" actionObj=@S/action" actionLabel=@S/action/label" bankerIndicator=@S/banker" cardIndicator=@S/badge"
+		      seatN : InGamePlayerWidget bettor=(bettorStub=@S/jettons/stub", jettonsPool=@S/jettons/pool") playerInfoWidget=(parent=@S/name", playerName=@S/name", playerGolds=@S/golds", playerPic=@S/avatar", vipIndicator=@S/vip", lucky=@S/lucky", bad_lucky=@S/bad_lucky") cardsSet=@S/cards" anteCounter=@S/bet/anteCounter" actMessager=@S/hint" actionObj=@S/action" actionLabel=@S/action/label" bankerIndicator=@S/banker" cardIndicator=@S/badge" chatBox=@S/chat" callChips=@S/callChips" disableShadow=@S/shadow"
 		        name : UILabel AutoScrollingLabel
 		        golds : UILabel AutoScrollingLabel
+		        avatar : UITexture
+		        vip : UISprite inactive
+		        lucky : UILabel inactive
+		        bad_lucky : UILabel inactive
 		        banker : UISprite spriteName="icon_banker" inactive
 		        badge : UISprite inactive
-		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal") checkedCards=(cardsContainer=@S/cards/checked") takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D"
+		        shadow inactive
+		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal", cardsArray={@S/cards/normal/c0", @S/cards/normal/c1", @S/cards/normal/c2"}) checkedCards=(cardsContainer=@S/cards/checked", cardsArray={@S/cards/checked/c0", @S/cards/checked/c1", @S/cards/checked/c2"}) takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D"
 		          normal
 		            c0 : UISprite
 		            c1 : UISprite
@@ -120,7 +132,9 @@ public static class Scenes
 		        action inactive
 		          label : UILabel
 		        hint : UILabel inactive
-		        prop : GameProp UIButton
+		        chat : UILabel inactive
+		        callChips : UILabel inactive
+		        prop : GameProp UIButton inactive
 
 		""";
 
@@ -137,14 +151,32 @@ public static class Scenes
 		    Panel : UIPanel tag="RootPanel"
 		      Game : InGameScreen playerWidgets={@G/seat0", @G/seat1", @G/seat2", @G/seat3", @G/seat4"} dealer=@G/Dealer" showCardBtn=@G/btn_see" requestCompare=@G/requestCompare"
 		""".Replace("@G/", "@" + G + "/") + "\n" + Seats() + """
-		      Dealer : Dealer anteCounter=@G/Dealer/pot/anteCounter" chipsCount=@G/Dealer/pot/chipsCount" chipsBG=@G/Dealer/pot/chipsBG" bezierAnchors=[5] shuffleAnim=@G/Dealer/shuffle" ticker=@G/Dealer/ticker" gameCountDown=@G/Dealer/countdown" compareAnim=@G/Dealer/compare" winAnim=@G/Dealer/winAnim" winPokerType=@G/Dealer/winPokerType" winJackPot=@G/Dealer/winJackPot" actionHint=(gameObject=@G/Dealer/actionHint", content=@G/Dealer/actionHint/content") flyChips=@G/Dealer/flyChips" broadcaster=@G/Dealer/broadcaster" allinObj=@G/Dealer/allin"
+		      Dealer : Dealer anteCounter=@G/Dealer/pot/anteCounter" chipsCount=@G/Dealer/pot/chipsCount" chipsBG=@G/Dealer/pot/chipsBG" bezierAnchors={@G/Dealer/anchors/a0", @G/Dealer/anchors/a1", @G/Dealer/anchors/a2", @G/Dealer/anchors/a3", @G/Dealer/anchors/a4"} spot=@G/Dealer/spot" pokerRecorder=@G/Dealer/pokerRecorder" iconAll=@G/Dealer/allin/all" iconIn=@G/Dealer/allin/in" shuffleAnim=@G/Dealer/shuffle" ticker=@G/Dealer/ticker" gameCountDown=@G/Dealer/countdown" compareAnim=@G/Dealer/compare" winAnim=@G/Dealer/winAnim" winPokerType=@G/Dealer/winPokerType" winJackPot=@G/Dealer/winJackPot" actionHint=(gameObject=@G/Dealer/actionHint", content=@G/Dealer/actionHint/content") flyChips=@G/Dealer/flyChips" broadcaster=@G/Dealer/broadcaster" allinObj=@G/Dealer/allin" bAnteLabel=@G/Dealer/limits/boot" mAnteLabel=@G/Dealer/limits/blindLimit" potLimitLabel=@G/Dealer/limits/potLimit" tableName=@G/Dealer/limits/boot" msgPerson=@G/Dealer/board/from" boardContent=@G/Dealer/board/content" jackpotLabel=@G/Dealer/jackpot"
 		        broadcaster : UILabel inactive
+		        limits
+		          boot : UILabel
+		          blindLimit : UILabel
+		          potLimit : UILabel
+		        board
+		          from : UILabel
+		          content : UILabel
+		        jackpot : UILabel inactive
 		        pot inactive
 		          anteCounter : TicketDigits
 		          chipsCount : UILabel
 		          chipsBG : UISprite
 		        flyChips : UILabel inactive
 		        allin inactive
+		          all
+		          in
+		        anchors inactive
+		          a0
+		          a1
+		          a2
+		          a3
+		          a4
+		        spot inactive
+		        pokerRecorder : PokerRecorder inactive
 		        shuffle : ShuffleAnim dealer=@G/Dealer" cardsHeap=@G/Dealer/shuffle/heap" cardProto=@G/Dealer/shuffle/card"
 		          heap : UISprite inactive
 		          card : UISprite spriteName="poker_unknow" inactive
@@ -173,7 +205,7 @@ public static class Scenes
 		        actionHint inactive
 		          content : UILabel
 		      requestCompare : RequestCompare inactive
-		      btn_see : UISprite BoxCollider UIButton onClick={@G:MiddleDoubleClickToCheckCard"} inactive
+		      btn_see : UISprite BoxCollider UIButton onClick={@G/Game:MiddleDoubleClickToCheckCard"} inactive
 		        Label : UILabel text="SEE"
 		      chips : ShowChipsManager minusChipsObj=@G/chips/minus" addChipsObj=@G/chips/add" chipsNumLabel=@G/chips/stake"
 		        minus : UISprite BoxCollider UIButton onClick={@G/chips:MinusChipsClick"}

@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The screen as text: each active object on a line, indented under its parent, with its label text, sprite
-/// name, texture size, input value, toggle value and slider value where it has them; "(click)" marks what a
-/// tap reaches.
+/// name, texture size, input value, toggle value and slider value where it has them, a table's hand type and
+/// the time left on its turn; "(click)" marks what a tap reaches.
 /// </summary>
 public static class ScreenText
 {
@@ -45,6 +45,10 @@ public static class ScreenText
 		if (toggle != null) sb.Append(" toggle=").Append(toggle.value ? "on" : "off");
 		ToggleButton toggleButton = go.GetComponent<ToggleButton>();
 		if (toggleButton != null) sb.Append(" toggle=").Append(toggleButton.state == ToggleButton.State.ON ? "on" : "off");
+		CardsWidget cards = go.GetComponent<CardsWidget>();
+		if (cards != null && cards.PokerType != CardsWidget.PokerTypes.TYPE_NONE) sb.Append(" hand=").Append(cards.PokerType);
+		GameTicker ticker = go.GetComponent<GameTicker>();
+		if (ticker != null) sb.Append(" time=").Append(ticker.LeftTime.ToString("0.#", CultureInfo.InvariantCulture)).Append('s');
 		UIProgressBar slider = go.GetComponent<UIProgressBar>();
 		if (slider != null) sb.Append(" slider=").Append(slider.value.ToString("0.##", CultureInfo.InvariantCulture));
 		return sb.ToString();
