@@ -27,6 +27,7 @@ public class PlayerRecord
     public int Wins = 0;
     public bool IsNew = true;   // until its first login has been answered
     public int RoomType;        // the room (type) of the game port's table the player sits at; 0: none
+    public bool Other;          // one of the server's own players, who fill the game port's tables
     public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
 
     // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
@@ -85,17 +86,18 @@ public class PlayerStore
     }
 
     // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS".
-    public void AddOther(string description)
+    public PlayerRecord AddOther(string description)
     {
         string[] parts = description.Split(':');
         lock (gate)
         {
-            var player = new PlayerRecord { Uid = (nextOtherUid++).ToString(), Nickname = parts[0], IsNew = false };
+            var player = new PlayerRecord { Uid = (nextOtherUid++).ToString(), Nickname = parts[0], IsNew = false, Other = true };
             player.Username = "player" + player.Uid;
             player.Golds = long.Parse(parts[1]);
             player.Wins = int.Parse(parts[2]);
             player.Charms = int.Parse(parts[3]);
             byLogin.Add("other:" + player.Uid, player);
+            return player;
         }
     }
 

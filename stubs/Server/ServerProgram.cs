@@ -1,6 +1,7 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
 //                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]
+//                   [--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,8 @@ public static class ServerProgram
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
                 + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
-                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT]");
+                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS,...] [--mobile-notice TEXT] "
+                + "[--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE]");
             return 2;
         }
 
@@ -63,6 +65,11 @@ public static class ServerProgram
                 case "--cdkey": options.ShowCDKey = true; break;
                 case "--players": options.OtherPlayers = new List<string>(Value(args, ++i).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
                 case "--mobile-notice": options.MobileNotice = Value(args, ++i); break;
+                case "--countdown": options.CountdownSeconds = Number(args, ++i); break;
+                case "--deal-time": options.DealSeconds = Number(args, ++i); break;
+                case "--turn-time": options.TurnSeconds = Number(args, ++i); break;
+                case "--result-time": options.ResultSeconds = Number(args, ++i); break;
+                case "--refuse-entry": options.RefuseEntry = Number(args, ++i); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }
@@ -73,6 +80,11 @@ public static class ServerProgram
     {
         if (i >= args.Length) throw new ArgumentException(args[i - 1] + " needs a value");
         return args[i];
+    }
+
+    static int Number(string[] args, int i)
+    {
+        return int.Parse(Value(args, i), NumberStyles.None, CultureInfo.InvariantCulture);
     }
 
     static int Port(string[] args, int i)

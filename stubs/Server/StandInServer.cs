@@ -33,6 +33,13 @@ public class StandInServerOptions
     public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
     // The game info's "mobile_notice" (e.g. "RateStar": the hall opens the rate frame); null: none.
     public string MobileNotice { get; set; }
+    // The game server's times in seconds: the countdown before a deal, the deal, a turn, the result's pause.
+    public int CountdownSeconds { get; set; } = 5;
+    public int DealSeconds { get; set; } = 3;
+    public int TurnSeconds { get; set; } = 15;
+    public int ResultSeconds { get; set; } = 8;
+    // A ConnectResult every CONN is refused with (e.g. 1 already in a game, 5 account exception); -1: none.
+    public int RefuseEntry { get; set; } = -1;
 }
 
 public class StandInServer : IDisposable
@@ -45,6 +52,7 @@ public class StandInServer : IDisposable
     HttpListener httpListener;
     Thread httpThread;
     AppServer app;
+    GameServer game;
 
     // The game and chat ports are held from Start on; their protocols come in later issues.
     TcpListener gameListener;
@@ -88,6 +96,7 @@ public class StandInServer : IDisposable
             throw;
         }
         app = new AppServer(options, players, HttpUrl, GamePort);
+        game = new GameServer(options, players);
         running = true;
 
         httpThread = StartThread("StandInServer http", ServeHttp);
@@ -100,6 +109,7 @@ public class StandInServer : IDisposable
         if (!running) return;
         running = false;
         CloseListeners();
+        game.Stop();
 
         foreach (Thread thread in new[] { httpThread, gameThread, chatThread })
         {
@@ -206,11 +216,10 @@ public class StandInServer : IDisposable
         }
     }
 
-    // The game server (table rounds) comes in a later issue; until then a connection is closed at once.
+    // The game server: the room tables (GameServer, Table).
     void ServeGameConnection(TcpClient client)
     {
-        Console.WriteLine("[server] game connection from " + client.Client.RemoteEndPoint + ": not served yet, closed");
-        client.Close();
+        game.Serve(client);
     }
 
     // The chat/task server comes in a later issue; until then a connection is closed at once.

@@ -1,0 +1,82 @@
+// The stand-in for the game's servers: the game (room) server on the --game port. A client's link sends
+// 01CONN "<game key>|1|<game id>|<room id>|<room idx>|0" first; the answer is 12801 {"rid","result"} with a
+// ConnectResult (BGGameStateData.cs): 0 ENTER_OK, 1 ENTER_WRONG_INGAME (the player's seat is held at another
+// room's table), 3 ENTER_WRONG_CHANNEL (no such room, or its table is full), 4 ENTER_WRONG_GOLDS (outside the
+// room's limits), 5 ENTER_WRONG_ACCOUNT (a game key no session handed out), or the --refuse-entry code.
+// Seated, the player's table commands (05CALL, 05SHOW, 05CABK) go to his room's Table; when the link goes, the
+// table keeps his seat while his round is on (a new CONN with his key takes it back: RECONNECT).
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Threading;
+
+public class GameServer
+{
+    public const int EnterOk = 0, WrongInGame = 1, WrongChannel = 3, WrongGolds = 4, WrongAccount = 5;
+
+    readonly StandInServerOptions options;
+    readonly PlayerStore players;
+    readonly Dictionary<int, Table> tables = new Dictionary<int, Table>();
+    readonly Timer timer;
+
+    public GameServer(StandInServerOptions options, PlayerStore players)
+    {
+        this.options = options;
+        this.players = players;
+        foreach (RoomConfig room in GameInfo.Rooms) tables.Add(room.RoomType, new Table(room, options, players));
+        // the tables' clocks: countdown, deal, turns, result pause
+        timer = new Timer(_ => { foreach (Table table in tables.Values) table.Tick(); }, null, 100, 100);
+    }
+
+    public void Stop()
+    {
+        timer.Dispose();
+        foreach (Table table in tables.Values) table.CloseLinks();
+    }
+
+    // One client's link, until it goes.
+    public void Serve(TcpClient client)
+    {
+        var link = new Link(client);
+        Table table = null;
+        PlayerRecord player = null;
+        link.Serve((command, payload) =>
+        {
+            if (command == "01CONN")
+            {
+                if (table != null) table.Leave(player, link);
+                table = Enter(link, payload, out player);
+            }
+            else if (table != null)
+            {
+                table.Command(player, command, payload);
+            }
+        });
+        if (table != null) table.Leave(player, link);
+    }
+
+    Table Enter(Link link, string payload, out PlayerRecord player)
+    {
+        string[] fields = payload.Split('|');
+        string roomId = fields.Length > 3 ? fields[3] : string.Empty;
+        player = players.FindByGameKey(fields[0]);
+        int result = options.RefuseEntry >= 0 ? options.RefuseEntry : player == null ? WrongAccount : EnterOk;
+        Table table = null;
+        if (result == EnterOk)
+        {
+            int roomType;
+            int.TryParse(roomId, out roomType);
+            tables.TryGetValue(roomType, out table);
+            Table held = null;
+            foreach (Table t in tables.Values) if (t.Holds(player)) held = t;
+            if (held != null && held != table) result = WrongInGame;
+            else if (table == null) result = WrongChannel;
+            else if (held == null && !table.Fits(player)) result = WrongGolds;
+            else result = table.Join(player, link, roomId);
+        }
+        Console.WriteLine("[server] game CONN room " + roomId + " by " + (player == null ? "unknown key" : player.Nickname) + ": " + result);
+        if (result == EnterOk) return table;
+        link.Send(Table.EnterRoom, Json.Object("rid", roomId, "result", result));
+        return null;
+    }
+}

@@ -1,0 +1,560 @@
+// The stand-in for the game's servers: one room's Teen Patti table on the game port (GameServer). Five seats;
+// the players who connect and the server's own players (PlayerRecord.Other, at least two, acting by a plain
+// rule from their hand and the stake). The round: countdown, deal (3 cards each), boot, turns in seat order,
+// result by hand ranking; golds move in the PlayerRecords the app server answers. Messages (code: JSON content,
+// as SocketDataHandler reads it):
+//   12801 enter room   {"rid","result"}
+//   12315 game message {"type":0 NEW_PLAYER, player...} {"type":2 LEAVE_ROOM,"uid"} {"type":10 RECONNECT,"gstate"}
+//   12370 room info    {"room":{"roomId","baseAnte","blindMaxAnte","potMaxAnte"},"game":{"gameState","boss","leftTime","totalAnte"}}
+//   12313 user list    [{"uid","pos","nCoins","csex","level","un","nn","vip","state","bet","cs"},...]
+//   12314 game state   {"state":1,"leftTime"}  {"state":2,"banker","totalAnte","leftTime","players":{"<uid>":4,...}}
+//   12403 boot         {"<uid>":boot,...}
+//   12312 turn         {"turn","time","costtime","actions","base","maxbet","maxallin"}
+//   12374 action       {"type","pos","bet","coins"} ("cs" only to the player who saw)
+//   12402 sideshow asked  {"tpos","fpos","time"};  12712 sideshow answered {"type":1|0,"fpos","tpos","rel"}
+//   12377 result       {"winner","allAnte","players":[{"pos","exp","cs","lott"},...]}
+// A card is "<suit 1-4><rank 1 (ace),2-9,t,j,q,k>"; "base" is the blind stake (a seen player bets twice it).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+public class Table
+{
+    public const int EnterRoom = 12801, GameMessage = 12315, RoomInfo = 12370, UserList = 12313, GameStateMsg = 12314,
+        BaseAnte = 12403, Turn = 12312, PlayerAction = 12374, OtherCompare = 12402, CompareBack = 12712, Result = 12377;
+    // GameState, PlayerState, GameMessageType
+    const int Idle = 0, WaitForStart = 1, Deal = 2, Betting = 3, End = 5;
+    const int NewJoin = 0, Folded = 1, Playing = 4;
+    const int NewPlayer = 0, LeaveRoom = 2, Reconnect = 10;
+    // the actions (OptButton.Action, PlayerTurnAction)
+    public const int Raise = 1, Call = 2, See = 4, SideShow = 8, Show = 16, Pack = 64;
+    const int Size = 5, Robots = 2;
+    static readonly string[] RobotNames = { "Kiran", "Dev", "Priya", "Arjun", "Neha", "Rohan" };
+
+    class Seat
+    {
+        public PlayerRecord Player;
+        public Link Link;           // null: a server's player, or a player whose link went (seat held)
+        public bool InRound, Packed, Seen;
+        public long Bet;
+        public string[] Cards;
+        public int BlindTurns;
+        public bool Robot { get { return Player.Other; } }
+    }
+
+    readonly object gate = new object();
+    readonly RoomConfig room;
+    readonly StandInServerOptions options;
+    readonly PlayerStore store;
+    readonly Random random;
+    readonly Seat[] seats = new Seat[Size];
+    int state = Idle;
+    DateTime deadline, turnStart, robotAt;
+    long pot, stake;
+    int banker = -1, turn = -1, askedBy = -1, askedTo = -1;
+
+    public Table(RoomConfig room, StandInServerOptions options, PlayerStore store)
+    {
+        this.room = room;
+        this.options = options;
+        this.store = store;
+        random = new Random(Environment.TickCount + room.RoomType * 7919);
+        stake = room.Boot;
+    }
+
+    // The limits of a blind stake (a seen player's is twice it) and of the pot, which ends the round in a show.
+    public long BlindMax { get { return room.Boot * 4; } }
+    public long PotMax { get { return room.Boot * 32; } }
+
+    public bool Fits(PlayerRecord player)
+    {
+        return player.Golds >= room.MinGolds && (room.MaxGolds == 0 || player.Golds <= room.MaxGolds);
+    }
+
+    public bool Holds(PlayerRecord player)
+    {
+        lock (gate) return SeatOf(player) >= 0;
+    }
+
+    // Seats the player (or gives him back his held seat) and tells him the table; a ConnectResult.
+    public int Join(PlayerRecord player, Link link, string roomId)
+    {
+        lock (gate)
+        {
+            int s = SeatOf(player);
+            bool reconnect = s >= 0;
+            if (reconnect && seats[s].Link != null && seats[s].Link != link) seats[s].Link.Close();
+            if (!reconnect)
+            {
+                s = FreeSeat();
+                if (s < 0) return GameServer.WrongChannel;
+                seats[s] = new Seat { Player = player };
+                Broadcast(GameMessage, PlayerJson(s, -1, "type", NewPlayer));
+            }
+            if (state == Idle)
+            {
+                FillRobots();
+                state = WaitForStart;
+                deadline = DateTime.UtcNow.AddSeconds(options.CountdownSeconds);
+            }
+            seats[s].Link = link;
+            store.SetRoom(player, room.RoomType);
+            link.Send(EnterRoom, Json.Object("rid", roomId, "result", GameServer.EnterOk));
+            if (reconnect) link.Send(GameMessage, Json.Object("type", Reconnect, "gstate", state));
+            link.Send(RoomInfo, Json.Object(
+                "room", new Json.Raw(Json.Object("roomId", room.RoomType, "baseAnte", room.Boot.ToString(),
+                    "blindMaxAnte", BlindMax.ToString(), "potMaxAnte", PotMax.ToString())),
+                "game", new Json.Raw(Json.Object("gameState", state, "boss", banker, "leftTime", SecondsLeft(), "totalAnte", pot))));
+            link.Send(UserList, Json.Array(Enumerable.Range(0, Size).Where(i => seats[i] != null).Select(i => PlayerJson(i, s))));
+            if (state == Deal) link.Send(BaseAnte, BootJson());
+            if (state == Betting && askedBy < 0) link.Send(Turn, TurnJson());
+            return GameServer.EnterOk;
+        }
+    }
+
+    // The link went: the seat is held while the player's round is on, else freed.
+    public void Leave(PlayerRecord player, Link link)
+    {
+        lock (gate)
+        {
+            int s = SeatOf(player);
+            if (s < 0 || seats[s].Link != link) return;
+            seats[s].Link = null;
+            store.SetRoom(player, 0);
+            if (!(seats[s].InRound && !seats[s].Packed && (state == Deal || state == Betting))) Free(s);
+            if (state == WaitForStart && !seats.Any(x => x != null && !x.Robot)) Close();
+        }
+    }
+
+    // 05CALL "<4-digit action><amount or seat>", 05SHOW "0004" (see the cards), 05CABK "1"/"0" (answer a sideshow).
+    public void Command(PlayerRecord player, string command, string payload)
+    {
+        lock (gate)
+        {
+            int s = SeatOf(player);
+            if (s < 0) return;
+            if (command == "05SHOW") SeeCards(s);
+            else if (command == "05CABK" && askedTo == s) AnswerSideShow(payload.StartsWith("1"));
+            else if (command == "05CALL" && state == Betting && turn == s && askedBy < 0 && payload.Length >= 4)
+            {
+                int action;
+                long amount;
+                int.TryParse(payload.Substring(0, 4), out action);
+                long.TryParse(payload.Substring(4), out amount);
+                Act(s, action, amount);
+            }
+        }
+    }
+
+    public void Tick()
+    {
+        lock (gate)
+        {
+            DateTime now = DateTime.UtcNow;
+            if (state == WaitForStart && now >= deadline) StartRound();
+            else if (state == Deal && now >= deadline)
+            {
+                state = Betting;
+                NextTurn(banker);
+            }
+            else if (state == Betting && askedBy >= 0 && now >= deadline) AnswerSideShow(false);
+            else if (state == Betting && askedBy < 0 && now >= deadline) Fold(turn);
+            else if (state == Betting && askedBy < 0 && seats[turn].Robot && now >= robotAt) RobotTurn(turn);
+            else if (state == End && now >= deadline) NextRound();
+        }
+    }
+
+    public void CloseLinks()
+    {
+        lock (gate) foreach (Seat seat in seats) if (seat != null && seat.Link != null) seat.Link.Close();
+    }
+
+    void StartRound()
+    {
+        List<int> players = Enumerable.Range(0, Size)
+            .Where(i => seats[i] != null && (seats[i].Robot || seats[i].Link != null) && seats[i].Player.Golds >= room.Boot).ToList();
+        if (players.Count < 2)
+        {
+            deadline = DateTime.UtcNow.AddSeconds(options.CountdownSeconds);
+            Broadcast(GameStateMsg, Json.Object("state", WaitForStart, "leftTime", options.CountdownSeconds));
+            return;
+        }
+        List<string> deck = new List<string>();
+        for (int suit = 1; suit <= 4; suit++)
+            for (int rank = 2; rank <= 14; rank++) deck.Add(suit + (rank == 14 ? "1" : rank <= 9 ? rank.ToString() : "tjqk"[rank - 10].ToString()));
+        stake = room.Boot;
+        pot = 0;
+        foreach (int i in players)
+        {
+            Seat seat = seats[i];
+            seat.InRound = true;
+            seat.Packed = seat.Seen = false;
+            seat.BlindTurns = 0;
+            seat.Cards = new string[3];
+            for (int c = 0; c < 3; c++)
+            {
+                int pick = random.Next(deck.Count);
+                seat.Cards[c] = deck[pick];
+                deck.RemoveAt(pick);
+            }
+            seat.Bet = room.Boot;
+            seat.Player.Golds -= room.Boot;
+            pot += room.Boot;
+        }
+        banker = Next(banker);
+        state = Deal;
+        deadline = DateTime.UtcNow.AddSeconds(options.DealSeconds);
+        Broadcast(GameStateMsg, Json.Object("state", Deal, "banker", banker, "totalAnte", pot, "leftTime", options.DealSeconds,
+            "players", new Json.Raw(Json.Object(players.SelectMany(i => new object[] { seats[i].Player.Uid, Playing }).ToArray()))));
+        Broadcast(BaseAnte, BootJson());
+    }
+
+    // The next seat after from that plays this round and has not packed; -1: none.
+    int Next(int from)
+    {
+        for (int k = 1; k <= Size; k++)
+        {
+            int i = ((from < 0 ? Size - 1 : from) + k) % Size;
+            if (Alive(i)) return i;
+        }
+        return -1;
+    }
+
+    bool Alive(int i)
+    {
+        return seats[i] != null && seats[i].InRound && !seats[i].Packed;
+    }
+
+    int AliveCount()
+    {
+        return Enumerable.Range(0, Size).Count(Alive);
+    }
+
+    void NextTurn(int from)
+    {
+        if (pot >= PotMax)
+        {
+            EndRound(-1);
+            return;
+        }
+        turn = Next(from);
+        turnStart = DateTime.UtcNow;
+        deadline = turnStart.AddSeconds(options.TurnSeconds);
+        robotAt = turnStart.AddSeconds(Math.Min(1.0, options.TurnSeconds / 3.0));
+        Broadcast(Turn, TurnJson());
+    }
+
+    // What the player may do now: chaal/blind while he has the chips, raise within the blind limit, see while
+    // blind, show with two players left, a sideshow with more when he and the player before him have seen; pack.
+    public int Actions(int s)
+    {
+        Seat seat = seats[s];
+        long call = stake * (seat.Seen ? 2 : 1);
+        int actions = Pack;
+        if (!seat.Seen) actions |= See;
+        if (seat.Player.Golds < call) return actions;
+        actions |= Call;
+        if (stake * 2 <= BlindMax && seat.Player.Golds >= call * 2) actions |= Raise;
+        if (AliveCount() == 2) actions |= Show;
+        else if (seat.Seen && seats[Previous(s)].Seen) actions |= SideShow;
+        return actions;
+    }
+
+    int Previous(int s)
+    {
+        for (int k = Size - 1; k >= 1; k--)
+        {
+            int i = (s + k) % Size;
+            if (Alive(i)) return i;
+        }
+        return s;
+    }
+
+    void Act(int s, int action, long amount)
+    {
+        Seat seat = seats[s];
+        long mult = seat.Seen ? 2 : 1;
+        if ((Actions(s) & action) == 0 || action == See) return;
+        switch (action)
+        {
+            case Pack:
+                Fold(s);
+                break;
+            case Raise:
+                long raised = Math.Min(Math.Max(amount / mult, stake), BlindMax);
+                if (raised > stake)
+                {
+                    stake = raised;
+                    PlaceBet(s, stake * mult, Raise);
+                }
+                else PlaceBet(s, stake * mult, Call);
+                NextTurn(s);
+                break;
+            case Call:
+                PlaceBet(s, stake * mult, Call);
+                NextTurn(s);
+                break;
+            case Show:
+                PlaceBet(s, stake * mult, Show);
+                EndRound(s);
+                break;
+            case SideShow:
+                PlaceBet(s, stake * mult, SideShow);
+                AskSideShow(s, Previous(s));
+                break;
+        }
+    }
+
+    void PlaceBet(int s, long bet, int action)
+    {
+        seats[s].Player.Golds -= bet;
+        seats[s].Bet += bet;
+        pot += bet;
+        Broadcast(PlayerAction, Json.Object("type", action, "pos", s, "bet", bet, "coins", pot));
+    }
+
+    // Packs the player (his choice, or his time ran out); the round ends when one player is left.
+    void Fold(int s)
+    {
+        seats[s].Packed = true;
+        Broadcast(PlayerAction, Json.Object("type", Pack, "pos", s, "coins", pot));
+        if (AliveCount() == 1) EndRound(-1);
+        else if (turn == s) NextTurn(s);
+    }
+
+    void SeeCards(int s)
+    {
+        Seat seat = seats[s];
+        if (!(state == Deal || state == Betting) || !seat.InRound || seat.Packed || seat.Seen) return;
+        seat.Seen = true;
+        if (seat.Link != null) seat.Link.Send(PlayerAction, Json.Object("type", See, "pos", s, "cs", string.Concat(seat.Cards), "coins", pot));
+        Broadcast(PlayerAction, Json.Object("type", See, "pos", s, "coins", pot), seat.Link);
+        // his turn goes on with the actions of a seen player
+        if (state == Betting && turn == s && askedBy < 0 && !seat.Robot) Broadcast(Turn, TurnJson());
+    }
+
+    void AskSideShow(int from, int to)
+    {
+        askedBy = from;
+        askedTo = to;
+        deadline = DateTime.UtcNow.AddSeconds(options.TurnSeconds);
+        Broadcast(OtherCompare, Json.Object("tpos", to, "fpos", from, "time", options.TurnSeconds));
+        if (seats[to].Robot) AnswerSideShow(Category(seats[to].Cards) >= 1);
+        else if (seats[to].Link == null) AnswerSideShow(false);
+    }
+
+    // Accepted: the lower hand packs (the asker on a tie). Either way the turn passes on from the asker.
+    void AnswerSideShow(bool accepted)
+    {
+        int from = askedBy, to = askedTo;
+        askedBy = askedTo = -1;
+        bool askerWins = accepted && Strength(seats[from].Cards) > Strength(seats[to].Cards);
+        Broadcast(CompareBack, Json.Object("type", accepted ? 1 : 0, "fpos", from, "tpos", to, "rel", askerWins ? 1 : 0));
+        if (accepted) seats[askerWins ? to : from].Packed = true;
+        NextTurn(from);
+    }
+
+    // The plain rule of the server's players: blind on the first turn, then they see; a high card under an ace
+    // packs, an ace alone packs once the stake has risen; a pair or better shows when two are left; a colour or
+    // better raises (a pair once, from the boot); otherwise chaal. Asked for a sideshow, they accept with a pair or better.
+    void RobotTurn(int s)
+    {
+        Seat seat = seats[s];
+        if (!seat.Seen && seat.BlindTurns >= 1) SeeCards(s);
+        int actions = Actions(s);
+        if (!seat.Seen)
+        {
+            seat.BlindTurns++;
+            Act(s, (actions & Call) != 0 ? Call : Pack, 0);
+            return;
+        }
+        int category = Category(seat.Cards);
+        int top = Ranks(seat.Cards)[0];
+        long mult = 2;
+        if ((actions & Call) == 0 || (category == 0 && (top < 14 || stake > room.Boot))) Act(s, Pack, 0);
+        else if ((actions & Show) != 0 && (category >= 1 || stake * 2 > BlindMax)) Act(s, Show, 0);
+        else if ((actions & Raise) != 0 && (category >= 2 || (category == 1 && stake == room.Boot))) Act(s, Raise, stake * 2 * mult);
+        else Act(s, Call, 0);
+    }
+
+    // The result: the last player left, or the best hand of those left (on a show the asker loses a tie).
+    void EndRound(int showBy)
+    {
+        List<int> left = new List<int>();
+        for (int k = 1; k <= Size; k++)
+        {
+            int i = ((showBy < 0 ? banker : showBy) + k) % Size;
+            if (Alive(i)) left.Add(i);
+        }
+        int winner = left[0];
+        foreach (int i in left) if (Strength(seats[i].Cards) > Strength(seats[winner].Cards)) winner = i;
+        seats[winner].Player.Golds += pot;
+        seats[winner].Player.Wins++;
+        List<string> hands = new List<string>();
+        for (int i = 0; i < Size; i++)
+        {
+            if (seats[i] == null || !seats[i].InRound) continue;
+            seats[i].Player.Rounds++;
+            hands.Add(Json.Object("pos", i, "exp", 0, "cs", string.Concat(seats[i].Cards), "lott", 0));
+        }
+        Console.WriteLine("[server] room " + room.RoomType + ": " + seats[winner].Player.Nickname + " wins " + pot);
+        Broadcast(Result, Json.Object("winner", winner, "allAnte", pot, "players", new Json.Raw(Json.Array(hands))));
+        state = End;
+        turn = -1;
+        deadline = DateTime.UtcNow.AddSeconds(options.ResultSeconds);
+    }
+
+    // After the result's pause: held seats and players short of golds go, the server's players fill up, next countdown.
+    void NextRound()
+    {
+        pot = 0;
+        stake = room.Boot;
+        for (int i = 0; i < Size; i++)
+        {
+            if (seats[i] == null) continue;
+            seats[i].InRound = seats[i].Packed = seats[i].Seen = false;
+            seats[i].Bet = 0;
+            seats[i].Cards = null;
+            if (seats[i].Robot ? seats[i].Player.Golds < room.Boot * 10 : seats[i].Link == null) Free(i);
+        }
+        if (!seats.Any(x => x != null && !x.Robot))
+        {
+            Close();
+            return;
+        }
+        FillRobots();
+        state = WaitForStart;
+        deadline = DateTime.UtcNow.AddSeconds(options.CountdownSeconds);
+        Broadcast(GameStateMsg, Json.Object("state", WaitForStart, "leftTime", options.CountdownSeconds));
+    }
+
+    // No player of the clients is left: the server's players leave too.
+    void Close()
+    {
+        for (int i = 0; i < Size; i++) if (seats[i] != null) Free(i);
+        state = Idle;
+        banker = -1;
+    }
+
+    void FillRobots()
+    {
+        int count = seats.Count(x => x != null && x.Robot);
+        foreach (PlayerRecord other in store.All().Where(p => p.Other && p.RoomType == 0 && p.Golds >= room.Boot * 10).OrderBy(p => p.Uid))
+        {
+            if (count >= Robots || FreeSeat() < 0) return;
+            SeatRobot(other);
+            count++;
+        }
+        for (; count < Robots && FreeSeat() >= 0; count++)
+        {
+            string name = RobotNames[random.Next(RobotNames.Length)];
+            SeatRobot(store.AddOther(name + ":" + Math.Max(room.MinGolds, room.Boot * 100) + ":0:0"));
+        }
+    }
+
+    void SeatRobot(PlayerRecord player)
+    {
+        int s = FreeSeat();
+        seats[s] = new Seat { Player = player };
+        store.SetRoom(player, room.RoomType);
+        Broadcast(GameMessage, PlayerJson(s, -1, "type", NewPlayer));
+    }
+
+    void Free(int s)
+    {
+        PlayerRecord player = seats[s].Player;
+        seats[s] = null;
+        store.SetRoom(player, 0);
+        Broadcast(GameMessage, Json.Object("type", LeaveRoom, "uid", player.Uid));
+    }
+
+    int SeatOf(PlayerRecord player)
+    {
+        for (int i = 0; i < Size; i++) if (seats[i] != null && seats[i].Player == player) return i;
+        return -1;
+    }
+
+    int FreeSeat()
+    {
+        for (int i = 0; i < Size; i++) if (seats[i] == null) return i;
+        return -1;
+    }
+
+    int SecondsLeft()
+    {
+        return Math.Max(0, (int)Math.Ceiling((deadline - DateTime.UtcNow).TotalSeconds));
+    }
+
+    // A seat as the user list has it, for the player at seat viewer (his own seen cards); extra keys first.
+    // "nCoins" counts the bets the client places again when it rebuilds a round under way.
+    string PlayerJson(int s, int viewer, params object[] extra)
+    {
+        Seat seat = seats[s];
+        PlayerRecord p = seat.Player;
+        bool replaced = seat.InRound && (state == Deal || (state == Betting && !seat.Packed));
+        var fields = new List<object>(extra)
+        {
+            "uid", p.Uid, "pos", s, "nCoins", (p.Golds + (replaced ? seat.Bet : 0)).ToString(), "csex", p.Sex, "level", p.Level,
+            "un", p.Username, "nn", p.Nickname, "vip", p.Vip > 0 ? 1 : 0,
+            "state", !seat.InRound ? NewJoin : seat.Packed ? Folded : Playing, "bet", seat.Bet,
+            "cs", s == viewer && seat.Seen && (state == Deal || state == Betting) ? string.Concat(seat.Cards) : string.Empty,
+        };
+        return Json.Object(fields.ToArray());
+    }
+
+    string BootJson()
+    {
+        return Json.Object(Enumerable.Range(0, Size).Where(i => seats[i] != null && seats[i].InRound)
+            .SelectMany(i => new object[] { seats[i].Player.Uid, room.Boot }).ToArray());
+    }
+
+    string TurnJson()
+    {
+        return Json.Object("turn", turn, "time", options.TurnSeconds, "costtime", (int)(DateTime.UtcNow - turnStart).TotalSeconds,
+            "actions", Actions(turn), "base", stake, "maxbet", BlindMax, "maxallin", BlindMax);
+    }
+
+    void Broadcast(int code, string content, Link except = null)
+    {
+        foreach (Seat seat in seats) if (seat != null && seat.Link != null && seat.Link != except) seat.Link.Send(code, content);
+    }
+
+    // Teen Patti's hand ranking: trail 5, pure sequence 4, sequence 3, colour 2, pair 1, high card 0.
+    public static int Category(string[] cards)
+    {
+        int[] r = Ranks(cards);
+        bool colour = cards[0][0] == cards[1][0] && cards[1][0] == cards[2][0];
+        if (r[0] == r[2]) return 5;
+        if (SequenceHigh(r) > 0) return colour ? 4 : 3;
+        if (colour) return 2;
+        return r[0] == r[1] || r[1] == r[2] ? 1 : 0;
+    }
+
+    // A number that orders hands: the category, then the ranks that decide within it.
+    public static int Strength(string[] cards)
+    {
+        int[] r = Ranks(cards);
+        int category = Category(cards);
+        int[] keys;
+        if (category == 5) keys = new[] { r[0], 0, 0 };
+        else if (category == 4 || category == 3) keys = new[] { SequenceHigh(r), 0, 0 };
+        else if (category == 1) keys = r[0] == r[1] ? new[] { r[0], r[2], 0 } : new[] { r[1], r[0], 0 };
+        else keys = r;
+        return ((category * 20 + keys[0]) * 20 + keys[1]) * 20 + keys[2];
+    }
+
+    // The ranks high to low, an ace 14.
+    static int[] Ranks(string[] cards)
+    {
+        return cards.Select(c => "123456789tjqk".IndexOf(char.ToLowerInvariant(c[1])) + 1).Select(v => v == 1 ? 14 : v)
+            .OrderByDescending(v => v).ToArray();
+    }
+
+    // A sequence's place: A-K-Q 16, A-2-3 15, else its top card; 0: no sequence.
+    static int SequenceHigh(int[] r)
+    {
+        if (r[0] == 14 && r[1] == 13 && r[2] == 12) return 16;
+        if (r[0] == 14 && r[1] == 3 && r[2] == 2) return 15;
+        return r[0] - r[1] == 1 && r[1] - r[2] == 1 ? r[0] : 0;
+    }
+}
