@@ -1,0 +1,197 @@
+using UnityEngine;
+using Xunit;
+
+public class TableTests
+{
+    const string P = "UI Root/Camera/Panel/";
+    const string Alert = P + "AlertDialog(Clone)/Dialog/";
+
+    static StandInServerOptions Fast(int turnSeconds = 30, int refuse = -1)
+    {
+        return new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = turnSeconds, ResultSeconds = 8, RefuseEntry = refuse };
+    }
+
+    static void ToRoom()
+    {
+        Game.Run("click " + Game.LoginPanel + "/btn_guest");
+        Assert.True(Game.InHall());
+        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
+        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
+        Host.Frames(5);
+        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
+    }
+
+    static StandInServer Enter(StandInServerOptions options)
+    {
+        StandInServer server = Game.Start(options);
+        ToRoom();
+        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
+        return server;
+    }
+
+    static bool Enabled(string path)
+    {
+        GameObject go = Game.Find(path);
+        return go != null && go.GetComponent<Collider>().enabled;
+    }
+
+    static bool MyTurn(float seconds = 20f)
+    {
+        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Enabled(P + "OptButtons/btn_chaal"), seconds);
+    }
+
+    static string Text(string path)
+    {
+        GameObject go = Game.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    static long Bet(int seat)
+    {
+        string bet = Text(P + "seat" + seat + "/bet/anteCounter");
+        return bet == null ? -1 : long.Parse(bet.Substring(2));
+    }
+
+    [Fact]
+    public void TheRoomLoadsTheTableWhoseRoundCountsDownDealsBootsAndGivesTheTurn()
+    {
+        using (Enter(Fast()))
+        {
+            Assert.Equal("1", SessionRecorder.GetStringRecord("room_record"));
+            Assert.True(Game.Shows(P + "Dealer/countdown/seconds"));
+            Assert.True(Game.Until(() => Game.Find(P + "seat2/cards/normal/c2") != null && Game.Find(P + "seat0/bet") != null));
+            Assert.True(Game.Until(() => Text(P + "Dealer/pot/chipsCount") == "300"));
+            Assert.Equal(100, Bet(0));
+            Assert.Single(new[] { 0, 1, 2 }, i => Game.Find(P + "seat" + i + "/banker") != null);
+            Assert.Equal("49,900", Game.Label(P + "seat0/golds"));
+
+            Assert.True(MyTurn());
+            Assert.Equal("BLIND", Game.Label(P + "OptButtons/btn_chaal/Label"));
+            Assert.Equal("100", Game.Label(P + "chips/stake"));
+            Assert.True(Enabled(P + "OptButtons/btn_pack"));
+            Assert.True(Enabled(P + "chips/add"));
+        }
+    }
+
+    [Fact]
+    public void PlusDoublesTheStakeAndTheRaiseIsEchoedToTheBetAndThePot()
+    {
+        using (StandInServer server = Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            long pot = long.Parse(Game.Label(P + "Dealer/pot/chipsCount"));
+            Game.Run("click " + P + "chips/add");
+            Host.Frames(3);
+            Assert.Equal("200", Game.Label(P + "chips/stake"));
+            Assert.True(Enabled(P + "chips/minus"));
+            Game.Run("click " + P + "OptButtons/btn_chaal");
+            Assert.True(Game.Until(() => Bet(0) == 300));
+            Assert.True(Game.Until(() => long.Parse(Game.Label(P + "Dealer/pot/chipsCount")) >= pot + 200));
+            Assert.Equal("49,700", Game.Label(P + "seat0/golds"));
+            Assert.False(Enabled(P + "OptButtons/btn_chaal"));
+        }
+    }
+
+    [Fact]
+    public void SeeingShowsTheOwnHandWithItsTypeAndChaalBetsTheDoubledStake()
+    {
+        using (Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            Game.Run("click " + P + "btn_see");
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/cards/checked/c2") != null && Text(P + "chips/stake") == "200"));
+            Assert.StartsWith("gt_", Game.Find(P + "seat0/cards/checked/c0").GetComponent<UISprite>().spriteName);
+            Assert.NotEqual(CardsWidget.PokerTypes.TYPE_NONE, Game.Find(P + "seat0/cards").GetComponent<CardsWidget>().PokerType);
+            Assert.True(MyTurn());
+            Assert.Equal("CHAAL", Game.Label(P + "OptButtons/btn_chaal/Label"));
+            Assert.Null(Game.Find(P + "btn_see"));
+            Game.Run("click " + P + "OptButtons/btn_chaal");
+            Assert.True(Game.Until(() => Bet(0) == 300));
+        }
+    }
+
+    [Fact]
+    public void PackingFoldsTheCardsAndTheRoundEndsWithTheWinnerPaidAndTheTableCleaned()
+    {
+        using (StandInServer server = Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            Game.Run("click " + P + "OptButtons/btn_pack");
+            Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED"));
+            Assert.Equal("bg_card_fold_TW", Game.Find(P + "seat0/badge").GetComponent<UISprite>().spriteName);
+            Assert.True(Game.Until(() => Game.Find(P + "Dealer/winAnim/Win_Num") != null, 40f));
+            Assert.False(Enabled(P + "OptButtons/btn_chaal"));
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/bet") == null && Game.Find(P + "seat0/action") == null, 10f));
+            Assert.Equal(49900, PlayerManager.PlayerInfo.Golds);
+        }
+    }
+
+    [Fact]
+    public void ALetRunOutTurnDisablesTheButtonsAndPacksThePlayer()
+    {
+        using (Enter(Fast(turnSeconds: 2)))
+        {
+            Assert.True(MyTurn());
+            Assert.True(Game.Until(() => !Enabled(P + "OptButtons/btn_pack") && Game.Find(P + "seat0/ticker") == null, 4f));
+            Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED"));
+        }
+    }
+
+    [Fact]
+    public void LeavingDuringTheRoundConfirmsAndTheHallShowsTheServersGolds()
+    {
+        using (StandInServer server = Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            Game.Run("back");
+            Assert.True(Game.Shows(P + "Game/AlertDialog(Clone)/Dialog/btn_positive"));
+            Game.Run("click " + P + "Game/AlertDialog(Clone)/Dialog/btn_positive");
+            Assert.True(Game.InHall());
+            Assert.NotEqual(GameNativeProxy.ConnState.CONNECTED, GameApplication.sGameProxy.State);
+            Assert.True(Game.Until(() => Text(Game.Hall + "/header/playerGolds") == "$49,900"));
+        }
+    }
+
+    [Fact]
+    public void ARefusedEntryShowsItsAlertAndTheHallShowsThePromptBox()
+    {
+        using (Game.Start(Fast(refuse: (int)ConnectResult.ENTER_WRONG_GOLDS)))
+        {
+            ToRoom();
+            const string failed = "Loading Root/Camera/Panel/Loading/AlertDialog(Clone)/Dialog/";
+            Assert.True(Game.Shows(failed + "label_msg", 20f));
+            Assert.Equal(Localization.Localize("enter_room_failed"), Game.Label(failed + "label_msg"));
+            Game.Run("click " + failed + "btn_negative");
+            Assert.True(Game.InHall());
+            Assert.True(Game.Shows(Game.Hall + "/PromptDialogBox(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void AnAccountExceptionAtEntryReturnsToLogin()
+    {
+        using (Game.Start(Fast(refuse: (int)ConnectResult.ENTER_WRONG_ACCOUNT)))
+        {
+            ToRoom();
+            Assert.True(Game.Until(() => Text(Alert + "label_msg") == Localization.Get("account_exception"), 20f));
+            Game.Run("click " + Alert + "btn_negative");
+            Assert.True(Game.Until(() => GameApplication.CurScene == "LoginScene" && Game.Find(Game.LoginPanel) != null));
+        }
+    }
+
+    [Theory]
+    [InlineData("1q", "1k", "11", CardsWidget.PokerTypes.TYPE_SHUNJIN)]   // A-K-Q, one suit
+    [InlineData("23", "31", "42", CardsWidget.PokerTypes.TYPE_SHUNZI)]    // A-2-3
+    [InlineData("1k", "21", "32", CardsWidget.PokerTypes.TYPE_DANPAI)]    // K-A-2 is no sequence
+    [InlineData("17", "27", "37", CardsWidget.PokerTypes.TYPE_BAOZI)]
+    [InlineData("12", "19", "1j", CardsWidget.PokerTypes.TYPE_JINHUA)]
+    [InlineData("11", "21", "3k", CardsWidget.PokerTypes.TYPE_DUIZI)]     // a pair of aces
+    public void TheHandTypeFollowsTeenPattisRanking(string a, string b, string c, CardsWidget.PokerTypes type)
+    {
+        CardsWidget cards = new GameObject("cards").AddComponent<CardsWidget>();
+        cards.category = CardsWidget.CardsCategory.CAT_ENEMY;
+        cards.CardsIds = new[] { a, b, c };
+        Assert.Equal(type, cards.PokerType);
+        Object.DestroyImmediate(cards.gameObject);
+    }
+}
