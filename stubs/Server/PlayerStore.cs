@@ -14,6 +14,9 @@ public class PlayerRecord
     public string Username;     // account name, also the avatar id
     public string Nickname;     // the name shown in the game
     public string Sex = "m";
+    public string Sign = "";    // the profile's signature
+    public int ShowType = 0;    // the comparison effect chosen in the profile
+    public byte[] Avatar;       // the uploaded avatar picture (PNG); null: the blank one
     public long Golds = StartingGolds;
     public long Stones = 20;
     public long Speakers = 3;
@@ -29,6 +32,8 @@ public class PlayerRecord
     public int RoomType;        // the room (type) of the game port's table the player sits at; 0: none
     public bool Other;          // one of the server's own players, who fill the game port's tables
     public readonly List<string> BugReports = new List<string>();   // sent to the feedback address
+    public readonly List<string> Friends = new List<string>();      // the friends' player ids (Social.cs)
+    public readonly List<Mail> Mails = new List<Mail>();            // the mailbox (Social.cs)
 
     // Bonuses: the day of the last daily bonus and free roulette spin, the next level gift, the CD keys used.
     public DateTime DailyBonusDay;
@@ -36,6 +41,11 @@ public class PlayerRecord
     public int GiftLevel = Bonuses.GiftStep;
     public bool ShowCDKey;
     public List<string> UsedKeys = new List<string>();
+
+    // Tasks (Tasks.cs): the rewards paid, by task id, and the day the daily tasks count from, with the rounds before it.
+    public List<int> TasksPaid = new List<int>();
+    public DateTime TaskDay;
+    public int TaskRoundsBefore;
 
     // The keys the game and chat servers are logged in with (game info "pkey" and "shortpkey").
     public string GameKey;
@@ -85,7 +95,7 @@ public class PlayerStore
         }
     }
 
-    // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS".
+    // Another player, who has played already: "NICKNAME:GOLDS:WINS:CHARMS[:ROOM]", ROOM the room type he sits in.
     public PlayerRecord AddOther(string description)
     {
         string[] parts = description.Split(':');
@@ -96,6 +106,7 @@ public class PlayerStore
             player.Golds = long.Parse(parts[1]);
             player.Wins = int.Parse(parts[2]);
             player.Charms = int.Parse(parts[3]);
+            if (parts.Length > 4) player.RoomType = int.Parse(parts[4]);
             byLogin.Add("other:" + player.Uid, player);
             return player;
         }

@@ -29,8 +29,9 @@ public class StandInServerOptions
     public long Stars { get; set; } = 20;
     public int Level { get; set; } = 1;
     public bool ShowCDKey { get; set; }
-    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS" (the ranking boards are made of all players).
-    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40", "Ravi:95000:12:15", "Meera:62000:6:3" };
+    // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS[:ROOM]" (the ranking boards are made of all
+    // players; ROOM: the room type he sits in, counted online there).
+    public List<string> OtherPlayers { get; set; } = new List<string> { "Asha:180000:25:40:3", "Ravi:95000:12:15:2", "Meera:62000:6:3:2" };
     // The game info's "mobile_notice" (e.g. "RateStar": the hall opens the rate frame); null: none.
     public string MobileNotice { get; set; }
     // The game server's times in seconds: the countdown before a deal, the deal, a turn, the result's pause.
@@ -48,6 +49,7 @@ public class StandInServer : IDisposable
 
     readonly StandInServerOptions options;
     readonly PlayerStore players = new PlayerStore();
+    readonly ChatServer chat;
 
     HttpListener httpListener;
     Thread httpThread;
@@ -66,6 +68,7 @@ public class StandInServer : IDisposable
     {
         this.options = options ?? new StandInServerOptions();
         foreach (string other in this.options.OtherPlayers) players.AddOther(other);
+        chat = new ChatServer(players);
     }
 
     public int HttpPort { get; private set; }
@@ -77,6 +80,9 @@ public class StandInServer : IDisposable
 
     // The in-memory state the requests change.
     public PlayerStore Players { get { return players; } }
+
+    // The chat/task server (ChatServer), served on the chat port.
+    public ChatServer Chat { get { return chat; } }
 
     public void Start()
     {
@@ -95,7 +101,7 @@ public class StandInServer : IDisposable
             CloseListeners();
             throw;
         }
-        app = new AppServer(options, players, HttpUrl, GamePort);
+        app = new AppServer(options, players, HttpUrl, GamePort, ChatPort);
         game = new GameServer(options, players);
         running = true;
 
@@ -110,6 +116,7 @@ public class StandInServer : IDisposable
         running = false;
         CloseListeners();
         game.Stop();
+        chat.Stop();
 
         foreach (Thread thread in new[] { httpThread, gameThread, chatThread })
         {
@@ -222,10 +229,8 @@ public class StandInServer : IDisposable
         game.Serve(client);
     }
 
-    // The chat/task server comes in a later issue; until then a connection is closed at once.
     void ServeChatConnection(TcpClient client)
     {
-        Console.WriteLine("[server] chat connection from " + client.Client.RemoteEndPoint + ": not served yet, closed");
-        client.Close();
+        chat.Serve(client);
     }
 }
