@@ -40,6 +40,8 @@ public class StandInServerOptions
     public int ResultSeconds { get; set; } = 8;
     // A ConnectResult every CONN is refused with (e.g. 1 already in a game, 5 account exception); -1: none.
     public int RefuseEntry { get; set; } = -1;
+    // The game port is given out but nothing listens on it (the game server is down).
+    public bool GameDown { get; set; }
 }
 
 public class StandInServer : IDisposable
@@ -100,7 +102,8 @@ public class StandInServer : IDisposable
         running = true;
 
         httpThread = StartThread("StandInServer http", ServeHttp);
-        gameThread = StartThread("StandInServer game", () => AcceptLoop(gameListener, ServeGameConnection));
+        if (options.GameDown) gameListener.Stop();
+        else gameThread = StartThread("StandInServer game", () => AcceptLoop(gameListener, ServeGameConnection));
         chatThread = StartThread("StandInServer chat", () => AcceptLoop(chatListener, ServeChatConnection));
     }
 
