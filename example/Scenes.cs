@@ -263,6 +263,11 @@ public static class Scenes
 		            p4 : UITexture
 		          effect : UISprite CardEffect framesPerSecond=10 atlas=res:Atlas/CompEffects
 		          movingRays : MovingRays maxRays=1
+		          vsIcon : UITexture inactive
+		          vsBg
+		          fromPlayerName : UILabel inactive
+		          toPlayerName : UILabel inactive
+		          background inactive
 		        winAnim inactive
 		          Inner_light : UISprite
 		          Outer_light : UISprite

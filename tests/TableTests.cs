@@ -1,10 +1,18 @@
+using System;
 using UnityEngine;
 using Xunit;
 
-public class TableTests
+public class TableTests : IDisposable
 {
     const string P = "UI Root/Camera/Panel/";
     const string Alert = P + "AlertDialog(Clone)/Dialog/";
+
+    // A test that ends at the table leaves it (its events, back key and socket), as leaving would: otherwise the
+    // closing server's disconnect takes the next test's login scene to the hall.
+    public void Dispose()
+    {
+        if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
+    }
 
     static StandInServerOptions Fast(int turnSeconds = 30, int refuse = -1)
     {
@@ -192,6 +200,6 @@ public class TableTests
         cards.category = CardsWidget.CardsCategory.CAT_ENEMY;
         cards.CardsIds = new[] { a, b, c };
         Assert.Equal(type, cards.PokerType);
-        Object.DestroyImmediate(cards.gameObject);
+        UnityEngine.Object.DestroyImmediate(cards.gameObject);
     }
 }
