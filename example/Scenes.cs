@@ -205,6 +205,8 @@ public static class Scenes
 		        chat : UILabel inactive
 		        callChips : UILabel inactive
 		        prop : GameProp UIButton inactive
+		        compIndicator : CompIndicator
+		          vsIndicator : UISprite UISpriteAnimation inactive
 
 		""";
 
@@ -232,7 +234,7 @@ public static class Scenes
 		          content : UILabel
 		        jackpot : UILabel inactive
 		        pot inactive
-		          anteCounter : TicketDigits
+		          anteCounter : TicketDigits UIGrid
 		          chipsCount : UILabel
 		          chipsBG : UISprite
 		        flyChips : UILabel inactive
@@ -254,6 +256,10 @@ public static class Scenes
 		          time : UISprite
 		        countdown : GameStartCountDown countNum=@G/Dealer/countdown/seconds" inactive
 		          seconds : UILabel
+		          countProgress : UISprite
+		          countProgress2 : UISprite
+		          startHint : UISprite inactive
+		          background : UISprite
 		        compare : UIPanel CompAnim defeatEffect=@G/Dealer/compare/effect" toPlayer=@G/Dealer/compare/toPlayer" inactive
 		          fromPlayer : UITexture Animation
 		          toPlayer : UIGrid Animation
@@ -280,6 +286,7 @@ public static class Scenes
 		        actionHint inactive
 		          content : UILabel
 		      requestCompare : RequestCompare inactive
+		        DESClabel : UILabel
 		      btn_see : UISprite BoxCollider UIButton onClick={@G/Game:MiddleDoubleClickToCheckCard"} inactive
 		        Label : UILabel text="SEE"
 		      chips : ShowChipsManager minusChipsObj=@G/chips/minus" addChipsObj=@G/chips/add" chipsNumLabel=@G/chips/stake"
@@ -296,6 +303,7 @@ public static class Scenes
 		        btn_pack : UISprite BoxCollider OptButton action=ACT_FOLD
 		          Label : UILabel text="PACK"
 		      Jackpot : JackpotPercentAnimation
+		        percentLabel : UILabel
 		""".Replace("@G", "@" + G);
 
 	public static void Register()
