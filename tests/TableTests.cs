@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -157,6 +158,96 @@ public class TableTests : IDisposable
             Assert.True(Game.InHall());
             Assert.NotEqual(GameNativeProxy.ConnState.CONNECTED, GameApplication.sGameProxy.State);
             Assert.True(Game.Until(() => Text(Game.Hall + "/header/playerGolds") == "$49,900"));
+        }
+    }
+
+    [Fact]
+    public void WithTheGameServerDownTheLoadingRetriesThenItsErrorDialogReturnsToTheHall()
+    {
+        using (Game.Start(new StandInServerOptions { GameDown = true }))
+        {
+            ToRoom();
+            const string error = P + "AlertDialog(Clone)/Dialog/";
+            // five retries 5 s apart, then the dialog: game time runs ahead of the clock here
+            for (int i = 0; i < 2500 && Game.Find(error + "btn_positive") == null; i++) Host.Frame();
+            Assert.Equal("reconn:5......", Text("Loading Root/Camera/Panel/Loading/reconnHint"));
+            Assert.Equal(Localization.Get("network_loading_error"), Text(error + "label_msg"));
+            Game.Run("click " + error + "btn_positive");
+            Assert.True(Game.InHall());
+            Assert.Null(Game.Find("Loading Root"));
+        }
+    }
+
+    [Fact]
+    public void TheBackKeyWhileLoadingReturnsToTheHallAndReloadsTheGameKey()
+    {
+        using (Game.Start(new StandInServerOptions { GameDown = true }))
+        {
+            ToRoom();
+            Assert.True(Game.Shows("Loading Root/Camera/Panel/Loading"));
+            string key = GameApplication.sGameConnKey;
+            GameApplication.sGameConnKey = null;
+            Game.Run("back");
+            Assert.True(Game.InHall());
+            Assert.Null(Game.Find("Loading Root"));
+            Assert.True(Game.Until(() => GameApplication.sGameConnKey == key));
+        }
+    }
+
+    [Fact]
+    public void WithTwoPlayersLeftShowEndsTheRoundWithBothHandsShown()
+    {
+        using (Enter(Fast()))
+        {
+            for (int i = 0; i < 12 && !(MyTurn(40f) && Text(P + "OptButtons/btn_show/Label") == "SHOW" && Enabled(P + "OptButtons/btn_show")); i++)
+            {
+                Game.Run("click " + P + "OptButtons/btn_chaal");
+                Host.Frames(10);
+            }
+            // the bitmask with two players left: chaal, show and pack
+            Assert.True(Enabled(P + "OptButtons/btn_chaal") && Enabled(P + "OptButtons/btn_show") && Enabled(P + "OptButtons/btn_pack"));
+            int other = new[] { 1, 2, 3, 4 }.Single(i => Game.Find(P + "seat" + i + "/cards") != null && Game.Find(P + "seat" + i + "/shadow") == null);
+            Game.Run("click " + P + "OptButtons/btn_show");
+            Assert.True(Game.Until(() => Game.Find(P + "Dealer/winAnim/Win_Num") != null, 10f));
+            Assert.True(Game.Until(() => new[] { 0, other }.All(i => Game.Find(P + "seat" + i + "/cards/normal/c2") != null
+                && Game.Find(P + "seat" + i + "/cards/normal/c2").GetComponent<UISprite>().spriteName.StartsWith("gt_")), 5f));
+            Assert.Equal("Guest 10001", Game.Label(P + "seat0/name"));
+        }
+    }
+
+    [Fact]
+    public void ReenteringTheTableMidRoundRestoresTheRound()
+    {
+        using (Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            Game.Run("click " + P + "btn_see");
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/cards/checked/c2") != null && Text(P + "chips/stake") == "200"));
+            string card = Game.Find(P + "seat0/cards/checked/c0").GetComponent<UISprite>().spriteName;
+            string pot = Text(P + "Dealer/pot/chipsCount");
+            long[] bets = { Bet(0), Bet(1), Bet(2) };
+            Game.Run("back");
+            Game.Run("click " + P + "Game/AlertDialog(Clone)/Dialog/btn_positive");
+            Assert.True(Game.InHall());
+            Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
+            Assert.True(MyTurn());
+            Assert.Equal(card, Game.Find(P + "seat0/cards/checked/c0").GetComponent<UISprite>().spriteName);
+            Assert.Equal(pot, Text(P + "Dealer/pot/chipsCount"));
+            Assert.Equal(bets, new[] { Bet(0), Bet(1), Bet(2) });
+            Assert.Equal("CHAAL", Game.Label(P + "OptButtons/btn_chaal/Label"));
+        }
+    }
+
+    [Fact]
+    public void ARaiseIsClampedToTheRoomsBlindLimit()
+    {
+        using (Enter(Fast()))
+        {
+            Assert.True(MyTurn());
+            InGameScreen.blindMaxAnte = 150;
+            Game.Run("click " + P + "chips/add");
+            Game.Run("click " + P + "OptButtons/btn_chaal");
+            Assert.True(Game.Until(() => Bet(0) == 250));
         }
     }
 

@@ -710,7 +710,7 @@ public class CardsWidget : MonoBehaviour
                 });
 			
 
-            }, 0.3f, null, false, false);
+            }, 0.35f, null, false, false);
         }
     }
 
