@@ -189,7 +189,7 @@ public class TableTests : IDisposable
             GameApplication.sGameConnKey = null;
             Game.Run("back");
             Assert.True(Game.InHall());
-            Assert.Null(Game.Find("Loading Root"));
+            Assert.True(Game.Until(() => Game.Find("Loading Root") == null));
             Assert.True(Game.Until(() => GameApplication.sGameConnKey == key));
         }
     }
@@ -227,6 +227,7 @@ public class TableTests : IDisposable
             string pot = Text(P + "Dealer/pot/chipsCount");
             long[] bets = { Bet(0), Bet(1), Bet(2) };
             Game.Run("back");
+            Assert.True(Game.Shows(P + "Game/AlertDialog(Clone)/Dialog/btn_positive"));
             Game.Run("click " + P + "Game/AlertDialog(Clone)/Dialog/btn_positive");
             Assert.True(Game.InHall());
             Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
