@@ -42,6 +42,7 @@ public class LoginTests
             Game.Run("click UI Root/Camera/Panel/AlertDialog(Clone)/Dialog/btn_positive");
             Assert.True(Game.Until(() => Host.quit));
             Host.quit = false;
+            MonoApplication.IsApplicationRunning = true;   // the host goes on: the game runs again for the next tests
         }
     }
 
