@@ -44,6 +44,9 @@ public static class Commands
 				Console.Out.Write(ScreenText.Print());
 				Console.Out.Flush();
 				break;
+			case "call":
+				Calls.Run(rest);
+				break;
 			case "quit":
 				Application.Quit();
 				break;

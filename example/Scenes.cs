@@ -32,7 +32,8 @@ public static class Scenes
 		          playerGolds : UILabel
 		          playerLevel : UILabel
 		          vipIcon : UISprite spriteName="icon_vip"
-		        bottomBar
+		        bottomBarBg : UISprite
+		        bottomBar : UIGrid BotomBarAdaptor background=@"UI Root/Camera/Panel/Hall/bottomBarBg" btnContainer=@"UI Root/Camera/Panel/Hall/bottomBar" buttons={}
 		          setting : UISprite BoxCollider UIEventListener
 		          store : UISprite BoxCollider UIEventListener
 		          vip : UISprite BoxCollider UIEventListener
@@ -113,6 +114,7 @@ public static class Scenes
 		          tradRoomList : UIGrid
 		            room1 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
+		              competion_tag : UISprite inactive spriteName="icon_match"
 		              goldsLimit : UILabel
 		              hotObj inactive
 		              lineHeads0 : UISprite type=Filled
@@ -123,6 +125,7 @@ public static class Scenes
 		              lineHeads5 : UISprite type=Filled
 		            room2 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
+		              competion_tag : UISprite inactive spriteName="icon_match"
 		              goldsLimit : UILabel
 		              hotObj inactive
 		              lineHeads0 : UISprite type=Filled
@@ -133,6 +136,7 @@ public static class Scenes
 		              lineHeads5 : UISprite type=Filled
 		            room3 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
+		              competion_tag : UISprite inactive spriteName="icon_match"
 		              goldsLimit : UILabel
 		              hotObj inactive
 		              lineHeads0 : UISprite type=Filled
@@ -143,6 +147,7 @@ public static class Scenes
 		              lineHeads5 : UISprite type=Filled
 		            room4 : UISprite BoxCollider RoomWidget lineHeads=[6]
 		              baseAnte : UILabel
+		              competion_tag : UISprite inactive spriteName="icon_match"
 		              goldsLimit : UILabel
 		              hotObj inactive
 		              lineHeads0 : UISprite type=Filled
@@ -175,5 +180,6 @@ public static class Scenes
 		Host.RegisterScene("HallScene", HallScene);
 		Host.RegisterScene("LoadingScene", LoadingScene);
 		Host.RegisterScene("GameScene", GameScene);
+		Host.RegisterScene("Components", Calls.ComponentsScene);
 	}
 }

@@ -374,6 +374,7 @@ public class LoginManager : MonoBehaviour
 								GameConfigs.is_ver = int.Parse (node.InnerText.ToString ());
 							}
 							else if (key.Equals ("roomMatch")) {
+								GameApplication.GetHaveCompetionInGame (node.InnerText);
 							} else if (key.Equals ("levelBonus")) {
 								PlayerManager.LoadBonusData (PlayerManager.BonusType.LEVEL_BONUS, node.InnerText);
 							} 

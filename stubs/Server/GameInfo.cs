@@ -28,6 +28,9 @@ public static class GameInfo
         new RoomConfig { RoomType = 4, Name = "Royal", Boot = 10000, MinGolds = 500000, MaxGolds = 0, EntryText = "Min 500K" },
     };
 
+    // The rooms holding a competition (the game info's "roomMatch": "1" for those, "0" for the others).
+    public static readonly int[] MatchRooms = { 4 };
+
     // The store page the rate frame opens.
     public const string RateUrl = "http://www.game-portal.example/rate";
 
@@ -50,6 +53,7 @@ public static class GameInfo
                 "vip", "VIP players get twice as much")),
             Item("rateurl", RateUrl),
             Item("mobile_notice", mobileNotice),
+            Item("roomMatch", Json.Object(Rooms.SelectMany(r => new object[] { r.RoomType, MatchRooms.Contains(r.RoomType) ? "1" : "0" }).ToArray())),
         });
     }
 

@@ -98,7 +98,17 @@ namespace UnityEngine
         public void Play() { m_Playing = true; m_StartTime = Time.time; }
         public void Stop() { m_Playing = false; }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+        // As Unity: a "One shot audio" object plays the clip there and is destroyed after the clip's length.
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            GameObject go = new GameObject("One shot audio");
+            go.transform.position = position;
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.volume = volume;
+            source.Play();
+            Object.Destroy(go, clip.length);
+        }
     }
 
     public enum WrapMode { Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }

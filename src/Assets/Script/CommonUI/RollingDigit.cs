@@ -21,6 +21,11 @@ public class RollingDigit : MonoBehaviour
     public BetterList<Transform> digitLabels = new BetterList<Transform>();
     private BetterList<int> mScrollCmd = new BetterList<int>();
 
+    void Awake()
+    {
+        ResetChildPosition();
+    }
+
     void Start()
     {
         mPanel = NGUITools.FindInParents<UIPanel>(gameObject);
@@ -35,7 +40,6 @@ public class RollingDigit : MonoBehaviour
         Vector3 center = Vector3.Lerp(corners[0], corners[2], 0.5f);
         
          
-        ResetChildPosition();
     }
    
     void ResetChildPosition()
@@ -259,5 +263,7 @@ public class RollingDigit : MonoBehaviour
         mCurDigit = 0;
         weight = 0;
         ResetChildPosition();
+        for (int i = 0; i < digitLabels.size; i++)
+            digitLabels[i].GetComponent<UILabel>().text = i.ToString();
     }
 }

@@ -57,6 +57,8 @@ public class GameUtils : BaseTools
 			dialog = dialogPrefab.GetComponent<ProgressDialog>();
 			dialog.SetOnCancelListener( onCancel );
 			dialog.Show();
+			dialog.GetComponentInChildren<UILabel>().text = msg;
+			MonoApplication.RegisteOnBackKeyListener(dialog.OnBackKey);
 		}
 
 		return dialog;

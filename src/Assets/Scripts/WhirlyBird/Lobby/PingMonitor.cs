@@ -221,6 +221,7 @@ public class PingMonitor : MonoBehaviour
 			{
 				if(!_connectionTest.isSuccess)
 				{
+					_connectionTest.state = ConnectionTest.State.IDEL;
 					OnPingComplete(new float[] { 0, float.PositiveInfinity});
 				}
 				else
@@ -324,6 +325,7 @@ public class PingMonitor : MonoBehaviour
 
         public void OnUpdate()
 		{
+			_clientSocket.onUpdate(RealTime.deltaTime);
 			_timeout -= RealTime.deltaTime;
 			if (_timeout <= 0)
 				socketConnectTimeOut ();

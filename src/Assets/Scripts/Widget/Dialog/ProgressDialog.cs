@@ -61,6 +61,7 @@ public abstract class ProgressDialog : MonoBehaviour
     {
         this.gameObject.SetActive(false);
         _isShowing = false;
+        MonoApplication.UnregisteOnBackKeyListener(OnBackKey);
 		
         if (onCancel != null)
         {
@@ -69,6 +70,15 @@ public abstract class ProgressDialog : MonoBehaviour
 
 		if (destroyImmediately)
             GameObject.Destroy(this.gameObject);
+    }
+
+    /// <summary>
+    /// The back key cancels it.
+    /// </summary>
+    public bool OnBackKey()
+    {
+        Close();
+        return false;
     }
 
     /// <summary>
