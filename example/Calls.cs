@@ -48,10 +48,10 @@ public static class Calls
 		            a : UILabel text="0"
 		            b : UILabel text="1"
 		            c : UILabel text="2"
-		      tester : Test sub1=@Components/Camera/Panel/tester/sub1 sub2=@Components/Camera/Panel/tester/box/sub2
-		        sub1 Transform.localPosition=(100, 50, 0)
-		        box Transform.localPosition=(-200, 0, 0)
-		          sub2
+		tester : Test sub1=@tester/sub1 sub2=@tester/box/sub2
+		  sub1 Transform.localPosition=(100, 50, 0)
+		  box Transform.localPosition=(-200, 0, 0)
+		    sub2
 		""";
 
 	static ProgressDialog s_Progress;
@@ -127,7 +127,7 @@ public static class Calls
 		Console.Out.WriteLine("imageLabel background: " + background.width + "x" + background.height);
 		Console.Out.WriteLine("ticket shows: " + Shown(ticket));
 		Console.Out.WriteLine("selected tab: " + GameObject.Find("Components/Camera/Panel/tabs").GetComponent<SelectorWidget>().selectedItem.name);
-		Transform tester = GameObject.Find("Components/Camera/Panel/tester").transform;
+		Transform tester = GameObject.Find("tester").transform;
 		Console.Out.WriteLine("Test: sub2 at " + tester.Find("box/sub2").position + ", sub1 at " + tester.Find("sub1").position);
 	}
 

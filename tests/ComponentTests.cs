@@ -17,7 +17,7 @@ public class ComponentTests
         {
             Game.Run("click " + Game.LoginPanel + "/btn_guest");
             Assert.True(Game.InHall());
-            Assert.True(Game.Shows(Game.Hall + "/rooms/tradRoomList/room4/competion_tag"));
+            Assert.True(Game.Shows(Game.Hall + "/rooms/tradRoomList/room3/competion_tag"));
             Assert.Null(Game.Find(Game.Hall + "/rooms/tradRoomList/room1/competion_tag"));
 
             int heard = 0;
@@ -109,6 +109,8 @@ public class ComponentTests
         Assert.Equal("tab1", Game.Find(Panel + "tabs").GetComponent<SelectorWidget>().selectedItem.name);
         Assert.Equal("345", Calls.Shown(Game.Find(Panel + "ticket").GetComponent<TicketDigits>()));
         Assert.Equal(3, Game.Find(Panel + "ticket/grid").transform.childCount);
-        Assert.True((Game.Find(Panel + "tester/sub1").transform.position - Game.Find(Panel + "tester/box/sub2").transform.position).magnitude < 1e-3f);
+        Assert.True((Game.Find("tester/sub1").transform.position - Game.Find("tester/box/sub2").transform.position).magnitude < 1e-3f);
+        UnityEngine.Object.Destroy(Game.Find("tester")); // kept over scene loads by Test itself
+        Host.Frame();
     }
 }

@@ -29,7 +29,7 @@ public static class GameInfo
     };
 
     // The rooms holding a competition (the game info's "roomMatch": "1" for those, "0" for the others).
-    public static readonly int[] MatchRooms = { 4 };
+    public static readonly int[] MatchRooms = { 3 };
 
     // The store page the rate frame opens.
     public const string RateUrl = "http://www.game-portal.example/rate";

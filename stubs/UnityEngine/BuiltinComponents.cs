@@ -101,6 +101,7 @@ namespace UnityEngine
         // As Unity: a "One shot audio" object plays the clip there and is destroyed after the clip's length.
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
+            if (clip == null) return; // a clip that was never loaded plays nothing
             GameObject go = new GameObject("One shot audio");
             go.transform.position = position;
             AudioSource source = go.AddComponent<AudioSource>();
