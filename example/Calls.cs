@@ -9,6 +9,9 @@ using UnityEngine;
 ///   call progress whirly|horizontal MSG  shows a progress dialog (its progress set to 0.5); back or its btn_cancel
 ///                                        cancels it; `call progress dismiss` dismisses it
 ///   call components                      loads a scene carrying the components and prints what they did
+///   call robot                           (at the table) LocalRobot plays the local seat: each turn the game server
+///                                        gives is told to it, as the table would; the server's echo of the local
+///                                        seat's action is printed; `call robot kill` stops it
 /// </summary>
 public static class Calls
 {
@@ -63,7 +66,8 @@ public static class Calls
 		if (what == "unused") Unused(args);
 		else if (what == "progress") Progress(args, rest);
 		else if (what == "components") Components();
-		else Console.Out.WriteLine("call unused HOST:PORT ... | call progress whirly|horizontal MSG | call progress dismiss | call components");
+		else if (what == "robot") Robot(args.Length > 1 && args[1] == "kill");
+		else Console.Out.WriteLine("call unused HOST:PORT ... | call progress whirly|horizontal MSG | call progress dismiss | call components | call robot [kill]");
 	}
 
 	static void Unused(string[] args)
@@ -141,5 +145,35 @@ public static class Calls
 			foreach (Transform label in digit.transform)
 				if (Mathf.Abs(label.localPosition.y) < 1f) shown += label.GetComponent<UILabel>().text;
 		return shown;
+	}
+
+	static GameNativeProxy.ServerEventDelegate s_RobotTurn, s_RobotEcho;
+
+	static void Robot(bool kill)
+	{
+		GameNativeProxy proxy = GameApplication.sGameProxy;
+		if (s_RobotTurn != null)
+		{
+			proxy.UnRegisterPlayerTurnEvent(s_RobotTurn);
+			proxy.UnRegisterPlayerActionEvent(s_RobotEcho);
+			s_RobotTurn = s_RobotEcho = null;
+		}
+		LocalRobot.KillRobot();
+		if (kill)
+		{
+			Console.Out.WriteLine("robot killed");
+			return;
+		}
+		LocalRobot.CreateRobot();
+		s_RobotTurn = (tag, args) => LocalRobot.TellRobotAction(args[0] as System.Collections.Hashtable);
+		s_RobotEcho = (tag, args) =>
+		{
+			System.Collections.Hashtable action = args[0] as System.Collections.Hashtable;
+			if (GameUtils.GetJsonIntSafely(action, "pos", -1) == GameApplication.sInGameNotifier.UserMeSeat)
+				Console.Out.WriteLine("robot's action echoed: " + (OptButton.Action)GameUtils.GetJsonIntSafely(action, "type", 0) + " " + MiniJSON.jsonEncode(action));
+		};
+		proxy.RegisterPlayerTurnEvent(0, s_RobotTurn);
+		proxy.RegisterPlayerActionEvent(0, s_RobotEcho);
+		Console.Out.WriteLine("robot created for seat " + GameApplication.sInGameNotifier.UserMeSeat);
 	}
 }
