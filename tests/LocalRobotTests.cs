@@ -1,0 +1,65 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+public class LocalRobotTests : IDisposable
+{
+    const string P = "UI Root/Camera/Panel/";
+
+    public void Dispose()
+    {
+        Game.Run("call robot kill");
+        if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
+    }
+
+    static string Text(string path)
+    {
+        GameObject go = Game.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    static long Bet()
+    {
+        string bet = Text(P + "seat0/bet/anteCounter");
+        return bet == null || bet.Length < 3 ? -1 : long.Parse(bet.Substring(2));
+    }
+
+    static bool MyTurn()
+    {
+        GameObject chaal = Game.Find(P + "OptButtons/btn_chaal");
+        return Game.Find(P + "seat0/ticker") != null && chaal != null && chaal.GetComponent<Collider>().enabled;
+    }
+
+    static Hashtable Turn(int actions)
+    {
+        return new Hashtable { { "turn", GameApplication.sInGameNotifier.UserMeSeat }, { "actions", actions } };
+    }
+
+    [Fact]
+    public void TheRobotSeesOrCallsWhenItMayCallFoldsWhenItMayNotAndIsStoppedByKill()
+    {
+        using (Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 3, TurnSeconds = 30, ResultSeconds = 8 }))
+        {
+            Game.Run("click " + Game.LoginPanel + "/btn_guest");
+            Assert.True(Game.InHall());
+            Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
+            Host.Frames(5);
+            Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
+            Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
+
+            // told each turn by the table, the robot sees or calls; the server echoes the call to the seat's bet
+            Game.Run("call robot");
+            Assert.True(Game.Until(() => Bet() > 100, 30f));
+
+            // killed, it no longer acts on a turn; created again, with no call allowed it packs
+            Game.Run("call robot kill");
+            Assert.True(Game.Until(MyTurn, 30f));
+            LocalRobot.TellRobotAction(Turn(2 | 64));
+            Assert.False(Game.Until(() => !MyTurn(), 4f));
+            LocalRobot.CreateRobot();
+            LocalRobot.TellRobotAction(Turn(64));
+            Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED", 10f));
+        }
+    }
+}
