@@ -309,6 +309,23 @@ public static class Scenes
 		          Label : UILabel text="PACK"
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
+		      btn_emoji : UISprite BoxCollider InGameListener action=SEND_EMOJI expressionChosser=@G/expressions" emojiContainer=@G/expressions/emojis/list" expressionContainer=@G/expressions/faces/list"
+		      btn_chat : UISprite BoxCollider InGameListener action=SEND_MESSAGE messagesChooser=@G/messages" messagesLayout=@G/messages/list"
+		      btn_speaker : UISprite BoxCollider InGameListener action=SHOW_SPEAKER_CHAT speakerChatPanel=@G/SpeakerChat"
+		      expressions inactive
+		        emojis : UIScrollView
+		          list : UITable
+		        faces : UIScrollView
+		          list : UITable
+		        selector : SelectorWidget
+		      messages inactive
+		        list : UITable
+		      SpeakerChat : SpeakerChat speakerCount=@G/SpeakerChat/count" inputMessage=@G/SpeakerChat/input" chatList=@G/SpeakerChat/list" inactive
+		        count : UILabel
+		        input : UILabel UIInput BoxCollider
+		        list : UILabel UITextList
+		        btn_send : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:SendSpeakerMessage(@\"UI Root/Camera/Panel/SpeakerChat/input:value\")"}
+		        btn_close : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:Close"}
 		""".Replace("@G", "@" + G);
 
 	public static void Register()

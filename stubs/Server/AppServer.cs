@@ -250,6 +250,7 @@ public class AppServer
         {
             player.Golds = options.Golds;
             player.Stones = options.Stars;
+            player.Speakers = options.Speakers;
             player.Level = options.Level;
             player.ShowCDKey = options.ShowCDKey;
             Social.Welcome(player);

@@ -5,6 +5,8 @@
 // room's limits), 5 ENTER_WRONG_ACCOUNT (a game key no session handed out), or the --refuse-entry code.
 // Seated, the player's table commands (05CALL, 05SHOW, 05CABK) go to his room's Table; when the link goes, the
 // table keeps his seat while his round is on (a new CONN with his key takes it back: RECONNECT).
+// 05SMIL and 05TCHT go to the table (Table.Chat); 02LABA "<text>" costs a speaker: 12392 {"result","speakers"}
+// (result 1: none left), and the text goes to every player logged in to the chat server (ChatServer.Speaker).
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -18,6 +20,7 @@ public class GameServer
     readonly PlayerStore players;
     readonly Dictionary<int, Table> tables = new Dictionary<int, Table>();
     readonly Timer timer;
+    public ChatServer Chat;
 
     public GameServer(StandInServerOptions options, PlayerStore players)
     {
@@ -47,12 +50,29 @@ public class GameServer
                 if (table != null) table.Leave(player, link);
                 table = Enter(link, payload, out player);
             }
+            else if (command == "02LABA")
+            {
+                Speaker(link, player, payload);
+            }
+            else if (table != null && (command == "05SMIL" || command == "05TCHT"))
+            {
+                table.Chat(player, command, payload);
+            }
             else if (table != null)
             {
                 table.Command(player, command, payload);
             }
         });
         if (table != null) table.Leave(player, link);
+    }
+
+    void Speaker(Link link, PlayerRecord player, string text)
+    {
+        if (player == null) return;
+        bool sent = player.Speakers > 0;
+        if (sent) player.Speakers--;
+        link.Send(12392, Json.Object("result", sent ? 0 : 1, "speakers", player.Speakers));
+        if (sent && Chat != null) Chat.Speaker(player, text);
     }
 
     Table Enter(Link link, string payload, out PlayerRecord player)

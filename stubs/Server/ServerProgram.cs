@@ -1,6 +1,6 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
-//                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT]
+//                   [--golds N] [--stars N] [--speakers N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT]
 //                   [--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
@@ -21,7 +21,7 @@ public static class ServerProgram
             Console.Error.WriteLine(e.Message);
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
                 + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
-                + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT] "
+                + "[--golds N] [--stars N] [--speakers N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT] "
                 + "[--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down]");
             return 2;
         }
@@ -61,6 +61,7 @@ public static class ServerProgram
                 case "--locked": options.LockedAccounts.Add(Value(args, ++i)); break;
                 case "--golds": options.Golds = long.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--stars": options.Stars = long.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
+                case "--speakers": options.Speakers = long.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--level": options.Level = int.Parse(Value(args, ++i), CultureInfo.InvariantCulture); break;
                 case "--cdkey": options.ShowCDKey = true; break;
                 case "--players": options.OtherPlayers = new List<string>(Value(args, ++i).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;

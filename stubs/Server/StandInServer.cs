@@ -24,9 +24,10 @@ public class StandInServerOptions
     // a Facebook token, or an SDK user id or user name.
     public List<string> LockedAccounts { get; set; } = new List<string>();
 
-    // A new player's golds, stars and level, and whether the gift pack shows the CD-key tab.
+    // A new player's golds, stars, speakers and level, and whether the gift pack shows the CD-key tab.
     public long Golds { get; set; } = PlayerRecord.StartingGolds;
     public long Stars { get; set; } = 20;
+    public long Speakers { get; set; } = 3;
     public int Level { get; set; } = 1;
     public bool ShowCDKey { get; set; }
     // The other players the server keeps, each "NICKNAME:GOLDS:WINS:CHARMS[:ROOM]" (the ranking boards are made of all
@@ -104,7 +105,7 @@ public class StandInServer : IDisposable
             throw;
         }
         app = new AppServer(options, players, HttpUrl, GamePort, ChatPort);
-        game = new GameServer(options, players);
+        game = new GameServer(options, players) { Chat = chat };
         running = true;
 
         httpThread = StartThread("StandInServer http", ServeHttp);

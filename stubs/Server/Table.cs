@@ -146,6 +146,30 @@ public class Table
         }
     }
 
+    // 05SMIL "<2-digit icon><5-digit category>" (icons 1..Emojis or 1..Expressions), 05TCHT "<phrase 0..7>": to the
+    // whole table (12379 {"result","pos","category","icon"}, 12380 {"pos","msg"}); out of range: result 1 to the sender.
+    public const int Emojis = 3, Expressions = 2, Phrases = 8;
+
+    public void Chat(PlayerRecord player, string command, string payload)
+    {
+        lock (gate)
+        {
+            int s = SeatOf(player), icon = -1, category = -1;
+            if (s < 0) return;
+            if (command == "05TCHT")
+            {
+                int.TryParse(payload, out icon);
+                if (icon >= 0 && icon < Phrases) Broadcast(12380, Json.Object("pos", s, "msg", icon));
+                return;
+            }
+            if (payload.Length >= 7 && int.TryParse(payload.Substring(0, 2), out icon)) int.TryParse(payload.Substring(2), out category);
+            bool ok = icon >= 1 && icon <= (category == 0 ? Emojis : category == 1 ? Expressions : 0);
+            string content = Json.Object("result", ok ? 0 : 1, "pos", s, "category", category, "icon", icon);
+            if (ok) Broadcast(12379, content);
+            else if (seats[s].Link != null) seats[s].Link.Send(12379, content);
+        }
+    }
+
     public void Tick()
     {
         lock (gate)
