@@ -292,6 +292,8 @@ public static class Scenes
 		          content : UILabel
 		      requestCompare : RequestCompare inactive
 		        DESClabel : UILabel
+		        btn_ok : UISprite BoxCollider UIButton onClick={@G/requestCompare:OkClick"}
+		        btn_cancel : UISprite BoxCollider UIButton onClick={@G/requestCompare:CancelClick"}
 		      btn_see : UISprite BoxCollider UIButton onClick={@G/Game:MiddleDoubleClickToCheckCard"} inactive
 		        Label : UILabel text="SEE"
 		      chips : ShowChipsManager minusChipsObj=@G/chips/minus" addChipsObj=@G/chips/add" chipsNumLabel=@G/chips/stake"
@@ -307,6 +309,11 @@ public static class Scenes
 		          Label : UILabel text="SIDE SHOW"
 		        btn_pack : UISprite BoxCollider OptButton action=ACT_FOLD
 		          Label : UILabel text="PACK"
+		        btn_allin : UISprite BoxCollider OptButton action=ACT_ALL_IN
+		          Label : UILabel text="ALL IN"
+		        All-inBg : UISprite
+		        btn_autoCall : UISprite BoxCollider OptButton UIToggle action=ACT_AUTO_CALL onChange={@G/Game:OnAutoCall(@\"UI Root/Camera/Panel/OptButtons/btn_autoCall:value\")"}
+		          Label : UILabel text="AUTO CHAAL"
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
 		""".Replace("@G", "@" + G);

@@ -71,6 +71,7 @@ public static class ServerProgram
                 case "--result-time": options.ResultSeconds = Number(args, ++i); break;
                 case "--refuse-entry": options.RefuseEntry = Number(args, ++i); break;
                 case "--game-down": options.GameDown = true; break;
+                case "--hands": options.Hands = new List<string>(Value(args, ++i).Split(',')); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

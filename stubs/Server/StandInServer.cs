@@ -43,6 +43,8 @@ public class StandInServerOptions
     public int RefuseEntry { get; set; } = -1;
     // The game port is given out but nothing listens on it (the game server is down).
     public bool GameDown { get; set; }
+    // --hands H0,H1,...: the hands seats 0, 1, ... are dealt each round (6 characters: three cards), the rest random.
+    public List<string> Hands { get; set; } = new List<string>();
 }
 
 public class StandInServer : IDisposable

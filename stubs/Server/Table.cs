@@ -27,7 +27,7 @@ public class Table
     const int NewJoin = 0, Folded = 1, Playing = 4;
     const int NewPlayer = 0, LeaveRoom = 2, Reconnect = 10;
     // the actions (OptButton.Action, PlayerTurnAction)
-    public const int Raise = 1, Call = 2, See = 4, SideShow = 8, Show = 16, Pack = 64;
+    public const int Raise = 1, Call = 2, See = 4, SideShow = 8, Show = 16, AllIn = 32, Pack = 64;
     const int Size = 5, Robots = 2;
     static readonly string[] RobotNames = { "Kiran", "Dev", "Priya", "Arjun", "Neha", "Rohan" };
 
@@ -184,6 +184,9 @@ public class Table
             for (int rank = 2; rank <= 14; rank++) deck.Add(suit + (rank == 14 ? "1" : rank <= 9 ? rank.ToString() : "tjqk"[rank - 10].ToString()));
         stake = room.Boot;
         pot = 0;
+        // --hands: the hands seats 0, 1, ... are dealt
+        List<string> dealt = options.Hands.SelectMany(h => Enumerable.Range(0, 3).Select(k => h.Substring(k * 2, 2))).ToList();
+        deck.RemoveAll(dealt.Contains);
         foreach (int i in players)
         {
             Seat seat = seats[i];
@@ -191,6 +194,8 @@ public class Table
             seat.Packed = seat.Seen = false;
             seat.BlindTurns = 0;
             seat.Cards = new string[3];
+            if (i < options.Hands.Count) seat.Cards = dealt.Skip(i * 3).Take(3).ToArray();
+            else
             for (int c = 0; c < 3; c++)
             {
                 int pick = random.Next(deck.Count);
@@ -255,7 +260,7 @@ public class Table
         if (seat.Player.Golds < call) return actions;
         actions |= Call;
         if (stake * 2 <= BlindMax && seat.Player.Golds >= call * 2) actions |= Raise;
-        if (AliveCount() == 2) actions |= Show;
+        if (AliveCount() == 2) actions |= Show | AllIn;
         else if (seat.Seen && seats[Previous(s)].Seen) actions |= SideShow;
         return actions;
     }
@@ -300,9 +305,19 @@ public class Table
                 break;
             case SideShow:
                 PlaceBet(s, stake * mult, SideShow);
-                AskSideShow(s, Previous(s));
+                AskSideShow(s, amount != 1 && amount >= 0 && amount < Size && amount != s && Alive((int)amount) ? (int)amount : Previous(s));
+                break;
+            case AllIn:
+                PlaceBet(s, MaxAllIn(s) * mult, AllIn);
+                EndRound(s);
                 break;
         }
+    }
+
+    // All-in stakes the player's remaining chips, up to the pot limit (the maxallin of his turn; twice it when seen).
+    long MaxAllIn(int s)
+    {
+        return Math.Min(PotMax, seats[s].Player.Golds / (seats[s].Seen ? 2 : 1));
     }
 
     void PlaceBet(int s, long bet, int action)
@@ -355,8 +370,8 @@ public class Table
     }
 
     // The plain rule of the server's players: blind on the first turn, then they see; a high card under an ace
-    // packs, an ace alone packs once the stake has risen; a pair or better shows when two are left; a colour or
-    // better raises (a pair once, from the boot); otherwise chaal. Asked for a sideshow, they accept with a pair or better.
+    // packs, an ace alone packs once the stake has risen; a pair or better shows when two are left; a pair asks for
+    // a sideshow where it may; a colour or better raises (a pair once, from the boot); otherwise chaal. Asked for a sideshow, they accept with a pair or better.
     void RobotTurn(int s)
     {
         Seat seat = seats[s];
@@ -373,6 +388,7 @@ public class Table
         long mult = 2;
         if ((actions & Call) == 0 || (category == 0 && (top < 14 || stake > room.Boot))) Act(s, Pack, 0);
         else if ((actions & Show) != 0 && (category >= 1 || stake * 2 > BlindMax)) Act(s, Show, 0);
+        else if ((actions & SideShow) != 0 && category == 1) Act(s, SideShow, 1);
         else if ((actions & Raise) != 0 && (category >= 2 || (category == 1 && stake == room.Boot))) Act(s, Raise, stake * 2 * mult);
         else Act(s, Call, 0);
     }
@@ -511,7 +527,7 @@ public class Table
     string TurnJson()
     {
         return Json.Object("turn", turn, "time", options.TurnSeconds, "costtime", (int)(DateTime.UtcNow - turnStart).TotalSeconds,
-            "actions", Actions(turn), "base", stake, "maxbet", BlindMax, "maxallin", BlindMax);
+            "actions", Actions(turn), "base", stake, "maxbet", BlindMax, "maxallin", MaxAllIn(turn));
     }
 
     void Broadcast(int code, string content, Link except = null)
