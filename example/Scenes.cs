@@ -209,7 +209,11 @@ public static class Scenes
 		        hint : UILabel inactive
 		        chat : UILabel inactive
 		        callChips : UILabel inactive
-		        prop : GameProp UIButton inactive
+		        prop : UISprite BoxCollider GameProp UIButton player=@W" props={@S/prop/flower", @S/prop/egg", @S/prop/slipper", @S/prop/cigar"} propAnim=@G/propAnim"
+		          flower : UISprite BoxCollider GamePropItem gameProp=@S/prop" category=PROP_FLOWER
+		          egg : UISprite BoxCollider GamePropItem gameProp=@S/prop" category=PROP_EGG
+		          slipper : UISprite BoxCollider GamePropItem gameProp=@S/prop" category=PROP_SLIPPER
+		          cigar : UISprite BoxCollider GamePropItem gameProp=@S/prop" category=PROP_CIGAR
 		        compIndicator : CompIndicator
 		          vsIndicator : UISprite UISpriteAnimation inactive
 
@@ -218,7 +222,7 @@ public static class Scenes
 	static string Seats()
 	{
 		string seats = "";
-		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("@S/", "@" + G + "/seat" + i + "/");
+		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("@S/", "@" + G + "/seat" + i + "/").Replace("@W", "@" + G + "/seat" + i).Replace("@G/", "@" + G + "/");
 		return seats;
 	}
 
@@ -307,6 +311,7 @@ public static class Scenes
 		          Label : UILabel text="SIDE SHOW"
 		        btn_pack : UISprite BoxCollider OptButton action=ACT_FOLD
 		          Label : UILabel text="PACK"
+		      propAnim : UISprite GamePropAnim atlas=res:Atlas/Props inactive
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
 		""".Replace("@G", "@" + G);

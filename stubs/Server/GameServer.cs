@@ -3,7 +3,7 @@
 // ConnectResult (BGGameStateData.cs): 0 ENTER_OK, 1 ENTER_WRONG_INGAME (the player's seat is held at another
 // room's table), 3 ENTER_WRONG_CHANNEL (no such room, or its table is full), 4 ENTER_WRONG_GOLDS (outside the
 // room's limits), 5 ENTER_WRONG_ACCOUNT (a game key no session handed out), or the --refuse-entry code.
-// Seated, the player's table commands (05CALL, 05SHOW, 05CABK) go to his room's Table; when the link goes, the
+// Seated, the player's table commands (05CALL, 05SHOW, 05CABK, 02PROP) go to his room's Table; when the link goes, the
 // table keeps his seat while his round is on (a new CONN with his key takes it back: RECONNECT).
 using System;
 using System.Collections.Generic;

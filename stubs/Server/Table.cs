@@ -13,6 +13,7 @@
 //   12374 action       {"type","pos","bet","coins"} ("cs" only to the player who saw)
 //   12402 sideshow asked  {"tpos","fpos","time"};  12712 sideshow answered {"type":1|0,"fpos","tpos","rel"}
 //   12377 result       {"winner","allAnte","players":[{"pos","exp","cs","lott"},...]}
+//   12381 prop used    {"pid","from","to","charm","gold","cost"} (02PROP "NN|uid": the sender pays PropPrices)
 // A card is "<suit 1-4><rank 1 (ace),2-9,t,j,q,k>"; "base" is the blind stake (a seen player bets twice it).
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ using System.Linq;
 public class Table
 {
     public const int EnterRoom = 12801, GameMessage = 12315, RoomInfo = 12370, UserList = 12313, GameStateMsg = 12314,
-        BaseAnte = 12403, Turn = 12312, PlayerAction = 12374, OtherCompare = 12402, CompareBack = 12712, Result = 12377;
+        BaseAnte = 12403, Turn = 12312, PlayerAction = 12374, OtherCompare = 12402, CompareBack = 12712, Result = 12377, UsePropMsg = 12381;
     // GameState, PlayerState, GameMessageType
     const int Idle = 0, WaitForStart = 1, Deal = 2, Betting = 3, End = 5;
     const int NewJoin = 0, Folded = 1, Playing = 4;
@@ -133,7 +134,8 @@ public class Table
         {
             int s = SeatOf(player);
             if (s < 0) return;
-            if (command == "05SHOW") SeeCards(s);
+            if (command == "02PROP") UseProp(s, payload);
+            else if (command == "05SHOW") SeeCards(s);
             else if (command == "05CABK" && askedTo == s) AnswerSideShow(payload.StartsWith("1"));
             else if (command == "05CALL" && state == Betting && turn == s && askedBy < 0 && payload.Length >= 4)
             {
@@ -144,6 +146,23 @@ public class Table
                 Act(s, action, amount);
             }
         }
+    }
+
+    // The price list of the props (1 flower, 2 egg, 3 slipper, 4 cigar): the sender's cost, the receiver's charm.
+    static readonly long[] PropCosts = { 0, 200, 100, 100, 500 };
+    static readonly int[] PropCharms = { 0, 2, -1, -1, 3 };
+
+    void UseProp(int s, string payload)
+    {
+        string[] parts = payload.Split('|');
+        int pid;
+        int.TryParse(parts[0], out pid);
+        int to = Enumerable.Range(0, Size).Where(i => seats[i] != null && parts.Length > 1 && seats[i].Player.Uid == parts[1]).DefaultIfEmpty(-1).First();
+        if (pid < 1 || pid >= PropCosts.Length || to < 0 || seats[s].Player.Golds < PropCosts[pid]) return;
+        seats[s].Player.Golds -= PropCosts[pid];
+        seats[to].Player.Charms += PropCharms[pid];
+        Broadcast(UsePropMsg, Json.Object("pid", pid, "from", seats[s].Player.Uid, "to", seats[to].Player.Uid,
+            "charm", PropCharms[pid], "gold", 0, "cost", PropCosts[pid]));
     }
 
     public void Tick()
