@@ -74,6 +74,8 @@ public class TableFrameTests : IDisposable
             Assert.Equal(Localization.Get("prop_send_limit_1"), Game.Label(Toast));
             Host.Frames(20);
             Assert.Equal(0, server.Players.All().First(p => p.Nickname == "Low").Charms);
+            // the toast (4 s, then a 5 s fade) goes before the next test: it holds the loaded Toast prefab
+            Assert.True(Game.Until(() => Game.Find("UI Root/Camera/Toast(Clone)") == null, 12f));
         }
     }
 }
