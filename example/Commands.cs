@@ -12,6 +12,9 @@ using UnityEngine;
 ///   print                   prints the screen
 ///   quit                    quits the game
 ///   offline &lt;room id&gt;       enters that room of the offline table (see Offline)
+///   pause &lt;seconds&gt;         the app goes to the background that long and comes back (OnApplicationPause)
+///   swipe up|down           a finger swipe on the touch screen
+///   doubletap &lt;path&gt;        two quick taps on the object
 /// A path is the slash-separated names of active objects from a root; a name may contain spaces; name#N is the
 /// N-th active child of that name.
 /// </summary>
@@ -53,6 +56,20 @@ public static class Commands
 				break;
 			case "offline":
 				Offline.Run(rest);
+				break;
+			case "pause":
+				float seconds;
+				if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Host.Pause(seconds);
+				else Console.Out.WriteLine("pause needs seconds, e.g. pause 2");
+				break;
+			case "swipe":
+				float centre = Screen.height * 0.5f, dir = rest == "up" ? 1f : rest == "down" ? -1f : 0f;
+				if (dir == 0f) Console.Out.WriteLine("swipe up or swipe down");
+				else Host.Swipe(new Vector2(Screen.width * 0.5f, centre - 200f * dir), new Vector2(Screen.width * 0.5f, centre + 200f * dir));
+				break;
+			case "doubletap":
+				Click(rest);
+				Click(rest);
 				break;
 			default:
 				Console.Out.WriteLine("unknown command: " + line.Trim() + " (click, type, slide, back, wait, print, quit)");

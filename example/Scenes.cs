@@ -186,7 +186,7 @@ public static class Scenes
 		        banker : UISprite spriteName="icon_banker" inactive
 		        badge : UISprite inactive
 		        shadow inactive
-		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal", cardsArray={@S/cards/normal/c0", @S/cards/normal/c1", @S/cards/normal/c2"}) checkedCards=(cardsContainer=@S/cards/checked", cardsArray={@S/cards/checked/c0", @S/cards/checked/c1", @S/cards/checked/c2"}) takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D"
+		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal", cardsArray={@S/cards/normal/c0", @S/cards/normal/c1", @S/cards/normal/c2"}) checkedCards=(cardsContainer=@S/cards/checked", cardsArray={@S/cards/checked/c0", @S/cards/checked/c1", @S/cards/checked/c2"}) takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D" BoxCollider UIEventTrigger onDoubleClick={TAP}
 		          normal
 		            c0 : UISprite
 		            c1 : UISprite
@@ -218,7 +218,8 @@ public static class Scenes
 	static string Seats()
 	{
 		string seats = "";
-		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("@S/", "@" + G + "/seat" + i + "/");
+		// a double tap on the own cards sees them, on an opponent's asks him for a sideshow
+		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("TAP", i == 0 ? "@G/Game:DoubleClickToCheckCard\"" : "@G/Game:DoubleClickToCompCard(@G/seat" + i + "\")").Replace("@G/", "@" + G + "/").Replace("@S/", "@" + G + "/seat" + i + "/");
 		return seats;
 	}
 
@@ -309,6 +310,7 @@ public static class Scenes
 		          Label : UILabel text="PACK"
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
+		      touch : ParticleSystem SimpleTouchDetector touchParticle=@G/touch"
 		""".Replace("@G", "@" + G);
 
 	public static void Register()

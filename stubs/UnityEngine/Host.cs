@@ -115,6 +115,22 @@ namespace UnityEngine
 
         // Sends OnApplicationPause(paused) to the scripts, as when the app goes to the background and back.
         public static void SetPaused(bool paused) { Engine.Broadcast("OnApplicationPause", paused, true); }
+
+        // The app goes to the background for that many seconds (no frames run; the real-time clock goes on), then comes back.
+        public static void Pause(float seconds)
+        {
+            SetPaused(true);
+            System.Threading.Thread.Sleep((int)(seconds * 1000));
+            Time.s_Time += seconds;
+            SetPaused(false);
+        }
+
+        // A finger swipe on the touch screen: down at from during the next frame, lifted at to the frame after.
+        public static void Swipe(Vector2 from, Vector2 to)
+        {
+            InputFrame(0).Add(() => Input.s_Touches.Add(new Touch { position = from, phase = TouchPhase.Began }));
+            InputFrame(1).Add(() => Input.s_Touches.Add(new Touch { position = to, phase = TouchPhase.Ended }));
+        }
     }
 
     // The registered scenes and the level loads asked for (Application.LoadLevel...).

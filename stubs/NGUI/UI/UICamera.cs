@@ -2,7 +2,8 @@
 // (OnPress(bool), OnSelect(bool), OnClick()) sent to the object touched, through SendMessage.
 // There is no screen geometry: the host names the object under the pointer (UnityEngine.Host.pointerTarget),
 // and a raycast hits it when it is active in the hierarchy and has an enabled Collider.
-// Only the left mouse button is read; hover, drag, double-click and keyboard events are not produced.
+// Only the left mouse button is read; a second click within 0.35 s also sends OnDoubleClick, as NGUI does;
+// hover, drag and keyboard events are not produced.
 
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,6 +29,8 @@ public class UICamera : MonoBehaviour
 
 	static GameObject mCurrentSelection = null;
 	static GameObject mPressed = null;
+	static GameObject mClicked = null;
+	static float mClickTime = -1f;
 	static bool mNotifying = false;
 	static int mWidth = 0;
 	static int mHeight = 0;
@@ -203,6 +206,12 @@ public class UICamera : MonoBehaviour
 		Notify(pressed, "OnPress", false);
 
 		// Released on the object it was pressed on: a click.
-		if (pressed == go) Notify(pressed, "OnClick", null);
+		if (pressed == go)
+		{
+			Notify(pressed, "OnClick", null);
+			if (mClicked == pressed && mClickTime + 0.35f > Time.realtimeSinceStartup) Notify(pressed, "OnDoubleClick", null);
+			mClicked = pressed;
+			mClickTime = Time.realtimeSinceStartup;
+		}
 	}
 }

@@ -1,0 +1,101 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class TableLifeTests : IDisposable
+{
+    const string P = "UI Root/Camera/Panel/";
+
+    public void Dispose()
+    {
+        GameConfigs.GameSetting.GestureCall = GameConfigs.GameSetting.GestureFold = GameConfigs.GameSetting.GestureCheck = false;
+        if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
+    }
+
+    static StandInServer Enter(int churn = 0)
+    {
+        StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8 });
+        Game.Run("click " + Game.LoginPanel + "/btn_guest");
+        Assert.True(Game.InHall());
+        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
+        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
+        Host.Frames(5);
+        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
+        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
+        return server;
+    }
+
+    static bool MyTurn(float seconds = 20f)
+    {
+        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Game.Find(P + "OptButtons/btn_chaal").GetComponent<Collider>().enabled, seconds);
+    }
+
+    static string Text(string path)
+    {
+        GameObject go = Game.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    static long Bet()
+    {
+        string bet = Text(P + "seat0/bet/anteCounter");
+        return bet == null ? -1 : long.Parse(bet.Substring(2));
+    }
+
+    static float TurnLeft()
+    {
+        return Game.Find(P + "Dealer").GetComponent<Dealer>().ticker.LeftTime;
+    }
+
+    [Fact]
+    public void WithGesturesOnADoubleTapSeesASwipeUpCallsAndASwipeDownPacks()
+    {
+        GameConfigs.GameSetting.GestureCall = GameConfigs.GameSetting.GestureFold = GameConfigs.GameSetting.GestureCheck = true;
+        using (Enter())
+        {
+            Assert.True(MyTurn());
+            Game.Run("doubletap " + P + "seat0/cards");
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/cards/checked/c2") != null));
+            Assert.True(MyTurn());
+            Game.Run("swipe up");
+            Assert.True(Game.Until(() => Bet() == 300));
+            Assert.True(MyTurn(60f));
+            Game.Run("swipe down");
+            Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED"));
+        }
+    }
+
+    [Fact]
+    public void AGestureTurnedOffDoesNothing()
+    {
+        GameConfigs.GameSetting.GestureFold = true;
+        using (Enter())
+        {
+            Assert.True(MyTurn());
+            Game.Run("swipe up");
+            Host.Frames(50);
+            Assert.True(Game.Find(P + "seat0/ticker") != null && Game.Find(P + "OptButtons/btn_chaal").GetComponent<Collider>().enabled);
+            Assert.Equal(100, Bet());
+        }
+    }
+
+    [Fact]
+    public void AShortPauseRewindsTheTickerAndALongOneReentersTheTableAsItStands()
+    {
+        using (Enter())
+        {
+            Assert.True(MyTurn());
+            float left = TurnLeft();
+            Game.Run("pause 2");
+            Host.Frame();
+            Assert.InRange(TurnLeft(), left - 3f, left - 1.5f);
+            Assert.Equal("GameScene", GameApplication.CurScene);
+            string pot = Text(P + "Dealer/pot/chipsCount");
+            Game.Run("pause 6");
+            Assert.True(Game.Until(() => Game.Find("Loading Root") != null));
+            Assert.True(MyTurn());
+            Assert.Equal(pot, Text(P + "Dealer/pot/chipsCount"));
+            Assert.Equal(100, Bet());
+        }
+    }
+}
