@@ -186,7 +186,7 @@ public static class Scenes
 		        banker : UISprite spriteName="icon_banker" inactive
 		        badge : UISprite inactive
 		        shadow inactive
-		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal", cardsArray={@S/cards/normal/c0", @S/cards/normal/c1", @S/cards/normal/c2"}) checkedCards=(cardsContainer=@S/cards/checked", cardsArray={@S/cards/checked/c0", @S/cards/checked/c1", @S/cards/checked/c2"}) takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D" BoxCollider UIEventTrigger onDoubleClick={TAP}
+		        cards : CardsWidget normalCards=(cardsContainer=@S/cards/normal", cardsArray={@S/cards/normal/c0", @S/cards/normal/c1", @S/cards/normal/c2"}) checkedCards=(cardsContainer=@S/cards/checked", cardsArray={@S/cards/checked/c0", @S/cards/checked/c1", @S/cards/checked/c2"}) takenHands=@S/cards/takenHands" showHands=@S/cards/showHands" pokerType=@S/cards/pokerType" camera3D=@S/cards/camera3D"
 		          normal
 		            c0 : UISprite
 		            c1 : UISprite
@@ -199,6 +199,7 @@ public static class Scenes
 		          showHands inactive
 		          pokerType : UISprite inactive
 		          camera3D : Camera inactive
+		        tap : BoxCollider UIEventTrigger onDoubleClick={TAP}
 		        jettons
 		          stub : UISprite inactive
 		          pool : UIWidget width=120 height=60

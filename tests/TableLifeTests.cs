@@ -14,7 +14,7 @@ public class TableLifeTests : IDisposable
 
     static StandInServer Enter(int churn = 0)
     {
-        StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8 });
+        StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8, ChurnPercent = churn });
         Game.Run("click " + Game.LoginPanel + "/btn_guest");
         Assert.True(Game.InHall());
         Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
@@ -54,7 +54,7 @@ public class TableLifeTests : IDisposable
         using (Enter())
         {
             Assert.True(MyTurn());
-            Game.Run("doubletap " + P + "seat0/cards");
+            Game.Run("doubletap " + P + "seat0/tap");
             Assert.True(Game.Until(() => Game.Find(P + "seat0/cards/checked/c2") != null));
             Assert.True(MyTurn());
             Game.Run("swipe up");
@@ -96,6 +96,27 @@ public class TableLifeTests : IDisposable
             Assert.True(MyTurn());
             Assert.Equal(pot, Text(P + "Dealer/pot/chipsCount"));
             Assert.Equal(100, Bet());
+        }
+    }
+
+    [Fact]
+    public void BetweenRoundsALeavingPlayersSeatEmptiesAndANewPlayerSitsDown()
+    {
+        using (Enter(churn: 100))
+        {
+            Assert.True(MyTurn());
+            string leaving = Game.Label(P + "seat1/name");
+            InGamePlayerWidget seat1 = Game.Find(P + "seat1").GetComponent<InGamePlayerWidget>();
+            Assert.Null(Game.Find(P + "seat3"));
+            Game.Run("click " + P + "OptButtons/btn_pack");
+            Assert.True(Game.Until(() => Game.Find(P + "seat3") != null, 60f));
+            Assert.True(Game.Until(() => Game.Find(P + "seat1") == null));
+            Assert.Null(seat1.Player);
+            Assert.False(seat1.IsAlive);
+            Assert.NotEqual(leaving, Game.Label(P + "seat3/name"));
+            Assert.NotEqual("", Game.Label(P + "seat3/name"));
+            Assert.NotEqual("", Game.Label(P + "seat3/golds"));
+            Assert.NotNull(Game.Find(P + "seat3/avatar").GetComponent<UITexture>().mainTexture);
         }
     }
 }

@@ -1,7 +1,7 @@
 // The stand-in for the game's servers, as a program:
 //   mono Server.exe [--http PORT] [--game PORT] [--chat PORT] [--latest-version VERSION] [--force-update] [--locked NAME]...
 //                   [--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT]
-//                   [--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down]
+//                   [--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down] [--churn PERCENT]
 // A port of 0 (the default) picks a free one. It prints the ports and runs until it is killed.
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ public static class ServerProgram
             Console.Error.WriteLine("usage: Server.exe [--http PORT] [--game PORT] [--chat PORT] "
                 + "[--latest-version VERSION] [--force-update] [--locked NAME]... "
                 + "[--golds N] [--stars N] [--level N] [--cdkey] [--players NICKNAME:GOLDS:WINS:CHARMS[:ROOM],...] [--mobile-notice TEXT] "
-                + "[--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down]");
+                + "[--countdown S] [--deal-time S] [--turn-time S] [--result-time S] [--refuse-entry CODE] [--game-down] [--churn PERCENT]");
             return 2;
         }
 
@@ -69,6 +69,7 @@ public static class ServerProgram
                 case "--deal-time": options.DealSeconds = Number(args, ++i); break;
                 case "--turn-time": options.TurnSeconds = Number(args, ++i); break;
                 case "--result-time": options.ResultSeconds = Number(args, ++i); break;
+                case "--churn": options.ChurnPercent = Number(args, ++i); break;
                 case "--refuse-entry": options.RefuseEntry = Number(args, ++i); break;
                 case "--game-down": options.GameDown = true; break;
                 default: throw new ArgumentException("unknown option " + args[i]);

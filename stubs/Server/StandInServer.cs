@@ -39,6 +39,8 @@ public class StandInServerOptions
     public int DealSeconds { get; set; } = 3;
     public int TurnSeconds { get; set; } = 15;
     public int ResultSeconds { get; set; } = 8;
+    // The chance (percent) that, between rounds, one of the server's players leaves and another takes a seat.
+    public int ChurnPercent { get; set; }
     // A ConnectResult every CONN is refused with (e.g. 1 already in a game, 5 account exception); -1: none.
     public int RefuseEntry { get; set; } = -1;
     // The game port is given out but nothing listens on it (the game server is down).

@@ -422,10 +422,21 @@ public class Table
             Close();
             return;
         }
+        if (random.Next(100) < options.ChurnPercent) Churn();
         FillRobots();
         state = WaitForStart;
         deadline = DateTime.UtcNow.AddSeconds(options.CountdownSeconds);
         Broadcast(GameStateMsg, Json.Object("state", WaitForStart, "leftTime", options.CountdownSeconds));
+    }
+
+    // Between rounds one of the server's players leaves (LEAVE_ROOM) and another takes an empty seat (NEW_PLAYER).
+    void Churn()
+    {
+        int s = Array.FindIndex(seats, x => x != null && x.Robot);
+        if (s < 0) return;
+        PlayerRecord other = store.All().FirstOrDefault(p => p.Other && p.RoomType == 0 && p.Golds >= room.Boot * 10);
+        if (FreeSeat() >= 0) SeatRobot(other ?? store.AddOther(RobotNames[random.Next(RobotNames.Length)] + ":" + Math.Max(room.MinGolds, room.Boot * 100) + ":0:0"));
+        Free(s);
     }
 
     // No player of the clients is left: the server's players leave too.

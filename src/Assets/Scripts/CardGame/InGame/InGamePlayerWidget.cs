@@ -369,10 +369,10 @@ public class InGamePlayerWidget : MonoBehaviour
 		get{ return _player; }
 		set
 		{
+			_player = value;
 			if(value == null)
 				return ;
 			
-			_player = value;
 			if(IsLocalUser&&GameConfigs.is_ver==1)
 			{
 				playerInfoWidget.SetPlayerName(PlayerPrefs.GetString("verName"));
