@@ -199,6 +199,7 @@ public static class Scenes
 		          showHands inactive
 		          pokerType : UISprite inactive
 		          camera3D : Camera inactive
+		        tap : BoxCollider UIEventTrigger onDoubleClick={TAP}
 		        jettons
 		          stub : UISprite inactive
 		          pool : UIWidget width=120 height=60
@@ -222,7 +223,8 @@ public static class Scenes
 	static string Seats()
 	{
 		string seats = "";
-		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("@S/", "@" + G + "/seat" + i + "/").Replace("@W", "@" + G + "/seat" + i).Replace("@G/", "@" + G + "/");
+		// a double tap on the own cards sees them, on an opponent's asks him for a sideshow
+		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("TAP", i == 0 ? "@G/Game:DoubleClickToCheckCard\"" : "@G/Game:DoubleClickToCompCard(@G/seat" + i + "\")").Replace("@S/", "@" + G + "/seat" + i + "/").Replace("@W", "@" + G + "/seat" + i).Replace("@G/", "@" + G + "/");
 		return seats;
 	}
 
@@ -338,6 +340,7 @@ public static class Scenes
 		        list : UILabel UITextList
 		        btn_send : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:SendSpeakerMessage(@\"UI Root/Camera/Panel/SpeakerChat/input:value\")"}
 		        btn_close : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:Close"}
+		      touch : ParticleSystem SimpleTouchDetector touchParticle=@G/touch"
 		""".Replace("@G", "@" + G);
 
 	public static void Register()
