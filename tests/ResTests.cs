@@ -7,6 +7,7 @@ public class ResTests
     public void ADumpedPrefabIsServedAgainFromTheCache()
     {
         const string path = "Prefabs/Toast";
+        Stage.Until(() => !Res.PendingResources.ContainsKey(path), 15f);   // toasts of an earlier test go first
         Object first = Res.Load(Res.Prefabs.TOAST);
         Assert.NotNull(first);
         Assert.Same(first, Res.Load(Res.Prefabs.TOAST));

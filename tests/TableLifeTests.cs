@@ -69,6 +69,7 @@ public class TableLifeTests : IDisposable
     public void AGestureTurnedOffDoesNothing()
     {
         GameConfigs.GameSetting.GestureFold = true;
+        GameConfigs.GameSetting.GestureCall = false;
         using (Enter())
         {
             Assert.True(MyTurn());
@@ -105,15 +106,15 @@ public class TableLifeTests : IDisposable
         using (Enter(churn: 100))
         {
             Assert.True(MyTurn());
-            string leaving = Game.Label(P + "seat1/name");
             InGamePlayerWidget seat1 = Game.Find(P + "seat1").GetComponent<InGamePlayerWidget>();
+            string leaving = seat1.Player.Uid;
             Assert.Null(Game.Find(P + "seat3"));
             Game.Run("click " + P + "OptButtons/btn_pack");
             Assert.True(Game.Until(() => Game.Find(P + "seat3") != null, 60f));
             Assert.True(Game.Until(() => Game.Find(P + "seat1") == null));
             Assert.Null(seat1.Player);
             Assert.False(seat1.IsAlive);
-            Assert.NotEqual(leaving, Game.Label(P + "seat3/name"));
+            Assert.NotEqual(leaving, Game.Find(P + "seat3").GetComponent<InGamePlayerWidget>().Player.Uid);
             Assert.NotEqual("", Game.Label(P + "seat3/name"));
             Assert.NotEqual("", Game.Label(P + "seat3/golds"));
             Assert.NotNull(Game.Find(P + "seat3/avatar").GetComponent<UITexture>().mainTexture);
