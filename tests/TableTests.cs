@@ -206,7 +206,10 @@ public class TableTests : IDisposable
             }
             // the bitmask with two players left: chaal, show and pack
             Assert.True(Enabled(P + "OptButtons/btn_chaal") && Enabled(P + "OptButtons/btn_show") && Enabled(P + "OptButtons/btn_pack"));
-            int other = new[] { 1, 2, 3, 4 }.Single(i => Game.Find(P + "seat" + i + "/cards") != null && Game.Find(P + "seat" + i + "/shadow") == null);
+            // a sideshow's loser folds after its animation
+            int[] others = null;
+            Assert.True(Game.Until(() => (others = new[] { 1, 2, 3, 4 }.Where(i => Game.Find(P + "seat" + i + "/cards") != null && Game.Find(P + "seat" + i + "/shadow") == null).ToArray()).Length == 1, 8f));
+            int other = others[0];
             Game.Run("click " + P + "OptButtons/btn_show");
             Assert.True(Game.Until(() => Game.Find(P + "Dealer/winAnim/Win_Num") != null, 10f));
             Assert.True(Game.Until(() => new[] { 0, other }.All(i => Game.Find(P + "seat" + i + "/cards/normal/c2") != null
