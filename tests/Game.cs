@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Xunit;
 
 /// <summary>The example's scenes run against the stand-in server, in the test process.</summary>
 static class Game
@@ -55,6 +56,26 @@ static class Game
     public static bool InHall()
     {
         return Until(() => GameApplication.IsInHall && Find(Hall) != null);
+    }
+
+    /// <summary>As a player goes to a table: a guest login, the daily bonus closed, then room 1's tile.</summary>
+    public static void ToRoom()
+    {
+        Run("click " + LoginPanel + "/btn_guest");
+        Assert.True(InHall());
+        Assert.True(Shows(Hall + "/dailyBonus/btn_close"));
+        Run("click " + Hall + "/dailyBonus/btn_close");
+        Host.Frames(5);
+        Run("click " + Hall + "/rooms/tradRoomList/room1");
+    }
+
+    /// <summary>Starts a server and the game, then sits at room 1's table.</summary>
+    public static StandInServer EnterTable(StandInServerOptions options)
+    {
+        StandInServer server = Start(options);
+        ToRoom();
+        Assert.True(Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null, 20f));
+        return server;
     }
 
     public static string Label(string path)

@@ -39,14 +39,8 @@ public class LocalRobotTests : IDisposable
     [Fact]
     public void TheRobotSeesOrCallsWhenItMayCallFoldsWhenItMayNotAndIsStoppedByKill()
     {
-        using (Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 3, TurnSeconds = 30, ResultSeconds = 8 }))
+        using (Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 3, TurnSeconds = 30, ResultSeconds = 8 }))
         {
-            Game.Run("click " + Game.LoginPanel + "/btn_guest");
-            Assert.True(Game.InHall());
-            Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-            Host.Frames(5);
-            Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-            Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
 
             // told each turn by the table, the robot sees or calls; the server echoes the call to the seat's bet
             Game.Run("call robot");

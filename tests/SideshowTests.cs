@@ -18,16 +18,8 @@ public class SideshowTests : IDisposable
 
     static StandInServer Enter(int turnSeconds, params string[] hands)
     {
-        StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = turnSeconds,
+        return Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = turnSeconds,
             ResultSeconds = 8, Hands = new List<string>(hands), Golds = 1000 });
-        Game.Run("click " + Game.LoginPanel + "/btn_guest");
-        Assert.True(Game.InHall());
-        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
-        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-        Host.Frames(5);
-        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
-        return server;
     }
 
     static bool Enabled(string path)

@@ -15,15 +15,7 @@ public class TableFrameTests : IDisposable
 
     static StandInServer Enter(StandInServerOptions options = null)
     {
-        StandInServer server = Game.Start(options ?? new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4 });
-        Game.Run("click " + Game.LoginPanel + "/btn_guest");
-        Assert.True(Game.InHall());
-        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
-        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-        Host.Frames(5);
-        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
-        return server;
+        return Game.EnterTable(options ?? new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4 });
     }
 
     // The first other seat whose player's nickname is given (any other player for null).

@@ -14,15 +14,7 @@ public class TableLifeTests : IDisposable
 
     static StandInServer Enter(int churn = 0)
     {
-        StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8, ChurnPercent = churn });
-        Game.Run("click " + Game.LoginPanel + "/btn_guest");
-        Assert.True(Game.InHall());
-        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
-        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-        Host.Frames(5);
-        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
-        return server;
+        return Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8, ChurnPercent = churn });
     }
 
     static bool MyTurn(float seconds = 20f)

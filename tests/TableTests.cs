@@ -20,22 +20,9 @@ public class TableTests : IDisposable
         return new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = turnSeconds, ResultSeconds = 8, RefuseEntry = refuse };
     }
 
-    static void ToRoom()
-    {
-        Game.Run("click " + Game.LoginPanel + "/btn_guest");
-        Assert.True(Game.InHall());
-        Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
-        Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-        Host.Frames(5);
-        Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-    }
-
     static StandInServer Enter(StandInServerOptions options)
     {
-        StandInServer server = Game.Start(options);
-        ToRoom();
-        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
-        return server;
+        return Game.EnterTable(options);
     }
 
     static bool Enabled(string path)
@@ -166,7 +153,7 @@ public class TableTests : IDisposable
     {
         using (Game.Start(new StandInServerOptions { GameDown = true }))
         {
-            ToRoom();
+            Game.ToRoom();
             const string error = P + "AlertDialog(Clone)/Dialog/";
             // five retries 5 s apart, then the dialog: game time runs ahead of the clock here
             for (int i = 0; i < 2500 && Game.Find(error + "btn_positive") == null; i++) Host.Frame();
@@ -183,7 +170,7 @@ public class TableTests : IDisposable
     {
         using (Game.Start(new StandInServerOptions { GameDown = true }))
         {
-            ToRoom();
+            Game.ToRoom();
             Assert.True(Game.Shows("Loading Root/Camera/Panel/Loading"));
             string key = GameApplication.sGameConnKey;
             GameApplication.sGameConnKey = null;
@@ -260,7 +247,7 @@ public class TableTests : IDisposable
     {
         using (Game.Start(Fast(refuse: (int)ConnectResult.ENTER_WRONG_GOLDS)))
         {
-            ToRoom();
+            Game.ToRoom();
             const string failed = "Loading Root/Camera/Panel/Loading/AlertDialog(Clone)/Dialog/";
             Assert.True(Game.Shows(failed + "label_msg", 20f));
             Assert.Equal(Localization.Localize("enter_room_failed"), Game.Label(failed + "label_msg"));
@@ -275,7 +262,7 @@ public class TableTests : IDisposable
     {
         using (Game.Start(Fast(refuse: (int)ConnectResult.ENTER_WRONG_ACCOUNT)))
         {
-            ToRoom();
+            Game.ToRoom();
             Assert.True(Game.Until(() => Text(Alert + "label_msg") == Localization.Get("account_exception"), 20f));
             Game.Run("click " + Alert + "btn_negative");
             Assert.True(Game.Until(() => GameApplication.CurScene == "LoginScene" && Game.Find(Game.LoginPanel) != null));
