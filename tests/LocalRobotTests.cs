@@ -39,7 +39,7 @@ public class LocalRobotTests : IDisposable
     [Fact]
     public void TheRobotSeesOrCallsWhenItMayCallFoldsWhenItMayNotAndIsStoppedByKill()
     {
-        using (Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 3, TurnSeconds = 30, ResultSeconds = 8 }))
+        using (Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 3, TurnSeconds = 12, ResultSeconds = 8 }))
         {
 
             // told each turn by the table, the robot sees or calls; the server echoes the call to the seat's bet
@@ -47,8 +47,9 @@ public class LocalRobotTests : IDisposable
             Assert.True(Game.Until(() => Bet() > 100, 30f));
 
             // killed, it no longer acts on a turn; created again, with no call allowed it packs
+            // (the next turn may wait for a sideshow asked of the player to run out, or for the next round)
             Game.Run("call robot kill");
-            Assert.True(Game.Until(MyTurn, 30f));
+            Assert.True(Game.Until(MyTurn, 60f));
             LocalRobot.TellRobotAction(Turn(2 | 64));
             Assert.False(Game.Until(() => !MyTurn(), 4f));
             LocalRobot.CreateRobot();
