@@ -323,6 +323,19 @@ public static class Scenes
 		      propAnim : UISprite GamePropAnim atlas=res:Atlas/Props inactive
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
+		      btn_store : UISprite BoxCollider InGameListener action=SHOW_STORE
+		      btn_setting : UISprite BoxCollider InGameListener action=SHOW_SETTING
+		      btn_competition : UISprite BoxCollider InGameListener action=SHOW_COMPETION_PANEL
+		      btn_jackpot : UISprite BoxCollider InGameListener action=SHOW_JACKPOT_INTRODUCTION_PANEEL
+		      btn_pokerIntro : UISprite BoxCollider InGameListener action=SHOW_POKER_INTRO pokerIntro=@G/pokerIntro"
+		      pokerIntro : PokerIntro pokersContainer=@G/pokerIntro/pokers"
+		        pokers : BoxCollider UIButton onClick={@G/pokerIntro:Close"} inactive
+		          trail : UILabel text="Trail"
+		          pureSequence : UILabel text="Pure sequence"
+		          sequence : UILabel text="Sequence"
+		          color : UILabel text="Color"
+		          pair : UILabel text="Pair"
+		          highCard : UILabel text="High card"
 		      btn_emoji : UISprite BoxCollider InGameListener action=SEND_EMOJI expressionChosser=@G/expressions" emojiContainer=@G/expressions/emojis/list" expressionContainer=@G/expressions/faces/list"
 		      btn_chat : UISprite BoxCollider InGameListener action=SEND_MESSAGE messagesChooser=@G/messages" messagesLayout=@G/messages/list"
 		      btn_speaker : UISprite BoxCollider InGameListener action=SHOW_SPEAKER_CHAT speakerChatPanel=@G/SpeakerChat"
