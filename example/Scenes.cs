@@ -224,7 +224,7 @@ public static class Scenes
 	{
 		string seats = "";
 		// a double tap on the own cards sees them, on an opponent's asks him for a sideshow
-		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("TAP", i == 0 ? "@G/Game:DoubleClickToCheckCard\"" : "@G/Game:DoubleClickToCompCard(@G/seat" + i + "\")").Replace("@S/", "@" + G + "/seat" + i + "/").Replace("@W", "@" + G + "/seat" + i).Replace("@G/", "@" + G + "/");
+		for (int i = 0; i < 5; i++) seats += Seat.Replace("seatN", "seat" + i).Replace("TAP", i == 0 ? "@G/Game:DoubleClickToCheckCard\"" : "@G/Game:DoubleClickToCompCard(@\\\"UI Root/Camera/Panel/seat" + i + "\\\")\"").Replace("@S/", "@" + G + "/seat" + i + "/").Replace("@W", "@" + G + "/seat" + i).Replace("@G/", "@" + G + "/");
 		return seats;
 	}
 

@@ -13,6 +13,7 @@ public class SideshowTests : IDisposable
 
     public void Dispose()
     {
+        GameConfigs.GameSetting.GestureComp = false;
         if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
     }
 
@@ -76,13 +77,14 @@ public class SideshowTests : IDisposable
     }
 
     [Fact]
-    public void ARefusedSideshowShowsTheRefusalHint()
+    public void ARefusedSideshowAskedByADoubleTapOnTheOpponentShowsTheRefusalHint()
     {
+        GameConfigs.GameSetting.GestureComp = true;
         using (Enter(30, Kings, AceHigh, AceHigh2))
         {
             SeeAndChaal();
             Assert.True(MyTurn());
-            Game.Run("click " + P + "OptButtons/btn_show");
+            Game.Run("doubletap " + P + "seat2/tap");
             string asked = Game.Label(P + "seat2/name");
             Assert.True(Hint(asked + "[-] refused"));
             Assert.False(Lost(2, 1f));
