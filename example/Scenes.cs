@@ -326,6 +326,7 @@ public static class Scenes
 		      btn_emoji : UISprite BoxCollider InGameListener action=SEND_EMOJI expressionChosser=@G/expressions" emojiContainer=@G/expressions/emojis/list" expressionContainer=@G/expressions/faces/list"
 		      btn_chat : UISprite BoxCollider InGameListener action=SEND_MESSAGE messagesChooser=@G/messages" messagesLayout=@G/messages/list"
 		      btn_speaker : UISprite BoxCollider InGameListener action=SHOW_SPEAKER_CHAT speakerChatPanel=@G/SpeakerChat"
+		      btn_switch : UISprite BoxCollider InGameListener action=SWITCH_TABLE
 		      expressions inactive
 		        emojis : UIScrollView
 		          list : UITable

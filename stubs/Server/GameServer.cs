@@ -7,6 +7,8 @@
 // table keeps his seat while his round is on (a new CONN with his key takes it back: RECONNECT).
 // 05SMIL and 05TCHT go to the table (Table.Chat); 02LABA "<text>" costs a speaker: 12392 {"result","speakers"}
 // (result 1: none left), and the text goes to every player logged in to the chat server (ChatServer.Speaker).
+// 04CGTB (switch table): the player leaves his table for a new one of the same room, with other players of the
+// server's, which answers as an entry does (12801, 12370, 12313).
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -18,7 +20,7 @@ public class GameServer
 
     readonly StandInServerOptions options;
     readonly PlayerStore players;
-    readonly Dictionary<int, Table> tables = new Dictionary<int, Table>();
+    readonly List<Table> tables = new List<Table>();   // each room's own table first, then those switched to
     readonly Timer timer;
     public ChatServer Chat;
 
@@ -26,15 +28,20 @@ public class GameServer
     {
         this.options = options;
         this.players = players;
-        foreach (RoomConfig room in GameInfo.Rooms) tables.Add(room.RoomType, new Table(room, options, players));
+        foreach (RoomConfig room in GameInfo.Rooms) tables.Add(new Table(room, options, players));
         // the tables' clocks: countdown, deal, turns, result pause
-        timer = new Timer(_ => { foreach (Table table in tables.Values) table.Tick(); }, null, 100, 100);
+        timer = new Timer(_ => { foreach (Table table in Tables()) table.Tick(); }, null, 100, 100);
     }
 
     public void Stop()
     {
         timer.Dispose();
-        foreach (Table table in tables.Values) table.CloseLinks();
+        foreach (Table table in Tables()) table.CloseLinks();
+    }
+
+    List<Table> Tables()
+    {
+        lock (tables) return new List<Table>(tables);
     }
 
     // One client's link, until it goes.
@@ -49,6 +56,14 @@ public class GameServer
             {
                 if (table != null) table.Leave(player, link);
                 table = Enter(link, payload, out player);
+            }
+            else if (command == "04CGTB" && table != null)
+            {
+                Table next = new Table(table.Room, options, players);
+                lock (tables) tables.Add(next);
+                Console.WriteLine("[server] " + player.Nickname + " switches table in room " + table.Room.RoomType);
+                table.SwitchTo(next, player, link);
+                table = next;
             }
             else if (command == "02LABA")
             {
@@ -86,9 +101,9 @@ public class GameServer
         {
             int roomType;
             int.TryParse(roomId, out roomType);
-            tables.TryGetValue(roomType, out table);
             Table held = null;
-            foreach (Table t in tables.Values) if (t.Holds(player)) held = t;
+            foreach (Table t in Tables()) if (t.Holds(player)) held = t;
+            table = held != null && held.Room.RoomType == roomType ? held : Tables().Find(t => t.Room.RoomType == roomType);
             if (held != null && held != table) result = WrongInGame;
             else if (table == null) result = WrongChannel;
             else if (held == null && !table.Fits(player)) result = WrongGolds;

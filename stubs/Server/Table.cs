@@ -63,6 +63,8 @@ public class Table
         stake = room.Boot;
     }
 
+    public RoomConfig Room { get { return room; } }
+
     // The limits of a blind stake (a seen player's is twice it) and of the pot, which ends the round in a show.
     public long BlindMax { get { return room.Boot * 4; } }
     public long PotMax { get { return room.Boot * 32; } }
@@ -107,6 +109,7 @@ public class Table
                     "blindMaxAnte", BlindMax.ToString(), "potMaxAnte", PotMax.ToString())),
                 "game", new Json.Raw(Json.Object("gameState", state, "boss", banker, "leftTime", SecondsLeft(), "totalAnte", pot))));
             link.Send(UserList, Json.Array(Enumerable.Range(0, Size).Where(i => seats[i] != null).Select(i => PlayerJson(i, s))));
+            if (state == WaitForStart) link.Send(GameStateMsg, Json.Object("state", WaitForStart, "leftTime", SecondsLeft()));
             if (state == Deal) link.Send(BaseAnte, BootJson());
             if (state == Betting && askedBy < 0) link.Send(Turn, TurnJson());
             return GameServer.EnterOk;
@@ -123,6 +126,23 @@ public class Table
             seats[s].Link = null;
             store.SetRoom(player, 0);
             if (!(seats[s].InRound && !seats[s].Packed && (state == Deal || state == Betting))) Free(s);
+            if (state == WaitForStart && !seats.Any(x => x != null && !x.Robot)) Close();
+        }
+    }
+
+    // The player switches to next, another table of the room (packing if his round is on); his seat here empties
+    // (LEAVE_ROOM) before next seats him, and this table's own players leave only after, so next seats others.
+    public void SwitchTo(Table next, PlayerRecord player, Link link)
+    {
+        lock (gate)
+        {
+            int s = SeatOf(player);
+            if (s < 0) return;
+            seats[s].Link = null;
+            if (askedBy == s || askedTo == s) AnswerSideShow(false);
+            if (Alive(s) && (state == Deal || state == Betting)) Fold(s);
+            Free(s);
+            next.Join(player, link, room.RoomType.ToString());
             if (state == WaitForStart && !seats.Any(x => x != null && !x.Robot)) Close();
         }
     }
@@ -517,9 +537,15 @@ public class Table
         }
         for (; count < Robots && FreeSeat() >= 0; count++)
         {
-            string name = RobotNames[random.Next(RobotNames.Length)];
-            SeatRobot(store.AddOther(name + ":" + Math.Max(room.MinGolds, room.Boot * 100) + ":0:0"));
+            SeatRobot(store.AddOther(RobotName() + ":" + Math.Max(room.MinGolds, room.Boot * 100) + ":0:0"));
         }
+    }
+
+    // A name none of the server's players seated at a table has (another table's players are others).
+    string RobotName()
+    {
+        List<string> names = RobotNames.Except(store.All().Where(p => p.Other && p.RoomType != 0).Select(p => p.Nickname)).ToList();
+        return names.Count > 0 ? names[random.Next(names.Count)] : RobotNames[random.Next(RobotNames.Length)];
     }
 
     void SeatRobot(PlayerRecord player)
