@@ -179,7 +179,7 @@ public static class Scenes
 		      seatN : InGamePlayerWidget bettor=(bettorStub=@S/jettons/stub", jettonsPool=@S/jettons/pool") playerInfoWidget=(parent=@S/name", playerName=@S/name", playerGolds=@S/golds", playerPic=@S/avatar", vipIndicator=@S/vip", lucky=@S/lucky", bad_lucky=@S/bad_lucky") cardsSet=@S/cards" anteCounter=@S/bet/anteCounter" actMessager=@S/hint" actionObj=@S/action" actionLabel=@S/action/label" bankerIndicator=@S/banker" cardIndicator=@S/badge" chatBox=@S/chat" callChips=@S/callChips" disableShadow=@S/shadow"
 		        name : UILabel AutoScrollingLabel
 		        golds : UILabel AutoScrollingLabel
-		        avatar : UITexture
+		        avatar : UITexture BoxCollider UIButton onClick={@W:ShowPlayerInfoDefail"}
 		        vip : UISprite inactive
 		        lucky : UILabel inactive
 		        bad_lucky : UILabel inactive
@@ -321,6 +321,8 @@ public static class Scenes
 		        btn_autoCall : UISprite BoxCollider OptButton UIToggle action=ACT_AUTO_CALL onChange={@G/Game:OnAutoCall(@\"UI Root/Camera/Panel/OptButtons/btn_autoCall:value\")"}
 		          Label : UILabel text="AUTO CHAAL"
 		      propAnim : UISprite GamePropAnim atlas=res:Atlas/Props inactive
+		      btn_music : UISprite BoxCollider UIToggle InGameListener action=MUTE_MUSIC
+		      btn_effects : UISprite BoxCollider UIToggle InGameListener action=MUTE_AUDIO_EFFECT
 		      Jackpot : JackpotPercentAnimation
 		        percentLabel : UILabel
 		      btn_emoji : UISprite BoxCollider InGameListener action=SEND_EMOJI expressionChosser=@G/expressions" emojiContainer=@G/expressions/emojis/list" expressionContainer=@G/expressions/faces/list"

@@ -6,6 +6,7 @@
 //   /request.php?ac=param                game info XML (LoginManager.LoadGameMainModule, ReLoadPkey)
 //   /request.php?ac=param_mini           user resync XML (PlayerManager.AsyncUserInfoIfNeed)
 //   /main/avataragent.php?id=<username>  avatar picture (the uploaded one, else a blank one)
+//   /request.php?ac=user_info&uid=U      player U's profile (InGameNotifier.QueryPlayerDetail, for the table's players)
 //   /request.php?ac=modify_user_info     profile changes (UserInfoFrame.OnClose); a nickname another player has is refused
 //   /request.php?ac=modify_avatar (POST multipart)   a new avatar picture (AvatarUploader, the device's photo upload)
 //   /request.php?ac=getProductList       the store's products (PlatformTools.GetProductList)
@@ -122,6 +123,8 @@ public class AppServer
                         return Bonus(query, player => Bonuses.Spin(player, Math.Max(1, Number(query["stones"]))));
                     case "level_bonus":
                         return Bonus(query, player => Bonuses.ClaimLevelBonus(player, query["level"]));
+                    case "user_info":
+                        return UserInfo(query);
                     case "modify_user_info":
                         return ModifyUserInfo(query);
                     case "modify_avatar":
@@ -293,6 +296,14 @@ public class AppServer
         if (player == null) return Answer.JsonText(Json.Object("status", 0, "msg", "Unknown player."));
         lock (player.BugReports) player.BugReports.Add(query["txtText"]);
         return Answer.JsonText(Json.Object("status", 1));
+    }
+
+    // Another player's profile, the fields Player reads, to a logged-in player.
+    Answer UserInfo(Query query)
+    {
+        if (players.FindBySession(query["sk"]) == null) return Answer.Error(403, "unknown session");
+        PlayerRecord player = players.FindByUid(query["uid"]);
+        return player == null ? Answer.Error(404, "unknown player") : Answer.JsonText(GameInfo.UserJson(player, httpUrl));
     }
 
     // The profile's changes (the session is "sessionKey"): "error" 0, or 1 when the nickname is another player's
