@@ -228,12 +228,31 @@ public static class Scenes
 		return seats;
 	}
 
+	// A row of the last round's record (the recorder finds Name, Avatar and PokerType's three cards by name).
+	const string Row = """
+		            rN : UISprite
+		              Name : UILabel
+		              Avatar : UITexture
+		              PokerType
+		                c0 : UISprite
+		                c1 : UISprite
+		                c2 : UISprite
+
+		""";
+
+	static string Rows()
+	{
+		string rows = "";
+		for (int i = 0; i < 5; i++) rows += Row.Replace("rN", "r" + i);
+		return rows;
+	}
+
 	public static readonly string GameScene = """
 		"UI Root" : UIRoot
 		  Camera : Camera UICamera
 		    Panel : UIPanel tag="RootPanel"
 		      Game : InGameScreen playerWidgets={@G/seat0", @G/seat1", @G/seat2", @G/seat3", @G/seat4"} dealer=@G/Dealer" showCardBtn=@G/btn_see" requestCompare=@G/requestCompare"
-		""".Replace("@G/", "@" + G + "/") + "\n" + Seats() + """
+		""".Replace("@G/", "@" + G + "/") + "\n" + Seats() + ("""
 		      Dealer : Dealer anteCounter=@G/Dealer/pot/anteCounter" chipsCount=@G/Dealer/pot/chipsCount" chipsBG=@G/Dealer/pot/chipsBG" bezierAnchors={@G/Dealer/anchors/a0", @G/Dealer/anchors/a1", @G/Dealer/anchors/a2", @G/Dealer/anchors/a3", @G/Dealer/anchors/a4"} spot=@G/Dealer/spot" pokerRecorder=@G/Dealer/pokerRecorder" iconAll=@G/Dealer/allin/all" iconIn=@G/Dealer/allin/in" shuffleAnim=@G/Dealer/shuffle" ticker=@G/Dealer/ticker" gameCountDown=@G/Dealer/countdown" compareAnim=@G/Dealer/compare" winAnim=@G/Dealer/winAnim" winPokerType=@G/Dealer/winPokerType" winJackPot=@G/Dealer/winJackPot" actionHint=(gameObject=@G/Dealer/actionHint", content=@G/Dealer/actionHint/content") flyChips=@G/Dealer/flyChips" broadcaster=@G/Dealer/broadcaster" allinObj=@G/Dealer/allin" bAnteLabel=@G/Dealer/limits/boot" mAnteLabel=@G/Dealer/limits/blindLimit" potLimitLabel=@G/Dealer/limits/potLimit" tableName=@G/Dealer/limits/boot" msgPerson=@G/Dealer/board/from" boardContent=@G/Dealer/board/content" jackpotLabel=@G/Dealer/jackpot"
 		        broadcaster : UILabel inactive
 		        limits
@@ -259,7 +278,10 @@ public static class Scenes
 		          a3
 		          a4
 		        spot inactive
-		        pokerRecorder : PokerRecorder inactive
+		        pokerRecorder : PokerRecorder BoxCollider UIButton title=@G/Dealer/pokerRecorder/title" container=@G/Dealer/pokerRecorder/rows" pokerObjs={@G/Dealer/pokerRecorder/rows/r0", @G/Dealer/pokerRecorder/rows/r1", @G/Dealer/pokerRecorder/rows/r2", @G/Dealer/pokerRecorder/rows/r3", @G/Dealer/pokerRecorder/rows/r4"} onClick={@G/Dealer/pokerRecorder:Dismiss"}
+		          title
+		          rows : UIGrid
+		""" + "\n" + Rows() + """
 		        shuffle : ShuffleAnim dealer=@G/Dealer" cardsHeap=@G/Dealer/shuffle/heap" cardProto=@G/Dealer/shuffle/card"
 		          heap : UISprite inactive
 		          card : UISprite spriteName="poker_unknow" inactive
@@ -326,6 +348,7 @@ public static class Scenes
 		      btn_emoji : UISprite BoxCollider InGameListener action=SEND_EMOJI expressionChosser=@G/expressions" emojiContainer=@G/expressions/emojis/list" expressionContainer=@G/expressions/faces/list"
 		      btn_chat : UISprite BoxCollider InGameListener action=SEND_MESSAGE messagesChooser=@G/messages" messagesLayout=@G/messages/list"
 		      btn_speaker : UISprite BoxCollider InGameListener action=SHOW_SPEAKER_CHAT speakerChatPanel=@G/SpeakerChat"
+		      btn_lastRound : UISprite BoxCollider InGameListener action=SHOW_LAST_ROUND_POKER pokerRec=@G/Dealer/pokerRecorder"
 		      expressions inactive
 		        emojis : UIScrollView
 		          list : UITable
@@ -341,7 +364,7 @@ public static class Scenes
 		        btn_send : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:SendSpeakerMessage(@\"UI Root/Camera/Panel/SpeakerChat/input:value\")"}
 		        btn_close : UISprite BoxCollider UIButton onClick={@G/SpeakerChat:Close"}
 		      touch : ParticleSystem SimpleTouchDetector touchParticle=@G/touch"
-		""".Replace("@G", "@" + G);
+		""").Replace("@G", "@" + G);
 
 	public static void Register()
 	{
