@@ -7,7 +7,8 @@ public class ResTests
     public void ADumpedPrefabIsServedAgainFromTheCache()
     {
         const string path = "Prefabs/Toast";
-        Stage.Until(() => !Res.PendingResources.ContainsKey(path), 15f);   // toasts of an earlier test go first
+        // a toast of an earlier test that went with its scene was never dumped: its references go first
+        while (Res.PendingResources.ContainsKey(path)) Res.Dump(Res.Prefabs.TOAST, null);
         Object first = Res.Load(Res.Prefabs.TOAST);
         Assert.NotNull(first);
         Assert.Same(first, Res.Load(Res.Prefabs.TOAST));
