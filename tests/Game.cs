@@ -55,12 +55,13 @@ static class Game
 
     public static bool InHall()
     {
-        return Until(() => GameApplication.IsInHall && Find(Hall) != null);
+        return Until(() => GameApplication.IsInHall && Find(Hall) != null, 30f);   // at times a request of the login is slow to be answered
     }
 
     /// <summary>As a player goes to a table: a guest login, the daily bonus closed, then room 1's tile.</summary>
     public static void ToRoom()
     {
+        Assert.True(Shows(LoginPanel + "/btn_guest"));
         Run("click " + LoginPanel + "/btn_guest");
         Assert.True(InHall());
         Assert.True(Shows(Hall + "/dailyBonus/btn_close"));

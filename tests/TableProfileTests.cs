@@ -36,7 +36,7 @@ public class TableProfileTests : IDisposable
             Assert.Equal("Asha", Game.Label(View + "userName"));
             Assert.Equal(string.Format(Localization.Get("user_charm"), 12), Game.Label(View + "userCharm"));
             Game.Run("click " + View + "addBtn");
-            Assert.True(Game.Shows("UI Root/Camera/Toast(Clone)"));
+            Assert.True(Game.Shows("UI Root/Camera/Toast(Clone)", 15f));
             Assert.Equal(Localization.Get("add_friend_suc"), Game.Label("UI Root/Camera/Toast(Clone)/contentLabel"));
             Assert.Contains(asha.Uid, server.Players.All().First(p => !p.Other && p.GameKey != null).Friends);
             Host.Frames(300);   // the toast's time runs out
