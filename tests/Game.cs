@@ -20,6 +20,7 @@ static class Game
         server.Start();
         Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
         GameApplication.sHasCheckVersion = false;
+        PlayerManager.Clean();   // a new start: no player, session or friend list of an earlier test's
         Application.LoadLevel("LoginScene");
         Until(() => GameApplication.CurScene == "LoginScene" && LoginManager.intance != null);
         Host.Frames(5);
