@@ -7,6 +7,7 @@ static class Game
 {
     public const string LoginPanel = "UI Root/Camera/Panel/LoginPanel";
     public const string Hall = "UI Root/Camera/Panel/Hall";
+    const string Table = "UI Root/Camera/Panel/";
 
     static Game()
     {
@@ -78,6 +79,33 @@ static class Game
         ToRoom();
         Assert.True(Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null, 20f));
         return server;
+    }
+
+    /// <summary>Whether the object shows and may be pressed (its collider enabled).</summary>
+    public static bool Enabled(string path)
+    {
+        GameObject go = Find(path);
+        return go != null && go.GetComponent<Collider>().enabled;
+    }
+
+    /// <summary>Waits for the player's turn at the table: his ticker runs and chaal may be pressed (0 s: whether it is now).</summary>
+    public static bool MyTurn(float seconds = 20f)
+    {
+        return Until(() => Find(Table + "seat0/ticker") != null && Enabled(Table + "OptButtons/btn_chaal"), seconds);
+    }
+
+    /// <summary>The label's text, null when it does not show.</summary>
+    public static string Text(string path)
+    {
+        GameObject go = Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    /// <summary>The stake on a seat's bet ("$ 300"), -1 when none shows.</summary>
+    public static long Bet(int seat)
+    {
+        string bet = Text(Table + "seat" + seat + "/bet/anteCounter");
+        return bet == null || bet.Length < 3 ? -1 : long.Parse(bet.Substring(2));
     }
 
     public static string Label(string path)

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class LocalRobotTests : IDisposable
 {
@@ -11,24 +12,6 @@ public class LocalRobotTests : IDisposable
     {
         Game.Run("call robot kill");
         if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
-    }
-
-    static string Text(string path)
-    {
-        GameObject go = Game.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
-    static long Bet()
-    {
-        string bet = Text(P + "seat0/bet/anteCounter");
-        return bet == null || bet.Length < 3 ? -1 : long.Parse(bet.Substring(2));
-    }
-
-    static bool MyTurn()
-    {
-        GameObject chaal = Game.Find(P + "OptButtons/btn_chaal");
-        return Game.Find(P + "seat0/ticker") != null && chaal != null && chaal.GetComponent<Collider>().enabled;
     }
 
     static Hashtable Turn(int actions)
@@ -44,14 +27,14 @@ public class LocalRobotTests : IDisposable
 
             // told each turn by the table, the robot sees or calls; the server echoes the call to the seat's bet
             Game.Run("call robot");
-            Assert.True(Game.Until(() => Bet() > 100, 30f));
+            Assert.True(Game.Until(() => Bet(0) > 100, 30f));
 
             // killed, it no longer acts on a turn; created again, with no call allowed it packs
             // (the next turn may wait for a sideshow asked of the player to run out, or for the next round)
             Game.Run("call robot kill");
-            Assert.True(Game.Until(MyTurn, 60f));
+            Assert.True(MyTurn(60f));
             LocalRobot.TellRobotAction(Turn(2 | 64));
-            Assert.False(Game.Until(() => !MyTurn(), 4f));
+            Assert.False(Game.Until(() => !MyTurn(0f), 4f));
             LocalRobot.CreateRobot();
             LocalRobot.TellRobotAction(Turn(64));
             Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED", 10f));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The sideshow, all-in and auto-call at the table. The player sits at seat 0 and the server's two players at
 // seats 1 and 2, each dealt the hand --hands gives (a trail of kings for the player); turns go 1, 2, 0.
@@ -21,23 +22,6 @@ public class SideshowTests : IDisposable
     {
         return Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = turnSeconds,
             ResultSeconds = 8, Hands = new List<string>(hands), Golds = 1000 });
-    }
-
-    static bool Enabled(string path)
-    {
-        GameObject go = Game.Find(path);
-        return go != null && go.GetComponent<Collider>().enabled;
-    }
-
-    static bool MyTurn(float seconds = 20f)
-    {
-        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Enabled(P + "OptButtons/btn_chaal"), seconds);
-    }
-
-    static long Bet(int seat)
-    {
-        GameObject go = Game.Find(P + "seat" + seat + "/bet/anteCounter");
-        return go == null ? -1 : long.Parse(go.GetComponent<UILabel>().text.Substring(2));
     }
 
     // The first turn: see the cards, then chaal (a seen player's stake is twice the blind).

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class SwitchTableTests : IDisposable
 {
@@ -10,11 +11,6 @@ public class SwitchTableTests : IDisposable
     public void Dispose()
     {
         if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
-    }
-
-    static bool MyTurn()
-    {
-        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Game.Find(P + "OptButtons/btn_chaal").GetComponent<Collider>().enabled, 20f);
     }
 
     // The other players the seats show: their uids and names.

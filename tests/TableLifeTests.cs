@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class TableLifeTests : IDisposable
 {
@@ -15,23 +16,6 @@ public class TableLifeTests : IDisposable
     static StandInServer Enter(int churn = 0)
     {
         return Game.EnterTable(new StandInServerOptions { CountdownSeconds = 2, DealSeconds = 4, TurnSeconds = 30, ResultSeconds = 8, ChurnPercent = churn });
-    }
-
-    static bool MyTurn(float seconds = 20f)
-    {
-        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Game.Find(P + "OptButtons/btn_chaal").GetComponent<Collider>().enabled, seconds);
-    }
-
-    static string Text(string path)
-    {
-        GameObject go = Game.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
-    static long Bet()
-    {
-        string bet = Text(P + "seat0/bet/anteCounter");
-        return bet == null ? -1 : long.Parse(bet.Substring(2));
     }
 
     static float TurnLeft()
@@ -50,7 +34,7 @@ public class TableLifeTests : IDisposable
             Assert.True(Game.Until(() => Game.Find(P + "seat0/cards/checked/c2") != null));
             Assert.True(MyTurn());
             Game.Run("swipe up");
-            Assert.True(Game.Until(() => Bet() == 300));
+            Assert.True(Game.Until(() => Bet(0) == 300));
             Assert.True(MyTurn(60f));
             Game.Run("swipe down");
             Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED"));
@@ -67,8 +51,8 @@ public class TableLifeTests : IDisposable
             Assert.True(MyTurn());
             Game.Run("swipe up");
             Host.Frames(50);
-            Assert.True(Game.Find(P + "seat0/ticker") != null && Game.Find(P + "OptButtons/btn_chaal").GetComponent<Collider>().enabled);
-            Assert.Equal(100, Bet());
+            Assert.True(MyTurn(0f));
+            Assert.Equal(100, Bet(0));
         }
     }
 
@@ -88,7 +72,7 @@ public class TableLifeTests : IDisposable
             Assert.True(Game.Until(() => Game.Find("Loading Root") != null));
             Assert.True(MyTurn());
             Assert.Equal(pot, Text(P + "Dealer/pot/chipsCount"));
-            Assert.Equal(100, Bet());
+            Assert.Equal(100, Bet(0));
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class TableTests : IDisposable
 {
@@ -23,29 +24,6 @@ public class TableTests : IDisposable
     static StandInServer Enter(StandInServerOptions options)
     {
         return Game.EnterTable(options);
-    }
-
-    static bool Enabled(string path)
-    {
-        GameObject go = Game.Find(path);
-        return go != null && go.GetComponent<Collider>().enabled;
-    }
-
-    static bool MyTurn(float seconds = 20f)
-    {
-        return Game.Until(() => Game.Find(P + "seat0/ticker") != null && Enabled(P + "OptButtons/btn_chaal"), seconds);
-    }
-
-    static string Text(string path)
-    {
-        GameObject go = Game.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
-    static long Bet(int seat)
-    {
-        string bet = Text(P + "seat" + seat + "/bet/anteCounter");
-        return bet == null ? -1 : long.Parse(bet.Substring(2));
     }
 
     [Fact]
