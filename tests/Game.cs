@@ -77,8 +77,15 @@ static class Game
     {
         StandInServer server = Start(options);
         ToRoom();
-        Assert.True(Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null, 20f));
+        Assert.True(AtTable(server, 1));
         return server;
+    }
+
+    /// <summary>Whether the table's scene shows with the player seated by the server at a table of that room.</summary>
+    public static bool AtTable(StandInServer server, int room)
+    {
+        return Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null
+            && server.Players.FindByUid(PlayerManager.PlayerInfo.Uid).RoomType == room, 20f);
     }
 
     /// <summary>Whether the object shows and may be pressed (its collider enabled).</summary>

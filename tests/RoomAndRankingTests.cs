@@ -1,10 +1,17 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class RoomAndRankingTests
+public class RoomAndRankingTests : IDisposable
 {
+    // the table's tests end at the table: leave it, as the table tests do
+    public void Dispose()
+    {
+        if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
+    }
+
     const string Rooms = Game.Hall + "/rooms/";
     const string Ranking = Game.Hall + "/RankingPanel(Clone)/";
     const string Loading = "Loading Root/Camera/Panel/Loading";
@@ -57,14 +64,13 @@ public class RoomAndRankingTests
     [Fact]
     public void QuickStartLoadsTheTableForTheFirstRoomTheGoldsFit()
     {
-        using (Game.Start())
+        using (StandInServer server = Game.Start(new StandInServerOptions { Golds = 200000 }))
         {
             LogIn();
             PlayerPrefs.DeleteKey("room_record");
             Game.Run("click " + Game.Hall + "/bottomBar/startGame");
             Assert.True(Game.Shows(Loading));
-            Assert.Equal("1", GameApplication.sRoomData.pengdingRoomId);
-            Assert.NotNull(Game.Find(Game.Hall));
+            Assert.True(Game.AtTable(server, 2));   // above room 1's upper limit
         }
     }
 
@@ -85,7 +91,7 @@ public class RoomAndRankingTests
     [Fact]
     public void TheRoomSelectorSwitchesViewsAndItsFastStartLoadsRoomOne()
     {
-        using (Game.Start())
+        using (StandInServer server = Game.Start())
         {
             LogIn();
             Game.Run("click " + Rooms + "roomSelector/recommended");
@@ -100,7 +106,7 @@ public class RoomAndRankingTests
             Assert.True(Game.Until(() => Game.Find(Rooms + "tradRoomContent") == null));
             Game.Run("click " + Rooms + "recrRoomContent/fastStart");
             Assert.True(Game.Shows(Loading));
-            Assert.Equal("1", GameApplication.sRoomData.pengdingRoomId);
+            Assert.True(Game.AtTable(server, 1));
         }
     }
 }

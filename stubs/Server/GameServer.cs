@@ -3,6 +3,8 @@
 // ConnectResult (BGGameStateData.cs): 0 ENTER_OK, 1 ENTER_WRONG_INGAME (the player's seat is held at another
 // room's table), 3 ENTER_WRONG_CHANNEL (no such room, or its table is full), 4 ENTER_WRONG_GOLDS (outside the
 // room's limits), 5 ENTER_WRONG_ACCOUNT (a game key no session handed out), or the --refuse-entry code.
+// Room 0 is a fast start: the player's held seat, else a table of the first room whose limits his golds fit (the
+// answer names that room).
 // Seated, the player's table commands (05CALL, 05SHOW, 05CABK, 02PROP) go to his room's Table; when the link goes, the
 // table keeps his seat while his round is on (a new CONN with his key takes it back: RECONNECT).
 // 05SMIL and 05TCHT go to the table (Table.Chat); 02LABA "<text>" costs a speaker: 12392 {"result","speakers"}
@@ -103,6 +105,9 @@ public class GameServer
             int.TryParse(roomId, out roomType);
             Table held = null;
             foreach (Table t in Tables()) if (t.Holds(player)) held = t;
+            PlayerRecord entering = player;
+            Table fits = roomType == 0 ? held ?? Tables().Find(t => t.Fits(entering)) : null;
+            if (fits != null) roomId = (roomType = fits.Room.RoomType).ToString();   // a fast start: the first room he fits
             table = held != null && held.Room.RoomType == roomType ? held : Tables().Find(t => t.Room.RoomType == roomType);
             if (held != null && held != table) result = WrongInGame;
             else if (table == null) result = WrongChannel;

@@ -102,6 +102,7 @@ public class Table
             }
             seats[s].Link = link;
             store.SetRoom(player, room.RoomType);
+            Console.WriteLine("[server] room " + room.RoomType + ": " + player.Nickname + " takes seat " + s);
             link.Send(EnterRoom, Json.Object("rid", roomId, "result", GameServer.EnterOk));
             if (reconnect) link.Send(GameMessage, Json.Object("type", Reconnect, "gstate", state));
             link.Send(RoomInfo, Json.Object(

@@ -205,6 +205,10 @@ public class RoomData
         {
             return false;
         }
+        if (PlayerManager.PlayerInfo.Golds > roomInfo.upGolds && roomInfo.upGolds != 0)
+        {
+            return false;
+        }
         return true;
     }
 
