@@ -1,10 +1,16 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ChatTests
+public class ChatTests : IDisposable
 {
+    // the table's tests end at the table: leave it, as the table tests do
+    public void Dispose()
+    {
+        if (GameApplication.sInGameScreen != null) GameApplication.sInGameScreen.Clean();
+    }
 
     const string Rooms = Game.Hall + "/rooms/tradRoomList/";
     const string TaskPanel = Game.Hall + "/TaskPanel(Clone)";
@@ -20,11 +26,10 @@ public class ChatTests
         return server.Players.FindByUid(PlayerManager.PlayerInfo.Uid);
     }
 
-    // The task list is kept for the program's life: load this player's, as the notifier does, then open the frame.
+    // The chat server pushes the player's tasks on login, and the hall lights the task button: then open the frame.
     static void OpenTasks()
     {
-        GameApplication.sChatServerNotifier.LoadTaskList();
-        Assert.True(Game.Until(() => TaskFrame.HasUnAcceptTask));
+        Assert.True(Game.Until(() => Game.Find(Game.Hall + "/bottomBar/task").GetComponent<UISprite>().spriteName == "btn_task_normal_light"));
         Game.Run("click " + Game.Hall + "/bottomBar/task");
         Assert.True(Game.Shows(Daily + "/TaskItem(Clone)(Clone)"));
     }
@@ -130,6 +135,15 @@ public class ChatTests
             Vector3 afterSwitch = scroll.transform.localPosition;
             scroll.ResetPosition();
             Assert.Equal(afterSwitch, scroll.transform.localPosition);
+
+            // reopened, the frame shows the server's answer, not the list of the first opening
+            Game.Run("back");
+            Assert.True(Game.Until(() => Game.Find(TaskPanel) == null));
+            server.Players.FindByUid(PlayerManager.PlayerInfo.Uid).Rounds += 5;
+            Game.Run("click " + Game.Hall + "/bottomBar/task");
+            Assert.True(Game.Until(() => Game.Find(Daily) != null && Game.Find(Daily).transform.childCount == 2
+                && Item(Game.Find(Daily).transform.GetChild(1), "progressLabel") == "5/5"));
+            Assert.Equal("Claim", Item(Game.Find(Daily).transform.GetChild(1), "goAheadTask/actionDesc"));
         }
     }
 
@@ -171,24 +185,33 @@ public class ChatTests
             Assert.True(Game.Shows(TaskPanel + "/scrollView/sysTask/TaskItem(Clone)(Clone)"));
             Game.Run("click " + TaskPanel + "/scrollView/sysTask/TaskItem(Clone)(Clone)/goAheadTask");
             Assert.True(Game.Shows(Loading));
-            Assert.Equal("2", GameApplication.sRoomData.pengdingRoomId);
+            Assert.True(Game.AtTable(server, 2));
         }
     }
 
     [Fact]
     public void TheTaskButtonGlowsWhileADoneTaskWaitsAndStopsOnceNoneDoes()
     {
-        using (StandInServer server = Game.Start())
+        using (StandInServer server = Game.Start(new StandInServerOptions { CountdownSeconds = 30 }))
         {
-            LogIn(server);
+            PlayerRecord player = LogIn(server);
             GameObject task = Game.Find(Game.Hall + "/bottomBar/task");
             OpenTasks();
-            Assert.Equal("btn_task_normal_light", task.GetComponent<UISprite>().spriteName);
             Assert.True(task.GetComponent<Animation>().isPlaying);
 
             Game.Run("click " + Daily + "/TaskItem(Clone)(Clone)/goAheadTask");
             Assert.True(Game.Until(() => task.GetComponent<UISprite>().spriteName == "btn_task_normal"));
             Assert.False(task.GetComponent<Animation>().isPlaying);
+
+            // a task done at the table: back in the hall, the button glows again
+            Game.Run("back");
+            Game.Run("click " + Rooms + "room1");
+            Assert.True(Game.AtTable(server, 1));
+            player.Rounds += 5;
+            Game.Run("back");
+            Assert.True(Game.InHall());
+            task = Game.Find(Game.Hall + "/bottomBar/task");
+            Assert.True(Game.Until(() => task.GetComponent<UISprite>().spriteName == "btn_task_normal_light"));
         }
     }
 }

@@ -1,7 +1,8 @@
 // The stand-in for the game's servers: the chat/task server on the chat port (ChatServerNotifier, TaskFrame),
 // over a Link each. Commands and answers (the content is JSON, as SocketDataHandler reads it):
 //   01TONN<game key>|1||<lang>|<game id>   log in with the key the app server handed out (game info "pkey"):
-//                                          10240 {"result"}: 0 for a known key, 1 for an unknown one
+//                                          10240 {"result"}: 0 for a known key, 1 for an unknown one; then
+//                                          10241 the player's tasks, as 02TLST answers
 //   02LINE                                 10245 [{"rtype","uid"},...]: every player sitting in a room (PlayerRecord.RoomType)
 //   02TLST                                 10241 the player's tasks (Tasks.ListJson)
 //   02TBNS<task id>                        10244 {"rel","tid","state"}: the reward, paid once (Tasks.Claim)
@@ -73,6 +74,7 @@ public class ChatServer
             player = players.FindByGameKey(payload.Split('|')[0]);
             lock (links) links[link] = player;
             link.Send(10240, Json.Object("result", player != null ? 0 : 1));
+            if (player != null) link.Send(10241, Tasks.ListJson(player));   // the task list, pushed on login
             return;
         }
         lock (links) links.TryGetValue(link, out player);

@@ -285,6 +285,11 @@ public class HallManager : MonoBehaviour
             EnableTaskBonusAvailableAnim(true);
         }
 
+        if (TaskFrame.ShouldAsyncTask && GameApplication.sChatServerNotifier != null)
+        {
+            GameApplication.sChatServerNotifier.LoadTaskList();
+        }
+
         if (LevelBonusFrame.CanAcceptBonus)
         {
             GameApplication.sHallManager.EnableLevelBonusAvailableAnim(true);
@@ -383,6 +388,7 @@ public class HallManager : MonoBehaviour
             //可以准备进入房间
             Debug.LogError("______________进入的房间id等于多少______*:"+roomId);
             _roomData.pengdingRoomId = roomId;
+            LoadingScene.SetRoomId(roomId, "1");
             GameApplication.GoToSceneExt("GameScene");
         }
     }

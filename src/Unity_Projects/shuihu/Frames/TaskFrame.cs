@@ -188,6 +188,7 @@ public class TaskFrame : UIFrame
         {
             Debug.LogError("1____________________SetupTaskList");
             SetupTaskList();
+            _sOnLoaded = SetupTaskList;
         }
 
         GameApplication.sGameProxy.RegisterGetTaskBonus(0, OnGetTaskBonus);
@@ -413,6 +414,11 @@ public class TaskFrame : UIFrame
             TaskBean taskBean = msTaskList[taskId];
             if(taskBean == null)
                 continue;
+            if(mTaskItems.ContainsKey(taskBean.taskId))
+            {
+                mTaskItems[taskBean.taskId].TaskData = taskBean;
+                continue;
+            }
 
             GameObject taskObject = (GameObject)Instantiate(taskPrefab);
 
