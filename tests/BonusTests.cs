@@ -185,6 +185,11 @@ public class BonusTests
 
             Game.Run("click " + Gifts + "/tabs/Tab2");
             Assert.True(Game.Shows(Gifts + "/CDkey/input"));
+            Game.Run("click " + Gifts + "/CDkey/btn_exchange");
+            Assert.True(Game.Shows(Gifts + "/AlertDialog(Clone)"));
+            Assert.Equal("Please enter a CD key.", Game.Label(Gifts + "/AlertDialog(Clone)/Dialog/label_msg"));
+            Game.Run("click " + Gifts + "/AlertDialog(Clone)/Dialog/btn_positive");
+            Assert.True(Game.Until(() => Game.Find(Gifts + "/AlertDialog(Clone)") == null));
             Game.Run("type " + Gifts + "/CDkey/input = NOSUCHKEY");
             Game.Run("click " + Gifts + "/CDkey/btn_exchange");
             Assert.True(Game.Shows(Gifts + "/AlertDialog(Clone)"));
