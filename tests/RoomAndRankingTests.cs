@@ -51,6 +51,10 @@ public class RoomAndRankingTests
             Game.Run("click " + Ranking + "tabSelector/tab_charm");
             Assert.True(Game.Shows(Ranking + "noDataHint"));
             Assert.Equal(0, Game.Find(Ranking + "charmRanking").transform.childCount);
+            RankingFrame.RankingData["winner_gold_list"] = new ArrayList();   // opened again on an empty gold board, it shows the hint
+            Game.Find(Ranking).GetComponent<RankingFrame>().CloseImmediately();
+            Game.Run("click " + Game.Hall + "/bottomBar/rankingList");
+            Assert.True(Game.Shows(Ranking + "noDataHint"));
         }
     }
 

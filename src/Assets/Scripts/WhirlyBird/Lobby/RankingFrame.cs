@@ -171,6 +171,7 @@ public class RankingFrame : UIFrame
         }
 
         charmRanking.Reposition();
+        OnTabChanged();
 
         DestroyImmediate(prefabItem);
     }
