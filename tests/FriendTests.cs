@@ -68,19 +68,20 @@ public class FriendTests
     {
         using (StandInServer server = LogIn())
         {
+            Other(server, "Meera").Nickname = "Meera & Jo";
             Open();
             Assert.True(Game.Shows(Panel + "/friendsPage/noFriendHint"));
-            SearchFor("ee");
+            SearchFor("& Jo");
             Assert.True(Game.Shows(Search + "searchContainer/FriendSearchItem(Clone)"));
-            Assert.Equal("Meera", Game.Label(Search + "searchContainer/FriendSearchItem(Clone)/nickName"));
+            Assert.Equal("Meera & Jo", Game.Label(Search + "searchContainer/FriendSearchItem(Clone)/nickName"));
             Assert.Null(Game.Find(Search + "searchContainer/FriendSearchItem(Clone)#2"));
 
             Game.Run("click " + Search + "searchContainer/FriendSearchItem(Clone)/addButton");
-            Assert.True(Game.Until(() => Me(server).Friends.Contains(Other(server, "Meera").Uid)));
+            Assert.True(Game.Until(() => Me(server).Friends.Contains(Other(server, "Meera & Jo").Uid)));
             Game.Run("click " + Panel + "/tabs/tab_friends");
             Assert.True(Game.Shows(Rows));
-            Assert.Equal("Meera", Game.Label(Rows + "/friendName"));
-            Assert.Equal("Name: Meera", Game.Label(Detail + "name"));
+            Assert.Equal("Meera & Jo", Game.Label(Rows + "/friendName"));
+            Assert.Equal("Name: Meera & Jo", Game.Label(Detail + "name"));
         }
     }
 

@@ -65,28 +65,28 @@ public class UserInfoTests
     {
         using (StandInServer server = OpenProfile())
         {
-            Game.Run("type " + Profile + "nameInput = Ace");
+            Game.Run("type " + Profile + "nameInput = Aces & eights");
             Click(Profile + "sex/female");
             Click(Profile + "signInput");
             Assert.Null(Game.Find(Profile + "signInput/userSignHint"));
-            Game.Run("type " + Profile + "signInput = Lucky seven");
+            Game.Run("type " + Profile + "signInput = Lucky & seven");
             Click(Profile + "effects/effect2");
             Click(Profile + "btn_close");
-            Assert.True(Game.Until(() => Game.Label(Header + "playerName") == "Ace"));
+            Assert.True(Game.Until(() => Game.Label(Header + "playerName") == "Aces & eights"));
 
             PlayerRecord me = Me(server);
-            Assert.Equal(new object[] { "Ace", "f", "Lucky seven", 2 }, new object[] { me.Nickname, me.Sex, me.Sign, me.ShowType });
+            Assert.Equal(new object[] { "Aces & eights", "f", "Lucky & seven", 2 }, new object[] { me.Nickname, me.Sex, me.Sign, me.ShowType });
             string mini = new WebClient().DownloadString(server.HttpUrl + "/request.php?ac=param_mini&sk=" + PlayerManager.cachedSession);
-            Assert.Contains("\"nickname\":\"Ace\"", mini);
-            Assert.Contains("\"sign\":\"Lucky seven\"", mini);
+            Assert.Contains("\"nickname\":\"Aces &amp; eights\"", mini);   // in XML
+            Assert.Contains("\"sign\":\"Lucky &amp; seven\"", mini);
 
             Assert.True(Game.Until(() => Game.Find(Profile + "btn_close") == null));
             Game.Run("click " + Game.Hall + "/bottomBar/userInfo");
             Assert.True(Game.Shows(Profile + "btn_close"));
             Host.Frames(5);
-            Assert.Equal("Ace", Game.Label(Profile + "nameInput/userName"));
+            Assert.Equal("Aces & eights", Game.Label(Profile + "nameInput/userName"));
             Assert.True(Game.Find(Profile + "sex/female").GetComponent<UIToggle>().value);
-            Assert.Equal("Lucky seven", Game.Label(Profile + "signInput/userSignature"));
+            Assert.Equal("Lucky & seven", Game.Label(Profile + "signInput/userSignature"));
             Assert.NotNull(Game.Find(Profile + "effects/effect2/tick"));
         }
     }

@@ -242,7 +242,7 @@ public class FriendFrame : UIFrame
         searchLoading.Show();
         string url = GameConfigs.sgServerFriendsUrl 
             + "?ac=search&item=" 
-            + searchKey 
+            + Uri.EscapeDataString(searchKey) 
             + "&sk=" + PlayerManager.cachedSession;
         GameUtils.ExecQuery(url, delegate(System.Object data){
         

@@ -401,7 +401,7 @@ public class UserInfoFrame : UIFrame
         {
             hasChanged = true;
             hasChangedName = true;
-            modifyInfoUrl.Append("&").Append("nickname=").Append(UserInfo.nickname);
+            modifyInfoUrl.Append("&").Append("nickname=").Append(Uri.EscapeDataString(UserInfo.nickname));
         }
 
         if (_hasSexChanged)
@@ -413,7 +413,7 @@ public class UserInfoFrame : UIFrame
         if (_hasSignatureChanged)
         {
             hasChanged = true;
-            modifyInfoUrl.Append("&").Append("sign=").Append(UserInfo.SignatureStr);
+            modifyInfoUrl.Append("&").Append("sign=").Append(Uri.EscapeDataString(UserInfo.SignatureStr));
         }
 
         if (_hasCompEffectChanged)
