@@ -43,6 +43,13 @@ public class TableChatTests : IDisposable
     {
         using (Enter())
         {
+            // an expression sent before it plays its own frames, then goes
+            Game.Run("click " + P + "btn_emoji");
+            Assert.True(Game.Shows(P + "expressions/faces/list/expression_2"));
+            Game.Run("click " + P + "expressions/faces/list/expression_2");
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/Expression Anim") != null));
+            Assert.Equal("expression_anim_2_", Game.Find(P + "seat0/Expression Anim").GetComponent<UISpriteAnimation>().namePrefix);
+            Assert.True(Game.Until(() => Game.Find(P + "seat0/Expression Anim") == null));
             Game.Run("click " + P + "btn_emoji");
             Assert.True(Game.Shows(P + "expressions/emojis/list/emoji_2"));
             Game.Run("click " + P + "expressions/emojis/list/emoji_2");
