@@ -97,6 +97,7 @@ public class SideshowTests : IDisposable
             SeeAndChaal();
             Assert.True(Game.Shows(P + "requestCompare/btn_ok", 10f));
             Assert.True(Hint("refused", 10f));
+            Assert.True(Game.Until(() => Game.Find(P + "requestCompare") == null, 5f));
             Assert.False(Lost(1, 1f));
         }
     }

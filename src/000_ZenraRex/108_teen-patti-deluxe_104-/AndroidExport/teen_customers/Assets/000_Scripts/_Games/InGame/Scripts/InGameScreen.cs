@@ -803,6 +803,7 @@ public class InGameScreen : MonoBehaviour
 
                     dealer.HighLightAndWaitCurTurn(player1.transform, otherCompareTime, delegate {
                         dealer.ClearHighlight();
+                        requestCompare.SetActive(false);
                     });
 
                     for (int i = 0; i < playerWidgets.Length; i++) {
