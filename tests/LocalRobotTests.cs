@@ -29,11 +29,13 @@ public class LocalRobotTests : IDisposable
             Game.Run("call robot");
             Assert.True(Game.Until(() => Bet(0) > 100, 30f));
 
-            // killed, it no longer acts on a turn; created again, with no call allowed it packs
+            // killed, it no longer acts on a turn, nor on one told to it before the kill; created again, with no call allowed it packs
             // (the next turn may wait for a sideshow asked of the player to run out, or for the next round)
             Game.Run("call robot kill");
             Assert.True(MyTurn(60f));
+            LocalRobot.CreateRobot();
             LocalRobot.TellRobotAction(Turn(2 | 64));
+            LocalRobot.KillRobot();
             Assert.False(Game.Until(() => !MyTurn(0f), 4f));
             LocalRobot.CreateRobot();
             LocalRobot.TellRobotAction(Turn(64));

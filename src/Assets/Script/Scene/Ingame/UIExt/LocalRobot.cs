@@ -161,6 +161,9 @@ public class LocalRobot
 
     private void Clean()
     {
-
+        if (actionDelayCall != null)
+        {
+            FrameDelayCall.removeTime(actionDelayCall);
+        }
     }
 }
