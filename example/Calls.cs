@@ -101,7 +101,8 @@ public static class Calls
 	{
 		if (args.Length > 1 && args[1] == "dismiss")
 		{
-			s_Progress.Dismiss();
+			if (s_Progress == null) Console.Out.WriteLine("call progress dismiss needs a progress dialog shown, e.g. call progress whirly Loading");
+			else s_Progress.Dismiss();
 			return;
 		}
 		string message = args.Length > 2 ? rest.Substring(rest.IndexOf(args[2], rest.IndexOf(args[1]) + args[1].Length)) : "";
@@ -159,9 +160,9 @@ public static class Calls
 			s_RobotTurn = s_RobotEcho = null;
 		}
 		LocalRobot.KillRobot();
-		if (kill)
+		if (kill || GameApplication.sInGameNotifier == null)
 		{
-			Console.Out.WriteLine("robot killed");
+			Console.Out.WriteLine(kill ? "robot killed" : "call robot needs the table, e.g. click a room tile first");
 			return;
 		}
 		LocalRobot.CreateRobot();
