@@ -19,6 +19,15 @@ public class MonoApplicationTests
         Host.Frame();
         Assert.Equal(main, ranOn);
 
+        // the socket readers queue work at once while the main thread takes it: none is lost
+        int ran = 0;
+        ThreadStart queue = () => { for (int i = 0; i < 10000; i++) MonoApplication.RunOnMonoThread(args => ran++); };
+        Thread[] readers = { new Thread(queue), new Thread(queue), new Thread(queue) };
+        foreach (Thread reader in readers) reader.Start();
+        while (System.Array.Exists(readers, reader => reader.IsAlive)) Host.Frame();
+        Host.Frame();
+        Assert.Equal(30000, ran);
+
         ManualResetEvent done = new ManualResetEvent(false);
         int background = -1;
         MonoApplication.RunOnNoneMonoThread(args => { background = Thread.CurrentThread.ManagedThreadId; done.Set(); });

@@ -179,7 +179,7 @@ public class MonoApplication : MonoBehaviour
     public static void AddRunnable(WorkItem runnable)
     {
         if (_workQueue == null)
-            _workQueue = new Queue();
+            _workQueue = Queue.Synchronized(new Queue());   // socket and pipe reader threads add to it
 
         _workQueue.Enqueue(runnable);
     }
