@@ -160,9 +160,14 @@ public static class Calls
 			s_RobotTurn = s_RobotEcho = null;
 		}
 		LocalRobot.KillRobot();
-		if (kill || GameApplication.sInGameNotifier == null)
+		if (kill)
 		{
-			Console.Out.WriteLine(kill ? "robot killed" : "call robot needs the table, e.g. click a room tile first");
+			Console.Out.WriteLine("robot killed");
+			return;
+		}
+		if (GameApplication.sInGameNotifier == null)
+		{
+			Console.Out.WriteLine("call robot needs the table, e.g. click a room tile first");
 			return;
 		}
 		LocalRobot.CreateRobot();

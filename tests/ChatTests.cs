@@ -113,7 +113,7 @@ public class ChatTests : IDisposable
     {
         using (StandInServer server = Game.Start())
         {
-            LogIn(server);
+            PlayerRecord player = LogIn(server);
             OpenTasks();
             Transform daily = Game.Find(Daily).transform;
             Assert.Equal(2, daily.childCount);
@@ -139,7 +139,7 @@ public class ChatTests : IDisposable
             // reopened, the frame shows the server's answer, not the list of the first opening
             Game.Run("back");
             Assert.True(Game.Until(() => Game.Find(TaskPanel) == null));
-            server.Players.FindByUid(PlayerManager.PlayerInfo.Uid).Rounds += 5;
+            player.Rounds += 5;
             Game.Run("click " + Game.Hall + "/bottomBar/task");
             Assert.True(Game.Until(() => Game.Find(Daily) != null && Game.Find(Daily).transform.childCount == 2
                 && Item(Game.Find(Daily).transform.GetChild(1), "progressLabel") == "5/5"));

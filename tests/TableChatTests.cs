@@ -24,7 +24,7 @@ public class TableChatTests : IDisposable
         Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
         Host.Frames(5);
         Game.Run("click " + Game.Hall + "/rooms/tradRoomList/room1");
-        Assert.True(Game.Until(() => GameApplication.CurScene == "GameScene" && Game.Find(P + "seat0") != null, 20f));
+        Assert.True(Game.AtTable(server, 1));
         return server;
     }
 

@@ -103,11 +103,13 @@ public class GameServer
         {
             int roomType;
             int.TryParse(roomId, out roomType);
-            Table held = null;
-            foreach (Table t in Tables()) if (t.Holds(player)) held = t;
-            PlayerRecord entering = player;
-            Table fits = roomType == 0 ? held ?? Tables().Find(t => t.Fits(entering)) : null;
-            if (fits != null) roomId = (roomType = fits.Room.RoomType).ToString();   // a fast start: the first room he fits
+            Table held = null, fits = null;
+            foreach (Table t in Tables())
+            {
+                if (t.Holds(player)) held = t;
+                if (fits == null && t.Fits(player)) fits = t;
+            }
+            if (roomType == 0 && (held ?? fits) != null) roomId = (roomType = (held ?? fits).Room.RoomType).ToString();   // a fast start
             table = held != null && held.Room.RoomType == roomType ? held : Tables().Find(t => t.Room.RoomType == roomType);
             if (held != null && held != table) result = WrongInGame;
             else if (table == null) result = WrongChannel;
