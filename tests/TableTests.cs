@@ -32,6 +32,7 @@ public class TableTests : IDisposable
         using (Enter(Fast()))
         {
             Assert.Equal("1", SessionRecorder.GetStringRecord("room_record"));
+            Assert.True(Game.Until(() => GameApplication.AudioController.GetComponent<AudioSource>().clip.name == "InGame_Bg"));
             Assert.True(Game.Shows(P + "Dealer/countdown/seconds"));
             Assert.True(Game.Until(() => Game.Find(P + "seat2/cards/normal/c2") != null && Game.Find(P + "seat0/bet") != null));
             Assert.True(Game.Until(() => Text(P + "Dealer/pot/chipsCount") == "300"));
