@@ -39,6 +39,11 @@ public static class Calls
 		        clip
 		          scroller : AutoScrollingWidget startPostion=(300, 0, 0) endPosition=(-300, 0, 0)
 		            content : UILabel text="Welcome to Teen Patti"
+		      emptyNotice
+		        SpriteBox : UISprite
+		        clip
+		          scroller : AutoScrollingWidget startPostion=(300, 0, 0) endPosition=(-300, 0, 0)
+		            content : UILabel
 		      stars : StarBlinker starCount=2 shineInterval=0.5 innerRadius=10 outerRadius=30 starSprite="star" width=8 height=8
 		      tabs : SelectorWidget selectedItem=@Components/Camera/Panel/tabs/tab0
 		        tab0 : BoxCollider SelectorItem isChange=true index=0

@@ -94,6 +94,7 @@ public class ComponentTests
         Game.Run("click " + Panel + "tabs/shortcut");
         Game.Run("type " + Panel + "nameInput = Asha");
         Host.RunSeconds(2.5f);
+        Assert.Equal("Notice", Game.Find(Panel + "emptyNotice/clip/TipLabel(Clone)").GetComponent<UILabel>().text);
 
         Assert.Equal(new Vector3(1136f / 960f, 1, 1), Game.Find(Panel + "fitXY").transform.localScale);
         Assert.Equal(Vector3.one * (1136f / 960f), Game.Find(Panel + "keepScale").transform.localScale);
