@@ -14,8 +14,8 @@ public class UserInfoTests
         StandInServer server = Game.Start(options);
         Game.Run("click " + Game.LoginPanel + "/btn_guest");
         Assert.True(Game.InHall());
-        // the profile shows the avatar the hall has downloaded by then
-        Assert.True(Game.Until(() => Game.Find(Header + "playweAvatar").GetComponent<UITexture>().mainTexture != null));
+        // the profile shows the avatar the hall has downloaded by then (the server's blank 64x64 one; until then a placeholder)
+        Assert.True(Game.Until(() => Texture(Header + "playweAvatar") == "64x64"));
         Game.Run("click " + Game.Hall + "/bottomBar/userInfo");
         Assert.True(Game.Shows(Profile + "btn_close"));
         Host.Frames(5);
