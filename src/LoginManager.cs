@@ -333,6 +333,7 @@ public class LoginManager : MonoBehaviour
 		GameUtils.ExecQuery (playerinfourl,
 			data =>
 			{
+				if (IsLoginCanceled ()) return;
 					if (data == null || string.IsNullOrEmpty (data.ToString ())) {
 					Log.Error ("Player info Request Failed!!!");
 					return;

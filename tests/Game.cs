@@ -81,10 +81,10 @@ static class Game
         return server;
     }
 
-    /// <summary>Whether the table's scene shows with the player seated by the server at a table of that room.</summary>
+    /// <summary>Whether the table's scene shows, started (a test's Dispose cleans it up), with the player seated by the server at a table of that room.</summary>
     public static bool AtTable(StandInServer server, int room)
     {
-        return Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null
+        return Until(() => GameApplication.CurScene == "GameScene" && Find("UI Root/Camera/Panel/seat0") != null && GameApplication.sInGameScreen != null
             && server.Players.FindByUid(PlayerManager.PlayerInfo.Uid).RoomType == room, 20f);
     }
 
