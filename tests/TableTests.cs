@@ -91,6 +91,9 @@ public class TableTests : IDisposable
         using (StandInServer server = Enter(Fast()))
         {
             Assert.True(MyTurn());
+            // the shuffle lays out all its cards, three of them dealt to each of the three players
+            ShuffleAnim shuffle = Game.Find(P + "Dealer").GetComponent<Dealer>().shuffleAnim;
+            Assert.Equal(shuffle.cardsNum - 9, shuffle.expandsCards.Count);
             Game.Run("click " + P + "OptButtons/btn_pack");
             Assert.True(Game.Until(() => Text(P + "seat0/action/label") == "PACKED"));
             Assert.Equal("bg_card_fold_TW", Game.Find(P + "seat0/badge").GetComponent<UISprite>().spriteName);
@@ -98,6 +101,9 @@ public class TableTests : IDisposable
             Assert.False(Enabled(P + "OptButtons/btn_chaal"));
             Assert.True(Game.Until(() => Game.Find(P + "seat0/bet") == null && Game.Find(P + "seat0/action") == null, 10f));
             Assert.Equal(49900, PlayerManager.PlayerInfo.Golds);
+            // the next round's shuffle lays them out again, none more
+            Assert.True(MyTurn(40f));
+            Assert.Equal(shuffle.cardsNum - 9, shuffle.expandsCards.Count);
         }
     }
 

@@ -165,7 +165,7 @@ public class InGameNotifier {
 		GameApplication.sGameProxy.UnRegisterGetRoomInfoEvent(HandleEvent);
         GameApplication.sGameProxy.UnRegisterGetPlayerInfosEvent(HandleEvent);
         GameApplication.sGameProxy.UnRegisterOpenDoorEvent(HandleEvent);
-		GameApplication.sGameProxy.UnRegisterOpenDoorEvent(HandleEvent);
+		GameApplication.sGameProxy.UnRegisterPlayerStateEvent(HandleEvent);
 		GameApplication.sGameProxy.UnRegisterGameStateEvent(HandleEvent);
 		GameApplication.sGameProxy.UnRegisterPlayerTurnEvent(HandleEvent);
 		GameApplication.sGameProxy.UnRegisterPlayerActionEvent(HandleEvent);
@@ -240,6 +240,7 @@ public class InGameNotifier {
 
             if (args == null || args.Length <= 0) {
                 Log.Error ("Maybe no player in this room.");
+                return;
             }
 			
 			Log.Debug("Load Player Infos");

@@ -14,4 +14,9 @@ public class MovingRay : MonoBehaviour {
             Destroy(gameObject);
         }
 	}
+
+    void OnDestroy()
+    {
+        Res.Dump(Res.Prefabs.MOVING_RAY, null);
+    }
 }

@@ -293,6 +293,7 @@ public class Messager
         else
         {
             spriteAnim = expressionAnim.GetComponent<UISpriteAnimation>();
+            expressionAnim.GetComponent<UISprite>().atlas = category == ExpressionItem.Category.Emoji ? sEmojiAnimAtlas : sExpressionAnimAtlas;
         }
         
         string prefix = category == ExpressionItem.Category.Emoji ? EMOJI_ANIM_PREFIX + (expressionIndex - 1) + "_" : EXPRESSION_ANIM_PREFIX + expressionIndex + "_";

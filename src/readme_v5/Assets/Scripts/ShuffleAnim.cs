@@ -81,9 +81,9 @@ public class ShuffleAnim : MonoBehaviour
 				c_radians = cachedAngle / 180 * Mathf.PI;
 				cardsHeap.transform.localPosition = new Vector3(centerPos.x + radius * Mathf.Cos(c_radians),centerPos.y + radius * Mathf.Sin(c_radians),centerPos.z);
 				GameObject curCard = null;
-				if(expandsCards.Count > tickCount)
+				if(expandsCards.Count >= tickCount)
 				{
-					curCard = expandsCards[tickCount];
+					curCard = expandsCards[tickCount - 1];
 					curCard.SetActive(true);
 				}
 				else
@@ -132,7 +132,7 @@ public class ShuffleAnim : MonoBehaviour
 				_factor = 0;
 				if(onUpdate != null)
 				{
-					onUpdate(_factor,true);
+					onUpdate(1f,true);
 				}
 			}
 			else

@@ -385,11 +385,13 @@ public class InGamePlayerWidget : MonoBehaviour
 			
 			if(_player.cachedAvatar == null)
 			{
+				InGameNotifier.InGamePlayerInfo player = _player;
 				GameUtils.GetAvatarByName(_player.Username, data=>{
 					if(data != null)
 					{
-						playerInfoWidget.SetAvatar(data);
-						_player.cachedAvatar = data;
+						if(player == _player)
+							playerInfoWidget.SetAvatar(data);
+						player.cachedAvatar = data;
 					}
 				});
 			}
@@ -689,7 +691,7 @@ public class InGamePlayerWidget : MonoBehaviour
 		if(win)
 		{
 			State |= PState.WIN;
-			long changedA = long.Parse(Mathf.FloorToInt(float.Parse(System.Convert.ToString(GameApplication.sInGameNotifier.TotalAnte)) * PlayerManager.PlayerInfo.pumpingrate).ToString());
+			long changedA = (long)System.Math.Floor(GameApplication.sInGameNotifier.TotalAnte * (decimal)PlayerManager.PlayerInfo.pumpingrate);
 			Debug.Log("1______________"+PlayerManager.PlayerInfo.pumpingrate);
 			Debug.Log("2______________"+float.Parse(System.Convert.ToString(GameApplication.sInGameNotifier.TotalAnte)));
 			Debug.Log("3______________"+Mathf.FloorToInt(float.Parse(System.Convert.ToString(GameApplication.sInGameNotifier.TotalAnte)) * PlayerManager.PlayerInfo.pumpingrate).ToString());

@@ -123,7 +123,7 @@ public class CardsWidget : MonoBehaviour
         set
         {
             _cardIds = value;
-            if (_cardIds != null)
+            if (_cardIds != null && _cardIds.Length > 0)
             {
                 int[] digits = new int[CARD_MAX_NUM];
 

@@ -36,7 +36,7 @@ public class GameProp : MonoBehaviour
     /// <value>
     /// The delta angle.
     /// </value>
-    float deltaAngle { get { return radiusAngle / (props.Length - 1); } }
+    float deltaAngle { get { return props.Length > 1 ? radiusAngle / (props.Length - 1) : 0; } }
 
     /// <summary>
     /// 道具所有者

@@ -11,7 +11,7 @@ public class GamePropItem : MonoBehaviour
 
     void OnClick()
     {
-        Log.Error("User Prop to:" + ((int)category).ToString().PadLeft(2, '0') + "|" + gameProp.player.Player.Uid);
+        Log.Error("User Prop to:" + ((int)category).ToString().PadLeft(2, '0') + "|" + (gameProp.player != null ? gameProp.player.Player.Uid : null));
         gameProp.Collapsing();
         //发道具要条件
         InGamePlayerWidget p = gameProp.player;

@@ -196,6 +196,7 @@ public class PokerRecorder : MonoBehaviour
             return;
         }
         mPokerRecord.Clear();
+        winnerId = null;
         if (winner != null)
         {
             winnerId = winner.Uid;
