@@ -116,7 +116,10 @@ public class TicketDigits : MonoBehaviour
 	
 		private void ResizePanel ()
 		{
-				int activeItems = mDigits.size;
+				int activeItems = 0;
+				for (int i = 0; i < mDigits.size; i++)
+						if (mDigits [i].gameObject.active)
+								activeItems++;
 				Vector4 clipRegion = panel.baseClipRegion;
 		
 				if (grid.arrangement == UIGrid.Arrangement.Horizontal)

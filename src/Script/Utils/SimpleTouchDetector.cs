@@ -48,14 +48,15 @@ public class SimpleTouchDetector : MonoBehaviour
 			if (isToucnNow)
 			{
 				mStartTouch = true;
+				mSwipedObj = null;
 				beginTouchOrClickPos = t.position;
-				Ray ray = UICamera.mainCamera.ScreenPointToRay(Input.mousePosition);
+				Ray ray = UICamera.mainCamera.ScreenPointToRay(t.position);
 
 				RaycastHit hit;
-				if (UICamera.Raycast(Input.mousePosition, out hit))
+				if (UICamera.Raycast(t.position, out hit))
 				{
 					mSwipedObj = hit.collider.gameObject;
-					ProcessTouch(UICamera.mainCamera.ScreenToWorldPoint(Input.mousePosition));
+					ProcessTouch(UICamera.mainCamera.ScreenToWorldPoint(t.position));
 				}
 				
 			}
@@ -68,6 +69,7 @@ public class SimpleTouchDetector : MonoBehaviour
 		else if (Input.GetMouseButtonDown(0))
 		{
 			mStartTouch = true;
+			mSwipedObj = null;
 			beginTouchOrClickPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 			Ray ray = UICamera.mainCamera.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;

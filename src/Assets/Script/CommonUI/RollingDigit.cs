@@ -37,7 +37,7 @@ public class RollingDigit : MonoBehaviour
             v = transform.InverseTransformPoint(v);
             corners[i] = v;
         }
-        Vector3 center = Vector3.Lerp(corners[0], corners[2], 0.5f);
+        mCenter = Vector3.Lerp(corners[0], corners[2], 0.5f);
         
          
     }
@@ -122,7 +122,7 @@ public class RollingDigit : MonoBehaviour
         }
 
         if (time < 0f)
-            return;
+            time = 0f;
 
         float singleStepTime = float.Parse((time / step).ToString("F"));
         ScrollToNext(singleStepTime, 
@@ -144,7 +144,7 @@ public class RollingDigit : MonoBehaviour
         }
 
         if (time < 0f)
-            return;
+            time = 0f;
 
         float singleStepTime = float.Parse((time / step).ToString("F"));
         ScrollToPre(singleStepTime,

@@ -153,6 +153,7 @@ public class SelectorWidget : UIWidgetContainer
     {
         if (gObj == null)
         {
+            _switchOut = null;
             return;
         }
         if (!gObj.active)
@@ -315,7 +316,7 @@ public class SelectorWidget : UIWidgetContainer
 
             case SwitchStyle.Rotation:
                 {
-                    _switchOut.AddOnFinished(
+                    EventDelegate.Callback rotateIn =
                         delegate ()
                         {
                             gObj.SetActive(true);
@@ -330,8 +331,8 @@ public class SelectorWidget : UIWidgetContainer
                                     _isSwitching --;
                                 }
                                 );
-                        }
-                    );
+                        };
+                    if (_switchOut != null) _switchOut.AddOnFinished(rotateIn); else rotateIn();
                     break;
                 }
 
@@ -383,7 +384,7 @@ public class SelectorWidget : UIWidgetContainer
     }
     public void OnItemSelect(int index)
     {
-        if (index == selectedItem.index)
+        if (selectedItem != null && index == selectedItem.index)
         {
             return;
         }
@@ -399,7 +400,7 @@ public class SelectorWidget : UIWidgetContainer
             return;
         }
         
-        selectedItem.SetUnSelected();
+        if (selectedItem != null) selectedItem.SetUnSelected();
         _isSwitching++;
         SelectorItem previousItem = selectedItem;
         selectedItem = item;
@@ -411,7 +412,7 @@ public class SelectorWidget : UIWidgetContainer
         }
         else
         {
-            SwitchOut(previousItem.content);
+            SwitchOut(previousItem != null ? previousItem.content : null);
             SwitchIn(item.content);
         }
         if (onTabSwitched != null)
@@ -522,9 +523,9 @@ public class SelectorWidget : UIWidgetContainer
             }
 
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+            Log.Exception(e);
         }
     }
 
@@ -537,6 +538,7 @@ public class SelectorWidget : UIWidgetContainer
             if (item == null)
             {
                 _children.RemoveAt(i);
+                i--;
             }
             else
             {

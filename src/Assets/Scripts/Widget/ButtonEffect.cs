@@ -53,7 +53,7 @@ public class ButtonEffect : MonoBehaviour
         {
             return;
         }
-        if (anim.isPlaying)
+        if (anim.isPlaying && anim.clip == animationClip)
             return;
         anim.clip = animationClip;
         anim.Play(animationClip.name);

@@ -67,14 +67,14 @@ public class ToggleButton : UIWidgetContainer
 
 		if (state == State.OFF) 
 		{
-			onSprite.drawRegion = new Vector4(0, 0, 1f - factor, 1f);
+			if(onSprite != null) onSprite.drawRegion = new Vector4(0, 0, 1f - factor, 1f);
 			offSprite.drawRegion = new Vector4(1f - factor, 0, 1, 1);
 			indicator.localPosition = Vector3.Lerp(_on_indecator_pos, _off_indecator_pos,factor);
 
 		} 
 		else if(state == State.ON)
 		{
-			onSprite.drawRegion = new Vector4(0, 0, factor, 1f);
+			if(onSprite != null) onSprite.drawRegion = new Vector4(0, 0, factor, 1f);
 			offSprite.drawRegion = new Vector4(factor, 0, 1, 1);
 			indicator.localPosition = Vector3.Lerp(_off_indecator_pos,_on_indecator_pos,factor);
 		}

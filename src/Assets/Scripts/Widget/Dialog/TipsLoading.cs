@@ -43,6 +43,7 @@ public class TipsLoading : ProgressDialog
     void OnDestroy() 
     { 
         onlyOne = null;
+        DepthManager.DEL_FLOAT(gameObject);
     }
 
 
