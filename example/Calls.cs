@@ -87,7 +87,13 @@ public static class Calls
 		for (int i = 1; i < args.Length; i++)
 		{
 			string[] hostPort = args[i].Split(':');
-			addrs.Add(new RoomData.RoomHostAddr(hostPort[0], int.Parse(hostPort[1])));
+			int port;
+			if (hostPort.Length != 2 || !int.TryParse(hostPort[1], out port))
+			{
+				Console.Out.WriteLine("call unused needs HOST:PORT, e.g. call unused 127.0.0.1:8081");
+				return;
+			}
+			addrs.Add(new RoomData.RoomHostAddr(hostPort[0], port));
 		}
 		if (addrs.Count > 0)
 		{

@@ -336,6 +336,7 @@ public class LoginManager : MonoBehaviour
 				if (IsLoginCanceled ()) return;
 					if (data == null || string.IsNullOrEmpty (data.ToString ())) {
 					Log.Error ("Player info Request Failed!!!");
+					_loginStatus = LoginStatus.LOGIN_FAILED;
 					return;
 				}
 				Log.Info ("Load game info.");				

@@ -68,7 +68,7 @@ public class PlatformTools : BGIRequestResult
 	public void IssuePlatformLogout( PlatformType type, PFOperationCallback onLogoutFinishCb = null )
 	{
 		mPlatformType = type;
-        ExternalInterface.PlacePlatformLogin( type );
+        ExternalInterface.PlatcePlatformLogout( type );
     }
 	
 	public void OnPFLoginCallback( string data )

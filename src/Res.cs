@@ -243,7 +243,7 @@ public class Res
 		{
 			cache = _cachedResources.DeQueue(prefab);
 			if (cache != null)
-			{ Log.Error("Dump Wrong, resource already have been dumped."); }
+			{ Log.Error("Dump Wrong, resource already have been dumped."); _cachedResources.EnQueue(cache); return false; }
 		}
 		
 		if(cache == null)

@@ -98,7 +98,7 @@ public class AudioManager : MonoBehaviour
             return;
         }
         
-        if( clip.Equals( mAudioSource.clip ) )
+        if( clip.Equals( mAudioSource.clip ) && mAudioSource.isPlaying )
         {
             return;
         }

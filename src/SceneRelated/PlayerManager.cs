@@ -206,12 +206,14 @@ public class PlayerManager
 		string url = GameConfigs.sgServerFriendsUrl + "?ac=list&sk=" + cachedSession;
 		HttpRequestCallBack callBack = delegate(object data) 
 		{
+			inLoading = false;
 			Log.Error("Friend data:" + data);
 			Debug.Log("Friend URL:" + GameConfigs.sgServerFriendsUrl + "____friend data:" + data);
 			if (data == null) return;
 			Hashtable json = MiniJSON.jsonDecode(data.ToString()) as Hashtable;
 			if (json == null) return;
 			if (friendList == null) friendList = new List<Player>();
+			friendList.Clear();
 			ArrayList friends = GameUtils.GetJsonValueSafely(json, "list") as ArrayList;
 			if (friends != null)
 			{
@@ -226,7 +228,6 @@ public class PlayerManager
 			}
 			if (_onFriendLoaded != null)
 			{ _onFriendLoaded(); }
-			inLoading = false;
 		};
 		GameUtils.ExecQuery(url, callBack, BGHttpRequest.RequestType.TEXT);
 	}

@@ -54,7 +54,7 @@ public class Player : DependencyBean
         set
         {
             value = StringTools.urlDecode(value);
-			value = Regex.Replace (value,"/+/g"," ");
+			value = Regex.Replace (value,"\\+"," ");
             SET("nickname", value);
         }
     }

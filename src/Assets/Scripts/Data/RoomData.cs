@@ -118,6 +118,7 @@ public class RoomData
         if (String.IsNullOrEmpty(innerText))
         {
             Log.Error("Room Addrs is null.");
+            return;
         }
         Log.Info("LoadRoomAddrs:" + innerText);
         if (isRoomServer && _roomAddrs == null)
@@ -159,6 +160,7 @@ public class RoomData
         if (String.IsNullOrEmpty(data))
         {   
             Log.Error("Room info list is null.");
+            return;
         }
         Log.Info("Load Room List:" + data);
         if (_roomInfos == null)
@@ -252,7 +254,7 @@ public class RoomData
         int hostAddrCount = _roomAddrs.Count;
         if (_pendingRoomAddrIndex == -100)
         {
-            _pendingRoomAddrIndex = UnityEngine.Random.Range(0, hostAddrCount - 1);
+            _pendingRoomAddrIndex = UnityEngine.Random.Range(0, hostAddrCount);
         }
         RoomHostAddr result = _roomAddrs[_pendingRoomAddrIndex % _roomAddrs.Count];
         int i = 1;

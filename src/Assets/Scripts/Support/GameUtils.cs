@@ -261,13 +261,13 @@ public class GameUtils : BaseTools
 			object value = data[key];
 			if( value is Hashtable )
 			{
-				ExtractJsonToTable( value as string, dest );
+				ExtractJsonToTable( MiniJSON.jsonEncode( value ), dest );
 			}
 			else if(value is ArrayList)
 			{
 				for( int i = 0; i < (value as ArrayList).Count; ++i )
 				{
-					ExtractJsonToTable( (value as ArrayList)[i] as string, dest );
+					ExtractJsonToTable( MiniJSON.jsonEncode( (value as ArrayList)[i] ), dest );
 				}
 			}
 			else
@@ -352,7 +352,7 @@ public class GameUtils : BaseTools
 		else if(longnumber.Length > 7)
 		{
 			retstring = longnumber.Substring(0, longnumber.Length - 4);
-			retstring = ((float)(int.Parse(retstring)/10)).ToString();
+			retstring = (int.Parse(retstring)/10f).ToString();
 			retstring = cutS(retstring, lenghLimit);
 			retstring += "L";
 		}
@@ -364,7 +364,7 @@ public class GameUtils : BaseTools
 		}
 		else
 		{
-			retstring += long.Parse(longnumber).ToString("#,###");	
+			retstring += long.Parse(longnumber).ToString("#,##0");	
 		}
 		return retstring;
 	}
@@ -392,7 +392,7 @@ public class GameUtils : BaseTools
 	
 	public static string NormalizeGoldStr(long golds)
 	{
-		if(golds == 0){ return "0"; }
+		if(golds < 1000){ return golds.ToString(); }
 		string theGold = string.Empty;
 		string wan = string.Empty;
 		string yi = string.Empty;

@@ -62,21 +62,21 @@ public class PayItem : BaseItem
 
     public int ishot
     {
-        get { return int.Parse(GET("ishot")); }
+        get { return int.Parse(GET("ishot", "0")); }
         set { SET("ishot", value.ToString()); }
     }
 
     //游戏货币
     public int golds
     {
-        get { return int.Parse(GET("golds")); }
+        get { return int.Parse(GET("golds", "0")); }
         set { SET("golds", value.ToString()); }
     }
 
     //占星石
     public int stones
     {
-        get { return int.Parse(GET("stones")); }
+        get { return int.Parse(GET("stones", "0")); }
         set { SET("stones", value.ToString()); }
     }
     //备选渠道
