@@ -64,6 +64,31 @@ public class FriendTests
     }
 
     [Fact]
+    public void AListThatFailedToLoadIsLoadedWhenTheFrameOpensAndALoadAgainDoesNotRepeatIt()
+    {
+        using (StandInServer server = LogIn())
+        {
+            PlayerRecord asha = Other(server, "Asha"), ravi = Other(server, "Ravi");
+            Me(server).Friends.AddRange(new[] { asha.Uid, ravi.Uid });
+            // the hall's first load of the list gets no answer
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", "http://127.0.0.1:1");
+            Game.Until(() => false, 4f);
+            Assert.Null(PlayerManager.friendList);
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
+            Open();
+            Assert.True(Game.Shows(Rows + "#2"));
+
+            PlayerManager.LoadFriendList(null);
+            Game.Until(() => false, 1f);
+            Game.Run("back");
+            Assert.True(Game.Until(() => Game.Find(Panel) == null));
+            Open();
+            Assert.True(Game.Shows(Rows + "#2"));
+            Assert.Null(Game.Find(Rows + "#3"));
+        }
+    }
+
+    [Fact]
     public void ASearchedPlayerAddedJoinsTheFriendsList()
     {
         using (StandInServer server = LogIn())

@@ -18,6 +18,9 @@ public class LoginTests
             Assert.True(music.isPlaying);
             Assert.Equal("Main_Bg", music.clip.name);
             Assert.False(Game.Shows("UI Root/Camera/Panel/CheckVerPanel(Clone)", 1f));
+            GameApplication.AudioController.Stop();
+            GameApplication.AudioController.PlayerMainBgAudio();
+            Assert.True(music.isPlaying);
         }
     }
 
@@ -87,6 +90,25 @@ public class LoginTests
             System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", "http://127.0.0.1:1");
             Game.Run("click " + Game.LoginPanel + "/btn_guest");
             Assert.True(Game.Shows(Game.LoginPanel + "/loginProgress"));
+            Assert.True(Game.Until(() => Game.Find(Game.LoginPanel + "/loginProgress") == null));
+            Assert.Equal("LoginScene", GameApplication.CurScene);
+
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
+            Game.Run("click " + Game.LoginPanel + "/btn_guest");
+            Assert.True(Game.InHall());
+        }
+    }
+
+    [Fact]
+    public void AFailedGameInfoClosesTheProgressAndLetsThePlayerTryAgain()
+    {
+        using (StandInServer server = Game.Start())
+        {
+            Game.Run("click " + Game.LoginPanel + "/btn_guest");
+            Assert.True(Game.Shows(Game.LoginPanel + "/loginProgress"));
+            // no frame runs until the server has answered the login: its answer then asks a server that is not there
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => server.Players.All().Exists(p => !p.Other && p.GameKey != null), 10000));
+            System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", "http://127.0.0.1:1");
             Assert.True(Game.Until(() => Game.Find(Game.LoginPanel + "/loginProgress") == null));
             Assert.Equal("LoginScene", GameApplication.CurScene);
 
