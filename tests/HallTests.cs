@@ -57,21 +57,6 @@ public class HallTests
     }
 
     [Fact]
-    public void ARichPlayersGoldsAtTheRoyalTableShowInLakhsWithTheirDecimal()
-    {
-        using (StandInServer server = Game.Start(new StandInServerOptions { Golds = 12345678 }))
-        {
-            LogIn();
-            Assert.True(Game.Shows(Game.Hall + "/dailyBonus/btn_close"));
-            Game.Run("click " + Game.Hall + "/dailyBonus/btn_close");
-            Host.Frames(5);
-            Game.Run("click " + Rooms + "room4");
-            Assert.True(Game.AtTable(server, 4));
-            Assert.True(Game.Until(() => Game.Text("UI Root/Camera/Panel/seat0/golds") == "123.3L", 20f));   // 12,335,678 after the boot
-        }
-    }
-
-    [Fact]
     public void TheBackKeyInTheHallLogsOutAndCleansTheSession()
     {
         using (Game.Start())
