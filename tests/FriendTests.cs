@@ -72,6 +72,7 @@ public class FriendTests
             Me(server).Friends.AddRange(new[] { asha.Uid, ravi.Uid });
             // the hall's first load of the list gets no answer
             System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", "http://127.0.0.1:1");
+            Assert.True(Game.Until(() => GameApplication.sHallManager != null && GameApplication.sHallManager.UIIsReady));
             Game.Until(() => false, 4f);
             Assert.Null(PlayerManager.friendList);
             System.Environment.SetEnvironmentVariable("GAME_HTTP_SERVER", server.HttpUrl);
