@@ -24,7 +24,7 @@ public class ThreadHelper
                 if (!_canStopAfterFinishQueue)
                 {
                     // waits for AddWorkItem's pulse (a Suspend here would miss an item queued meanwhile)
-                    lock (_workQueue) { if (_workQueue.Count == 0) Monitor.Wait(_workQueue); }
+                    lock (_workQueue) { if (_workQueue.Count == 0 && !_canStopAfterFinishQueue) Monitor.Wait(_workQueue); }
                 }
                 else
                 {
@@ -44,7 +44,7 @@ public class ThreadHelper
 
     public void Start()
     {
-        _thread.Start();
+        lock (_workQueue) { if (_thread.ThreadState == ThreadState.Unstarted) _thread.Start(); }
     }
 
     public void Stop(bool forceStopImmdiately = false)
@@ -55,30 +55,27 @@ public class ThreadHelper
         }
         else
         {
-            if (_workQueue.Count <= 0)
-            {
-                _thread.Abort();
-            }
-            else
-            {
-                _canStopAfterFinishQueue = true;
-            }
+            // the worker ends once the queue is empty, after the item it may be running
+            lock (_workQueue) { _canStopAfterFinishQueue = true; Monitor.Pulse(_workQueue); }
         }
     }
 
     public void AddWorkItem(WorkItem workItem)
     {
-        if (_thread.ThreadState == ThreadState.Stopped || _thread.ThreadState == ThreadState.StopRequested)
+        if ((_thread.ThreadState & (ThreadState.Stopped | ThreadState.StopRequested | ThreadState.Aborted | ThreadState.AbortRequested)) != 0)
         {
             Log.Error("Thread should be Stoped, You can not add more WorkItem");
             return;
         }
 
-        lock (_workQueue) { _workQueue.Enqueue(workItem); Monitor.Pulse(_workQueue); }
-
-        if (_thread.ThreadState == ThreadState.Unstarted)
+        lock (_workQueue)
         {
-            _thread.Start();
+            _workQueue.Enqueue(workItem);
+            Monitor.Pulse(_workQueue);
+            if (_thread.ThreadState == ThreadState.Unstarted)
+            {
+                _thread.Start();
+            }
         }
     }
 }

@@ -178,8 +178,11 @@ public class MonoApplication : MonoBehaviour
 
     public static void AddRunnable(WorkItem runnable)
     {
-        if (_workQueue == null)
-            _workQueue = Queue.Synchronized(new Queue());   // socket and pipe reader threads add to it
+        lock (typeof(MonoApplication))
+        {
+            if (_workQueue == null)
+                _workQueue = Queue.Synchronized(new Queue());   // socket and pipe reader threads add to it
+        }
 
         _workQueue.Enqueue(runnable);
     }

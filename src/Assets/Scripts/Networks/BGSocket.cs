@@ -10,8 +10,7 @@ using System.Threading;
 /// data, disconnected, connect failed) is queued and handed to the BGISocket only from onUpdate(),
 /// which the owner calls every frame on the main thread.
 /// Data is handed over one frame at a time (4-byte little-endian length, then the body, as the servers
-/// send), because SocketChannel.receiveData throws away a piece of 4 bytes or less, so a read that ends
-/// inside a length field would lose it.
+/// send).
 /// sendString() writes the string's UTF-8 bytes exactly as given (the caller adds the trailing NUL).
 /// </summary>
 public class BGSocket

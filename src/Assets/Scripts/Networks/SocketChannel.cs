@@ -105,6 +105,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 					InternalSendPing();
 				}else{
 					Log.Error("Ping Time Out, May Be socket is disconnected.");
+					_socketChannel.DisconnectChannel(false);
 				}
 			}
 			else
@@ -126,6 +127,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 		public void OnPingRespond()
 		{
 			_isPingResponded = true;
+			_pingTimeOutCount = 0;
 		}
 	}
 
@@ -229,11 +231,11 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 		Log.Debug("Socket Connect successfully.");
 		_retryCount = 0;
 		_mPendingSocketAddr.state = RoomData.RoomHostAddr.HostState.ACTIVE;
+		_socState = State.CONNECTED;
 		if (onConnectedCb != null)
 		{
 			onConnectedCb();
 		}
-		_socState = State.CONNECTED;
 	}
 
 	void BGISocket.scoketDiconnected()
@@ -466,6 +468,13 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 		{
 			return;
 		}
+		if (mUnCompleteDataPack.Length < 4)
+		{
+			byte[] headerComplete = GameUtils.MergeArray<byte>(mUnCompleteDataPack, newPack);
+			mUnCompleteDataPack = null;
+			receiveData(headerComplete);
+			return;
+		}
 		int headerValue = BitConverter.ToInt32(mUnCompleteDataPack, 0);
 		int totalDataPackLength = headerValue + 4;
 		int needPackageLength = totalDataPackLength - mUnCompleteDataPack.Length;
@@ -501,9 +510,10 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 			RepackageDataWhenLacking(data);
 			return;
 		}
-		if (data.Length <= 4)
+		if (data.Length < 4)
 		{
-			Log.Debug("Receive Dumped data(Length is less then 4):" + GameUtils.BytesToChatArray(data));
+			Log.Debug("Uncomplete data package header, need to wait for next package.(data lenght:" + data.Length + ")");
+			mUnCompleteDataPack = data;
 		}
 		else
 		{
@@ -679,6 +689,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 				if (_onRespRegistrant.Contains(cmd))
 				{
 					ArrayList cbList = _onRespRegistrant[cmd] as ArrayList;
+					_onRespRegistrant[cmd] = new ArrayList();
 					foreach (OnCommandResp cb in cbList)
 					{
 						cb(data);

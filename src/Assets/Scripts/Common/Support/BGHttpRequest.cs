@@ -186,6 +186,7 @@ public class BGHttpRequest : MonoBehaviour
 				else
 				{
 					ReportResult(request);
+					request.www.Dispose();
 				}
 			}
 			catch (Exception e)

@@ -82,7 +82,7 @@ public class PingMonitor : MonoBehaviour
 
     public RoomData.RoomHostAddr GetBetterAddr()
     {
-        return addrs[0];
+        lock (addrs) return addrs[0];
     }
 
     public void Clean()
@@ -104,7 +104,7 @@ public class PingMonitor : MonoBehaviour
             }
             MonoApplication.RunOnNoneMonoThread((obj) =>
             {
-                addrs.Sort(Compare);
+                lock (addrs) addrs.Sort(Compare);
             }, null);
             _monitor.gameObject.SetActive(false);
             FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(() =>
@@ -146,6 +146,7 @@ public class PingMonitor : MonoBehaviour
         private string _rawIPAddr;
         private bool _isActive;
         private float _timeOut;
+        private float _pingTimeOut;
         public OnComplete onComplete;
 
         ConnectionTest _connectionTest = new ConnectionTest();
@@ -156,6 +157,7 @@ public class PingMonitor : MonoBehaviour
             _hostAddr = addr;
             _isActive = !_hostAddr.isDumped;
             _timeOut = timeOut;
+            _pingTimeOut = timeOut;
             try 
 			{
 				_rawIPAddr = System.Net.Dns.GetHostAddresses(_hostAddr.addr)[0].ToString();
@@ -193,11 +195,14 @@ public class PingMonitor : MonoBehaviour
                         if (cachedSender._pendingPing != null)
                         {//cached ping is pending still
                             cachedSender.onComplete += OnPingComplete;
-                            //execute first
-                            onComplete += delegate(float[] result)
+                            //runs once, after the monitor's handler
+                            OnComplete unhook = null;
+                            unhook = delegate(float[] result)
                             {
                                 cachedSender.onComplete -= OnPingComplete;
+                                onComplete -= unhook;
                             };
+                            onComplete += unhook;
                         }
                         else
                         {//cached ping is success or time out
@@ -206,7 +211,12 @@ public class PingMonitor : MonoBehaviour
                         return;
                     }
                     _pendingPing = new Ping(_rawIPAddr); ;
+                    _timeOut = _pingTimeOut;
                     sCachedPing.Add(_rawIPAddr, this);
+                }
+                else
+                {
+                    OnPingComplete(new float[] { 0, float.PositiveInfinity });
                 }
 			}
         }
@@ -234,6 +244,7 @@ public class PingMonitor : MonoBehaviour
                 if (_pendingPing.isDone)
                 {
                     OnPingComplete(new float[] { 1, _pendingPing.time});
+                    return;
                 }
                 _timeOut -= RealTime.deltaTime;
                 if (_timeOut <= 0)

@@ -722,9 +722,12 @@ public class OfflineGameProxy : GameNativeProxy
 				catch(Exception e)
 				{
 					Log.Error("Exception when handle Server message:" + message + "\n" + e.ToString());
-					// continue to read message.
-                    if(MonoApplication.IsApplicationRunning)
+					// continue to read message, in the thread ConnectToServer starts.
+                    if(MonoApplication.IsApplicationRunning && state != ConnState.IDEL)
+                    {
 					    ConnectToServer();
+                        break;
+                    }
 				}
             }
         }
