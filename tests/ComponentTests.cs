@@ -32,11 +32,26 @@ public class ComponentTests
             closed.Stop();
             RoomData.RoomHostAddr unreachable = new RoomData.RoomHostAddr("127.0.0.1", closedPort);
             RoomData.RoomHostAddr reachable = new RoomData.RoomHostAddr("127.0.0.1", server.GamePort);
-            List<RoomData.RoomHostAddr> addrs = new List<RoomData.RoomHostAddr> { unreachable, reachable };
+            RoomData.RoomHostAddr dumped = new RoomData.RoomHostAddr("127.0.0.1", server.GamePort) { disconnectTimes = RoomData.RoomHostAddr.CONNECT_RETRY_TIMES };
+            List<RoomData.RoomHostAddr> addrs = new List<RoomData.RoomHostAddr> { unreachable, dumped, reachable };
             PingMonitor monitor = PingMonitor.StartMonitor(addrs);
             Assert.True(Game.Until(() => addrs[0] == reachable && !monitor.gameObject.activeSelf));
             Assert.True(reachable.ping < 1000f);
             Assert.Equal(float.PositiveInfinity, unreachable.ping);
+            Assert.Equal(float.PositiveInfinity, dumped.ping);
+            // a round every ten seconds, each ping with its own timeout: the reachable address keeps its ping
+            float step = Host.step;
+            Host.step = 5f;
+            try
+            {
+                for (int round = 0; round < 7; round++)
+                {
+                    Assert.True(Frames(() => monitor.gameObject.activeSelf));
+                    Assert.True(Frames(() => !monitor.gameObject.activeSelf));
+                }
+            }
+            finally { Host.step = step; }
+            Assert.True(reachable.ping < 1000f);
             monitor.Clean();
 
             Assert.Equal(new[] { 0.8f, 0.85f, 0.9f }, new[] { GameApplication.GetServerTimeScale(3), GameApplication.GetServerTimeScale(8), GameApplication.GetServerTimeScale(15) });
@@ -46,6 +61,17 @@ public class ComponentTests
             try { AssemblyCSharp.TestMain.Main(new string[0]); } finally { Console.SetOut(console); }
             Assert.Equal("Test", printed.ToString().Trim());
         }
+    }
+
+    // Frames a little apart, so the sockets' threads keep up with a long step.
+    static bool Frames(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+        {
+            Host.Frame();
+            System.Threading.Thread.Sleep(20);
+        }
+        return done();
     }
 
     [Fact]
