@@ -36,6 +36,20 @@ public class MonoApplicationTests
     }
 
     [Fact]
+    public void AHelperThreadStartsOnceAndAGracefulStopLetsItsRunningItemFinish()
+    {
+        ThreadHelper helper = new ThreadHelper();
+        ManualResetEvent running = new ManualResetEvent(false), release = new ManualResetEvent(false);
+        bool finished = false;
+        helper.AddWorkItem(new WorkItem(args => { running.Set(); release.WaitOne(); finished = true; }, null));
+        helper.Start();   // the item has started it already
+        Assert.True(running.WaitOne(5000));
+        helper.Stop();
+        release.Set();
+        Assert.True(SpinWait.SpinUntil(() => finished, 5000));
+    }
+
+    [Fact]
     public void BackKeyCallsListenersNewestFirstUntilOneReturnsFalse()
     {
         Stage.Open();
