@@ -112,4 +112,22 @@ public class OfflineTests
             Assert.Equal(Enumerable.Range(0, 5).Where(s => s != mySeat), got.deals.Select(d => (int)d[0]).Distinct().OrderBy(s => s));
         });
     }
+
+    [Fact]
+    public void AfterAMalformedMessageOneReaderReadsOn()
+    {
+        Offline((proxy, got, uid) =>
+        {
+            object server = typeof(LocalGameServer).GetField("_curServer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            FakePipe.ServerPipe pipe = (FakePipe.ServerPipe)typeof(LocalGameServer).GetField("_server", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            FieldInfo reader = typeof(OfflineGameProxy).GetField("clientThread", BindingFlags.NonPublic | BindingFlags.Instance);
+            System.Threading.Thread first = (System.Threading.Thread)reader.GetValue(proxy);
+            pipe.Write(System.Text.Encoding.Default.GetBytes("bad"));
+            Assert.True(Game.Until(() => reader.GetValue(proxy) != first, 5f));
+            Assert.True(first.Join(5000));
+
+            typeof(LocalGameServer).GetMethod("StartGame", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, null);
+            Assert.True(Game.Until(() => got.deals.Count == 2, 5f));
+        });
+    }
 }
