@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -212,6 +215,68 @@ public class ChatTests : IDisposable
             Assert.True(Game.InHall());
             task = Game.Find(Game.Hall + "/bottomBar/task");
             Assert.True(Game.Until(() => task.GetComponent<UISprite>().spriteName == "btn_task_normal_light"));
+        }
+    }
+
+    [Fact]
+    public void AChannelSendsFromItsConnectedCallbackAndDisconnectsOnlyAfterSixPingsInARowGoUnanswered()
+    {
+        Stage.Open();
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        List<string> got = new List<string>();
+        int pings = 0;
+        // a chat server that answers every second ping of the first fourteen, then none
+        Thread serve = new Thread(() =>
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = client.GetStream();
+                List<byte> command = new List<byte>();
+                for (int b = stream.ReadByte(); b >= 0; b = stream.ReadByte())
+                {
+                    if (b != 0) { command.Add((byte)b); continue; }
+                    string text = System.Text.Encoding.UTF8.GetString(command.ToArray());
+                    command.Clear();
+                    lock (got) got.Add(text);
+                    if (!text.StartsWith("01PING")) continue;
+                    int ping = Interlocked.Increment(ref pings);
+                    if (ping % 2 == 1 || ping > 14) continue;
+                    byte[] pong = System.Text.Encoding.UTF8.GetBytes("_pong");
+                    stream.Write(BitConverter.GetBytes(pong.Length), 0, 4);
+                    stream.Write(pong, 0, pong.Length);
+                }
+            }
+        });
+        serve.IsBackground = true;
+        serve.Start();
+        GameApplication.sRoomData.LoadChatServerAddrs("[{\"host\":\"127.0.0.1\",\"port\":\"" + ((IPEndPoint)listener.LocalEndpoint).Port + "\"}]");
+        SocketChannel channel = SocketChannel.CreateInstance(SocketChannel.Type.CHAT_CHANNEL);
+        bool disconnected = false;
+        channel.onConnectedCb = () => channel.SendCmdToServer("99HELOhello");
+        channel.onDisconnectedCb = () => disconnected = true;
+        float step = Host.step;
+        try
+        {
+            channel.ConnectToSever();
+            Assert.True(Game.Until(() => { lock (got) return got.Contains("99HELOhello"); }));
+
+            channel.StartHeartBeat();
+            Host.step = 1f;   // a ping each 25 frames
+            for (int i = 0; i < 1000 && pings < 15; i++) { Host.Frame(); Thread.Sleep(2); }
+            Assert.Equal(15, pings);
+            Assert.False(disconnected);
+            for (int i = 0; i < 400 && !disconnected; i++) { Host.Frame(); Thread.Sleep(2); }
+            Assert.True(disconnected);
+            Assert.Equal(SocketChannel.State.DISCONNECTED, channel.SocketState);
+        }
+        finally
+        {
+            Host.step = step;
+            channel.Clean();
+            UnityEngine.Object.Destroy(channel.gameObject);
+            Host.Frame();
+            listener.Stop();
         }
     }
 }
