@@ -128,6 +128,7 @@ public class RouletteFrame : UIFrame
                         if (finished)
                         {
 							Log.RichDebug("Final Roulette Angle:"+angle);
+                            mStartAngle = angle;
                             GameApplication.sHallManager.ShowObtainGoldAnim(bonusGolds);
                             PlayerManager.PlayerInfo.Golds += bonusGolds;                            
                             PlayerManager.AsyncUserInfoIfNeed(null);
@@ -147,6 +148,8 @@ public class RouletteFrame : UIFrame
             if (isFinished && !hasQueryEnd)
             {                
                 AlertDialogBuilder.Builde(transform).SetNegativeButton(true).SetPositiveButton(false).SetContent("Network Error!").Show();                
+                startBtn.enabled = true;
+                mStartAngle = angle;
             }
             angle = (angle + speed) % (Mathf.PI * 2);
         });

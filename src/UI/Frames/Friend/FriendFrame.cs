@@ -155,6 +155,7 @@ public class FriendFrame : UIFrame
     public void ShowNoFriend(bool noFriend)
     {
         noFriendHint.SetActive(noFriend);
+        _hasSetupList = !noFriend;
 
         // 没有好友的时候清除选中的好友
         if (noFriend)
@@ -339,7 +340,8 @@ public class FriendFrame : UIFrame
             return;
         }
 
-        string uid = _curSelectFriend.PlayerInfo.Uid;
+        FriendItem deletedFriend = _curSelectFriend;
+        string uid = deletedFriend.PlayerInfo.Uid;
         string url = GameConfigs.sgServerFriendsUrl 
                     + "?ac=delinfriend&uid=" + uid 
                     + "&sk=" + PlayerManager.cachedSession;
@@ -349,11 +351,11 @@ public class FriendFrame : UIFrame
 
             if(state == 0)
             {                            
-                // 删除当前选中的好友
-                PlayerManager.friendList.Remove(_curSelectFriend.PlayerInfo);
-                _curSelectFriend.transform.parent = null;            
-                _curSelectFriend.gameObject.SetActive(false);
-                DestroyImmediate(_curSelectFriend.gameObject);
+                // 删除发出请求时选中的好友
+                PlayerManager.friendList.Remove(deletedFriend.PlayerInfo);
+                deletedFriend.transform.parent = null;            
+                deletedFriend.gameObject.SetActive(false);
+                DestroyImmediate(deletedFriend.gameObject);
                 friendsContainer.Reposition();
 
                 if (friendsContainer.transform.childCount >= 1)

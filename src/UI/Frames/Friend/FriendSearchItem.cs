@@ -11,15 +11,14 @@ public class FriendSearchItem : MonoBehaviour
         set
         {
             _userId = value;
+            // 防止自己添加自己为好友
+            if (PlayerManager.PlayerInfo.Uid.Equals(_userId))
+            {
+                DisableAddButton();
+                return;
+            }
             if (PlayerManager.friendList != null)
             {
-                // 防止自己添加自己为好友
-                if (PlayerManager.PlayerInfo.Uid.Equals(_userId))
-                {
-                    DisableAddButton();
-                    return;
-                }
-
                 foreach (Player player in PlayerManager.friendList)
                 {
                     if (player.Uid.Equals(_userId))

@@ -148,6 +148,8 @@ public class StoreFrame : UIFrame
         if(data == null)
         {
             Log.Error("Product list is null");
+            if(loadingDialog.IsShowing())
+                loadingDialog.Dismiss();
             return;
         }
         _sCachedProducts = data;

@@ -231,7 +231,12 @@ public class TaskFrame : UIFrame
         Debug.LogError("Task Info From Server_________@:" + hashData.toJson());
         int count = GameUtils.GetJsonIntSafely(hashData, "count", 0);
         if(count <= 0)
+        {
+            _sIsLoading = false;
+            if(_sOnLoaded != null)
+                _sOnLoaded();
             return;
+        }
 
         canAcceptTaskCount = 0;
         ArrayList taskList = GameUtils.GetJsonValueSafely(hashData, "task") as ArrayList;

@@ -106,6 +106,7 @@ public class AvatarUploader : MonoBehaviour
                 userInfoFrame.CloseAvatarChooser();
             }
         }
+        www.Dispose();
     }
 
     public void OnCancel()

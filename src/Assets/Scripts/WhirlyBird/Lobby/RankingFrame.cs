@@ -68,13 +68,18 @@ public class RankingFrame : UIFrame
         {
             return;
         }
-        _sIsLoading = false;
+        _sIsLoading = true;
         string rankListUrl = RANK_URL + "?sk=" + PlayerManager.cachedSession;
         Debug.LogError("Rank List= " + rankListUrl);
         GameUtils.ExecQuery(rankListUrl,(data) =>
         {
+            _sIsLoading = false;
             if (data == null)
             {
+                if (_sOnLoaded != null)
+                {
+                    _sOnLoaded();
+                }
                 return;
             }
             try
@@ -87,8 +92,9 @@ public class RankingFrame : UIFrame
                     _sOnLoaded();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                Log.Exception(e);
             }
         }, BGHttpRequest.RequestType.TEXT, false); 
 
@@ -107,7 +113,7 @@ public class RankingFrame : UIFrame
 
         GameObject prefabItem = Res.LoadGameObject(Res.Prefabs.RANKING_ITEM);
 
-        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "winner_gold_list") as ArrayList;
+        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "winner_gold_list") as ArrayList ?? new ArrayList();
         int guideIdx = 1;
         foreach (object rank in ranks)
         {
@@ -129,7 +135,7 @@ public class RankingFrame : UIFrame
         goldsRanking.Reposition();
 
 
-        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "win_list") as ArrayList;
+        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "win_list") as ArrayList ?? new ArrayList();
         guideIdx = 1;
         foreach (object rank in ranks)
         {
@@ -151,7 +157,7 @@ public class RankingFrame : UIFrame
         winsRanking.Reposition();
 
 
-        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "charms_list") as ArrayList;
+        ranks = GameUtils.GetJsonValueSafely(_sRankingData, "charms_list") as ArrayList ?? new ArrayList();
         guideIdx = 1;
         foreach (object rank in ranks)
         {

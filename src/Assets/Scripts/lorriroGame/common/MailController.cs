@@ -364,8 +364,8 @@ public class MailController : MonoBehaviour
         string sendMailUrl = GetActionUrl(EmailAction.AC_SEND, "toid=" + toId, "title=" + Uri.EscapeDataString(title ?? string.Empty), "ps=" + Uri.EscapeDataString(content ?? string.Empty));
         GameUtils.ExecQuery(sendMailUrl, new HttpRequestCallBack((System.Object data) =>
             {
-                System.Collections.Hashtable response = MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
-                int status = GameUtils.GetJsonIntSafely(response, "status", 0);
+                System.Collections.Hashtable response = data == null ? null : MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
+                int status = GameUtils.GetJsonIntSafely(response, "status", -1);
                 if (status == 0)
                 {
                     if (onFinish != null)

@@ -53,6 +53,7 @@ public class MailSendPage : MonoBehaviour
             child.gameObject.SetActive(false);
             DestroyImmediate(child.gameObject);
         }
+        mCachedSenderList.Clear();
 
         if (mailCtrl.mailToReply != null)
         {
@@ -96,7 +97,7 @@ public class MailSendPage : MonoBehaviour
             }
             UIEventListener senderListener = item.GetComponent<UIEventListener>();
             senderListener.onClick += OnChooseSender;
-            if (mCachedSenderList.ContainsKey(item))
+            if (!mCachedSenderList.ContainsKey(item))
                 mCachedSenderList.Add(item, player);
             else
                 mCachedSenderList[item] = player;

@@ -270,7 +270,7 @@ public class UserInfoFrame : UIFrame
 
     public void OnChangeName()
     {
-        if (!UserInfo.Username.Equals(userName.text) && !string.IsNullOrEmpty(userName.text))
+        if (!UserInfo.nickname.Equals(userName.text) && !string.IsNullOrEmpty(userName.text))
         {
             _hasNameChanged = true;
             UserInfo.nickname = userName.text;
@@ -341,6 +341,10 @@ public class UserInfoFrame : UIFrame
                 {
                     PlayerManager.friendList.Add(prop);
                 }
+            }
+            else
+            {
+                return;
             }
             if (addBtn != null)
             {

@@ -107,7 +107,7 @@ public class DailyBonusFrame : UIFrame
 			else
 			{
 				AlertDialogBuilder
-					.Builde(transform)
+					.Builde(GameUtils.GetRootPanel().transform)
 						.SetNegativeButton(true,null)
 							.SetPositiveButton(false,null)
 								.SetContent("Can not Get the bonus.").Show();

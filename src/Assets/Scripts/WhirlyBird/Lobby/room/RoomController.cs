@@ -131,8 +131,9 @@ public class RoomController : MonoBehaviour
         Debug.LogError("___……___@:房间列表");
 
         // 清理房间
-        foreach (Transform room in tradRoomList)
+        for (int i = tradRoomList.childCount - 1; i >= 0; i--)
         {
+            Transform room = tradRoomList.GetChild(i);
             room.parent = null;
             room.gameObject.SetActive(false);
            
