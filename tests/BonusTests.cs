@@ -91,9 +91,9 @@ public class BonusTests
     }
 
     [Fact]
-    public void TheRouletteSpinsFreeOnceADayThenForTheChosenStars()
+    public void TheRouletteSpinsFreeOnceADayThenForTheChosenStarsAndAgainAfterARefusedSpin()
     {
-        using (LogIn())
+        using (StandInServer server = LogIn())
         {
             Game.Run("click " + Game.Hall + "/bottomBar/roulette");
             Assert.True(Game.Shows(Roulette));
@@ -111,6 +111,13 @@ public class BonusTests
             AssertWheelStopsOnThePrize(10);
             Assert.Equal("10", Game.Label(Roulette + "/myStars"));
             Assert.True(Game.Until(() => Header() == before + BannerGolds()));
+
+            server.Players.FindByUid(PlayerManager.PlayerInfo.Uid).Stones = 0;   // spent elsewhere: the server refuses the spin
+            Game.Run("click " + Roulette + "/startBtn");
+            Game.Until(() => false, 1f);
+            for (int i = 0; i < 1000 && Game.Find(Roulette + "/AlertDialog(Clone)") == null; i++) Host.Frame();
+            Assert.NotNull(Game.Find(Roulette + "/AlertDialog(Clone)"));
+            Assert.True(Game.Enabled(Roulette + "/startBtn"));
         }
     }
 

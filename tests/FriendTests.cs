@@ -137,6 +137,12 @@ public class FriendTests
             Assert.True(Game.Shows(View + "addBtn"));
             Assert.Equal("Asha", Game.Label(View + "userName"));
 
+            Me(server).Friends.Add(asha.Uid);   // added meanwhile on another device: the server refuses the request
+            Game.Run("click " + View + "addBtn");
+            Assert.False(Game.Shows("UI Root/Camera/Toast(Clone)", 2f));
+            Assert.True(Game.Enabled(View + "addBtn"));
+            Me(server).Friends.Remove(asha.Uid);
+
             Game.Run("click " + View + "addBtn");
             Assert.True(Game.Shows("UI Root/Camera/Toast(Clone)"));
             Assert.Equal(Localization.Get("add_friend_suc"), Game.Label("UI Root/Camera/Toast(Clone)/contentLabel"));

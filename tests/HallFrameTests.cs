@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -185,6 +187,24 @@ public class HallFrameTests
             Game.Run("click " + Help + "btn_send");
             Assert.True(Game.Shows(Alert));
             Assert.Equal(Localization.Localize("bug_report_failed"), Game.Label(Alert + "/Dialog/label_msg"));
+        }
+    }
+
+    [Fact]
+    public void WithNoTaskTheTaskFrameShowsItsHint()
+    {
+        using (StandInServer server = Game.Start())
+        {
+            LogIn();
+            Assert.True(Game.Until(() => GameApplication.sHasLoginToChatServer, 20f));
+            server.Chat.Stop();   // the task list is answered below, as the chat server would for a player with no task
+            Assert.True(Game.Until(() => !GameApplication.sHasLoginToChatServer));
+            typeof(TaskFrame).GetField("msTaskList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);   // none yet, as when the game starts
+            Game.Run("click " + Bar + "task");
+            Assert.True(Game.Shows(Game.Hall + "/TaskPanel(Clone)"));
+            Game.Until(() => false, 1f);
+            TaskFrame.LoadTaskDataAsync(new Hashtable { { "count", 0 } });
+            Assert.True(Game.Shows(Game.Hall + "/TaskPanel(Clone)/noTaskHint"));
         }
     }
 

@@ -174,7 +174,7 @@ public class MailTests
     }
 
     [Fact]
-    public void AnEmptyTitleSendsNothingAndAnEmptyContentAsksFirst()
+    public void AnEmptyTitleSendsNothingAnEmptyContentAsksFirstAndAFailedSendIsNotReportedSent()
     {
         using (StandInServer server = LogIn())
         {
@@ -198,6 +198,12 @@ public class MailTests
             Answer("btn_negative");
             Game.Until(() => false, 1f);
             Assert.Empty(asha.Mails);
+
+            server.Stop();   // a send that gets no answer is not reported as sent
+            bool? sent = null;
+            Game.Find(Game.Hall + "/mailController").GetComponent<MailController>().SendMail(asha.Uid, "Hi", "Again", result => sent = result);
+            Assert.True(Game.Until(() => sent != null));
+            Assert.False(sent.Value);
         }
     }
 }

@@ -37,8 +37,12 @@ public class RoomAndRankingTests : IDisposable
             LogIn();
             // the boards are kept for the program's life: load this server's, as the loading screen does
             Hashtable before = RankingFrame.RankingData;
+            int answers = 0;
             RankingFrame.LoadRankingData(null);
+            RankingFrame.LoadRankingData(() => answers++);   // asked again before the answer: one request, one answer
             Assert.True(Game.Until(() => RankingFrame.RankingData != before));
+            Game.Until(() => false, 1f);
+            Assert.Equal(1, answers);
 
             Game.Run("click " + Game.Hall + "/bottomBar/rankingList");
             Assert.True(Game.Shows(Ranking + "goldsRanking/RankingItem(Clone)(Clone)"));
