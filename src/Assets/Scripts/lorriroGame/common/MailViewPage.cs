@@ -54,9 +54,9 @@ public class MailViewPage : MonoBehaviour
             "pid=" + _mailId);
         GameUtils.ExecQuery(acceptGoldUrl, new HttpRequestCallBack((System.Object data) =>
         {
-            Log.Debug("On Get Gold From Email:" + data.ToString());
-            System.Collections.Hashtable jsonMap = MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
-            int status = GameUtils.GetJsonIntSafely(jsonMap, "status", 0);
+            Log.Debug("On Get Gold From Email:" + data);
+            System.Collections.Hashtable jsonMap = data == null ? null : MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
+            int status = GameUtils.GetJsonIntSafely(jsonMap, "status", -1);
             if (status == 0)
             {
                 if (jsonMap.Contains("usergolds"))
