@@ -68,14 +68,8 @@ public class ThreadHelper
             return;
         }
 
-        lock (_workQueue)
-        {
-            _workQueue.Enqueue(workItem);
-            Monitor.Pulse(_workQueue);
-            if (_thread.ThreadState == ThreadState.Unstarted)
-            {
-                _thread.Start();
-            }
-        }
+        lock (_workQueue) { _workQueue.Enqueue(workItem); Monitor.Pulse(_workQueue); }
+
+        Start();
     }
 }
