@@ -148,8 +148,7 @@ public class StoreFrame : UIFrame
         if(data == null)
         {
             Log.Error("Product list is null");
-            if(loadingDialog.IsShowing())
-                loadingDialog.Dismiss();
+            SetupStoreList();
             return;
         }
         _sCachedProducts = data;
