@@ -151,25 +151,13 @@ public class InGamePlayerWidget : MonoBehaviour
 			long left = Mathf.FloorToInt(gold % Mathf.Pow(10, beanCount));
 			int reMantiss = Mathf.FloorToInt(gold / Mathf.Pow(10, beanCount));
 
-            if (reMantiss > 5)
+            if (reMantiss >= 5)
             {
                 CreateJetton(jettons, MANTISSA_FIVE, beanCount);
                 reMantiss -= 5;
             }
-
-			if (gold == 512)
-			{
-				CreateJetton(jettons, MANTISSA_FIVE, beanCount);
-				CreateJetton(jettons, MANTISSA_ONE, 1);
-				CreateJetton(jettons, MATISSA_LOWER_TWO, 1);
-				reMantiss -= 5;
-			}
 			
 			// 走2
-			if(reMantiss < 1)
-			{
-                return jettons;
-            }
 			int mantissTwoCount = Mathf.FloorToInt(reMantiss / 2);
 			if(mantissTwoCount > 0)
 			{
