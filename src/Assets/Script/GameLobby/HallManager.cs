@@ -463,6 +463,10 @@ public class HallManager : MonoBehaviour
 
     public void OnStartGameClick(GameObject gObj)
     {
+        if (_roomData.roomInfos == null)
+        {
+            return;
+        }
         string recordRoomId = SessionRecorder.GetStringRecord("room_record");
         if (!string.IsNullOrEmpty(recordRoomId) && _roomData.CanEnterRoom(recordRoomId))
         {
