@@ -204,6 +204,13 @@ public class MailController : MonoBehaviour
     {
         if (loadingProgress.IsShowing())
             loadingProgress.Dismiss(false);
+        while (mailItemList.Count > mailList.Count)
+        {
+            MailItem surplus = mailItemList[mailItemList.Count - 1];
+            surplus.gameObject.SetActive(false);
+            mailItemList.Remove(surplus);
+            GameObject.Destroy(surplus.gameObject);
+        }
         if (mailList.Count <= 0)
         {
             noMailHint.SetActive(true);
@@ -281,11 +288,15 @@ public class MailController : MonoBehaviour
             + mail.mailId);
         GameUtils.ExecQuery(readMailUrl, new HttpRequestCallBack((System.Object data) =>
             {
+                if (loadingProgress.IsShowing())
+                    loadingProgress.Dismiss(false);
                 Log.Debug("On Read Mail:" + data.ToString());
                 System.Collections.Hashtable response = MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
                 if (response != null)
                 {
                     System.Collections.Hashtable m = GameUtils.GetJsonValueSafely(response, "read") as System.Collections.Hashtable;
+                    if (m == null)
+                        return;
                     foreach(string key in m.Keys)
                     {
                         if(mail.ContainsKey(key))
@@ -302,8 +313,6 @@ public class MailController : MonoBehaviour
                     MailItem item = GetMailItemById(mail.mailId);
                     item.MailInfo = mail;
                     mailViewer.MailItem = item;
-                    if (loadingProgress.IsShowing())
-                        loadingProgress.Dismiss(false);
                 }
             }), BGHttpRequest.RequestType.TEXT, false);
 
