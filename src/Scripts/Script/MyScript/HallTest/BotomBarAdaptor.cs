@@ -6,6 +6,7 @@ public class BotomBarAdaptor : MonoBehaviour
     public UIGrid btnContainer;
     public OptButton[] buttons;
     private float refCellWidth;
+    private int[] refBtnWidths;
     public const float refWidth = 960;
     public const float refHeight = 640;
 
@@ -13,6 +14,12 @@ public class BotomBarAdaptor : MonoBehaviour
 	void Start ()
 	{
 	    refCellWidth = btnContainer.cellWidth;
+        refBtnWidths = new int[buttons.Length];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            UISprite sp = buttons[i].GetComponent<UISprite>();
+            refBtnWidths[i] = sp != null ? sp.width : 0;
+        }
         UpdateUI();
         UICamera.onScreenResize += OnScreenChanged;
 	}
@@ -62,6 +69,12 @@ public class BotomBarAdaptor : MonoBehaviour
             background.localScale = Vector3.one;
             btnContainer.transform.localScale = Vector3.one;
             btnContainer.cellWidth = refCellWidth;
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                UISprite sp = buttons[i].GetComponent<UISprite>();
+                if (sp != null)
+                    sp.width = refBtnWidths[i];
+            }
         }
         UpdateUI();
     }
