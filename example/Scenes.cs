@@ -264,7 +264,9 @@ public static class Scenes
 		          content : UILabel
 		        jackpot : UILabel inactive
 		        pot inactive
-		          anteCounter : TicketDigits UIGrid
+		          anteCounter : UIPanel TicketDigits panel=@G/Dealer/pot/anteCounter" grid=@G/Dealer/pot/anteCounter/grid"
+		            grid : UIGrid
+		              digit : RollingDigit
 		          chipsCount : UILabel
 		          chipsBG : UISprite
 		        flyChips : UILabel inactive
