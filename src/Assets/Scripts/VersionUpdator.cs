@@ -13,7 +13,7 @@ public class VersionUpdator : UIFrame
 	{
 		if(string.IsNullOrEmpty(updateUrl))
 		{
-			ExternalInterface.callExtern(100,null,updateUrl);
+			ExternalInterface.callExtern(ExternalInterface.CMDID_UNITY_AND_ANDROID_DOWNLOAD,null,updateUrl);
 		}
 		else
 		{
