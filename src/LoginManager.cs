@@ -71,14 +71,14 @@ public class LoginManager : MonoBehaviour
 			return;
 		}
 		
-		ExternalInterface.callExtern(6,new ExternalInterface.ExternalInterfaceCallback(onListBack)); 
+		ExternalInterface.callExtern(ExternalInterface.CMDID_UNITY_AND_IOS_GET_IAP_LIST,onListBack); 
 	}
 		
 	private void onListBack(string data)
 	{
 		if(data==null||data.Length==0)
 		{
-			FrameDelayCall.Add (new FrameDelayCall.DelayCall(loadAppPayInfoList),600,null,false,false);
+			FrameDelayCall.Add (loadAppPayInfoList,600,null,false,false);
 			return;
 		}
 		ArrayList list =MiniJSON.jsonDecode(data) as ArrayList;
