@@ -223,7 +223,7 @@ public class ExternalInterface : MonoBehaviour
         Debuger.log(LOG_TAG + "ExternalCall(" + commandId + "," + cmdData + ")");
         switch (commandId)
         {
-            case 1003:
+            case Constants.CMDID_ACU_SDK_LOGIN_FINISH:
                 NotifySDKLoginCallback(cmdData.toJson());
                 break;
             case 1004:
@@ -242,12 +242,12 @@ public class ExternalInterface : MonoBehaviour
         Debuger.log("ExternallInterface => PlaceLogin:" + platformType);
         if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
-            CallExtern(1000);
+            CallExtern(Constants.CMDID_UCA_LOGIN);
             return;
         }
         var platformData = new Hashtable();
         platformData.Add("platform", platformType.NormalizePlatform());
-        CallExtern(1000, platformData.toJson());
+        CallExtern(Constants.CMDID_UCA_LOGIN, platformData.toJson());
     }
 
     public static void PlatcePlatformLogout(PlatformType platformType = PlatformType.PLATFORM_UNDEFINE)
@@ -255,12 +255,12 @@ public class ExternalInterface : MonoBehaviour
         Debuger.log("ExternallInterface => PlatcePlatformLogout:" + platformType);
         if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
-            CallExtern(1009);
+            CallExtern(Constants.CMDID_UCA_LOGOUT);
             return;
         }
         var platformData = new Hashtable();
         platformData.Add("platform", platformType.NormalizePlatform());
-        CallExtern(1009, platformData.toJson());
+        CallExtern(Constants.CMDID_UCA_LOGOUT, platformData.toJson());
     }
 
     public static void PlacePlatformPayment(string billData)
@@ -273,17 +273,17 @@ public class ExternalInterface : MonoBehaviour
         Debuger.log("ExternallInterface => Get platform products:" + platformType);
         if (platformType == PlatformType.PLATFORM_UNDEFINE)
         {
-            CallExtern(1006);
+            CallExtern(Constants.CMDID_UCA_GET_PRODUCT);
             return;
         }
         var platformData = new Hashtable();
         platformData.Add("platform", platformType.NormalizePlatform());
-        CallExtern(1006, platformData.toJson());
+        CallExtern(Constants.CMDID_UCA_GET_PRODUCT, platformData.toJson());
     }
 
     public static void CallOnLoginFinished(string data)
     {
-        CallExtern(1002, data);
+        CallExtern(Constants.CMDID_UCA_HTTP_LOGIN_FINISHED, data);
     }
 
     // 下一步通知
@@ -371,7 +371,7 @@ public class ExternalInterface : MonoBehaviour
     public static void ToShareApplication(string shareData, ExternalInterfaceCallback callback = null)
     {
         Debuger.log(LOG_TAG + "Share Application." + shareData);
-        callExtern(1008, callback, shareData);
+        callExtern(Constants.CMDID_UCT_SHARE_APPLICATION, callback, shareData);
     }
 
     public static void RequestOrientation(int orientation)
