@@ -195,7 +195,7 @@ public class ExternalInterface : MonoBehaviour
     public void androidCallBack(string data)
     {
         Hashtable recvData = MiniJSON.jsonDecode(data) as Hashtable;
-        iosCallBack((int)(double)recvData["cmdid"], (string)recvData["data"].ToString());
+        iosCallBack((int)(double)recvData["cmdid"], recvData["data"].ToString());
     }
 
     #region 安卓平台的支持，迁移自CallExternalManager
