@@ -71,7 +71,7 @@ public class ExternalInterface : MonoBehaviour
 
     private const string LOG_TAG = "ExternalInterface => ";
 
-    protected static string m_bundleVersion = null;
+    protected static string m_bundleId = null;
     protected static string m_openid = null;
 
     //回调代理
@@ -115,11 +115,11 @@ public class ExternalInterface : MonoBehaviour
     {
         get
         {
-            if (m_bundleVersion == null)
+            if (m_bundleId == null)
             {
-                m_bundleVersion = _GetCFBundleID();
+                m_bundleId = _GetCFBundleID();
             }
-            return m_bundleVersion;
+            return m_bundleId;
         }
     }
 
