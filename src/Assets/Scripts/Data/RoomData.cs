@@ -262,7 +262,7 @@ public class RoomData
         {
             _pendingRoomAddrIndex++;
             i++;
-            result = _roomAddrs[_pendingRoomAddrIndex % (int)(hostAddrCount)];
+            result = _roomAddrs[_pendingRoomAddrIndex % hostAddrCount];
         }
         Log.Debug("Get Available Room Addr:" + _pendingRoomAddrIndex);
         return result;
