@@ -57,7 +57,7 @@ public class GameApplication : BaseApplication
 
         if (data == null)
             return;
-        Hashtable data_hash = MiniJSON.jsonDecode(data.ToString()) as Hashtable;
+        Hashtable data_hash = MiniJSON.jsonDecode(data) as Hashtable;
         if (data_hash == null)
             return;
 
@@ -354,7 +354,7 @@ public class GameApplication : BaseApplication
                 bool forceupdate = GameUtils.GetJsonBoolSafely(result, "mustupdate", false);
                 string downloadUrl = GameUtils.GetJsonStringSafely(result, "appurl", string.Empty);
                 
-                VersionUpdator updator = VersionUpdator.ShowGameUpdate(newver, noticebody, downloadUrl, forceupdate);
+                VersionUpdator.ShowGameUpdate(newver, noticebody, downloadUrl, forceupdate);
             }
             else
             {
