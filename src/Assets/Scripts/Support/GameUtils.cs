@@ -554,8 +554,8 @@ public class GameUtils : BaseTools
 						return;
 					}
 			 
-					Texture document = data as Texture;
-					if( document == null )
+					Texture texture = data as Texture;
+					if( texture == null )
 					{
 						Log.Error("Can not get Avatar");
 						return;
@@ -563,7 +563,7 @@ public class GameUtils : BaseTools
 					
 					if( onGetTexture != null )
 					{
-						onGetTexture( document );
+						onGetTexture( texture );
 					}
 					return;
 				
