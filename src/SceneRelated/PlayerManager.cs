@@ -244,9 +244,9 @@ public class PlayerManager
 					Log.Error2("——————————User Info received.");
 					try 
 					{
-						XmlDocument xotp = new XmlDocument();
-						xotp.LoadXml(data.ToString());
-						XmlNodeList initList = xotp.SelectNodes("/config/options/item");
+						XmlDocument xml = new XmlDocument();
+						xml.LoadXml(data.ToString());
+						XmlNodeList initList = xml.SelectNodes("/config/options/item");
 						foreach (XmlNode n in initList)
 						{
 							string key = n.Attributes["key"].Value;
