@@ -11,9 +11,9 @@ public class LockAccountManager
     private static string nickName = string.Empty;
     private static string state = string.Empty;
 
-    public static void toShowLockTip(string strin)
+    public static void toShowLockTip(string data)
     {
-        Hashtable hashTable = MiniJSON.jsonDecode(strin) as Hashtable;
+        Hashtable hashTable = MiniJSON.jsonDecode(data) as Hashtable;
         string error = hashTable["error"].ToString();
         string action = hashTable["action"].ToString();
         state = hashTable["state"].ToString();
