@@ -62,14 +62,14 @@ public class GameApplication : BaseApplication
             return;
 
         RoomComprtionList.Clear();
-        string jetton1 = GameUtils.GetJsonStringSafely(data_hash, "1", string.Empty);
-        string jetton2 = GameUtils.GetJsonStringSafely(data_hash, "2", string.Empty);
-        string jetton3 = GameUtils.GetJsonStringSafely(data_hash, "3", string.Empty);
-        string jetton4 = GameUtils.GetJsonStringSafely(data_hash, "4", string.Empty);
-        RoomComprtionList.Add(jetton1);
-        RoomComprtionList.Add(jetton2);
-        RoomComprtionList.Add(jetton3);
-        RoomComprtionList.Add(jetton4);
+        string room1Match = GameUtils.GetJsonStringSafely(data_hash, "1", string.Empty);
+        string room2Match = GameUtils.GetJsonStringSafely(data_hash, "2", string.Empty);
+        string room3Match = GameUtils.GetJsonStringSafely(data_hash, "3", string.Empty);
+        string room4Match = GameUtils.GetJsonStringSafely(data_hash, "4", string.Empty);
+        RoomComprtionList.Add(room1Match);
+        RoomComprtionList.Add(room2Match);
+        RoomComprtionList.Add(room3Match);
+        RoomComprtionList.Add(room4Match);
     }
 
 	public static LoginManager.LoginType loginType {
