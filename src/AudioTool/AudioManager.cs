@@ -19,9 +19,9 @@ public class AudioManager : MonoBehaviour
             _sAudioManager = FindObjectOfType( typeof(AudioManager) ) as AudioManager;
             if( _sAudioManager == null && Application.isPlaying )
             {
-                GameObject tmp = new GameObject( "_AudioManager" );
-                DontDestroyOnLoad( tmp );
-                _sAudioManager = tmp.AddComponent<AudioManager>();
+                GameObject go = new GameObject( "_AudioManager" );
+                DontDestroyOnLoad( go );
+                _sAudioManager = go.AddComponent<AudioManager>();
                 _sAudioManager.Init();
             }
         }
