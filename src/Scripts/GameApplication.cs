@@ -57,19 +57,19 @@ public class GameApplication : BaseApplication
 
         if (data == null)
             return;
-        Hashtable data_hash = MiniJSON.jsonDecode(data.ToString()) as Hashtable;
+        Hashtable data_hash = MiniJSON.jsonDecode(data) as Hashtable;
         if (data_hash == null)
             return;
 
         RoomComprtionList.Clear();
-        string jetton1 = GameUtils.GetJsonStringSafely(data_hash, "1", string.Empty);
-        string jetton2 = GameUtils.GetJsonStringSafely(data_hash, "2", string.Empty);
-        string jetton3 = GameUtils.GetJsonStringSafely(data_hash, "3", string.Empty);
-        string jetton4 = GameUtils.GetJsonStringSafely(data_hash, "4", string.Empty);
-        RoomComprtionList.Add(jetton1);
-        RoomComprtionList.Add(jetton2);
-        RoomComprtionList.Add(jetton3);
-        RoomComprtionList.Add(jetton4);
+        string room1Match = GameUtils.GetJsonStringSafely(data_hash, "1", string.Empty);
+        string room2Match = GameUtils.GetJsonStringSafely(data_hash, "2", string.Empty);
+        string room3Match = GameUtils.GetJsonStringSafely(data_hash, "3", string.Empty);
+        string room4Match = GameUtils.GetJsonStringSafely(data_hash, "4", string.Empty);
+        RoomComprtionList.Add(room1Match);
+        RoomComprtionList.Add(room2Match);
+        RoomComprtionList.Add(room3Match);
+        RoomComprtionList.Add(room4Match);
     }
 
 	public static LoginManager.LoginType loginType {
@@ -354,7 +354,7 @@ public class GameApplication : BaseApplication
                 bool forceupdate = GameUtils.GetJsonBoolSafely(result, "mustupdate", false);
                 string downloadUrl = GameUtils.GetJsonStringSafely(result, "appurl", string.Empty);
                 
-                VersionUpdator updator = VersionUpdator.ShowGameUpdate(newver, noticebody, downloadUrl, forceupdate);
+                VersionUpdator.ShowGameUpdate(newver, noticebody, downloadUrl, forceupdate);
             }
             else
             {
