@@ -32,7 +32,7 @@ public class AvatarUploader : MonoBehaviour
 
     public void UploadNewAvatar()
     {
-        ExternalInterface.callExtern(5, (data) =>
+        ExternalInterface.callExtern(ExternalInterface.CMDID_UNITY_AND_IOS_UPLOAD_PICTURE, (data) =>
                                      {
                                          Hashtable info = MiniJSON.jsonDecode(data) as Hashtable;
                                          if(info != null && info.ContainsKey("status"))
