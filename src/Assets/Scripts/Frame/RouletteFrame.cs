@@ -117,7 +117,7 @@ public class RouletteFrame : UIFrame
                     { //如果对应角度没有超过起始角度
                         mEndAngle += Mathf.PI*2;
                     }
-                    ((Behaviour)tween).enabled = false;
+                    tween.enabled = false;
 					
 					float delta = Mathf.Abs(mEndAngle - angle) * 2 / speed / currFrame;
                     tween = TweenFunc.Begin(rouletteTable.gameObject, delta, delegate(float f, bool finished)
