@@ -27,7 +27,7 @@ public class RouletteFrame : UIFrame
 
     private int[,] bonusMap = new int[,] { { 0, 0 }, { 1, 14 }, { 2, 6 }, { 3, 10 }, { 4, 7 }, { 5, 5 }, { 6, 15 }, { 7, 2 }, { 8, 13 }, { 9, 4 }, { 10, 8 }, { 11, 11 }, { 12, 9 }, { 13, 3 }, { 14, 12 }, { 15, 1 } };
 
-    private int mPayStar = 3;
+    private int mPayStar = MIN_STARS_FOR_PLAYING;
 
 
     private void Start()
@@ -213,7 +213,7 @@ public class RouletteFrame : UIFrame
             mPayStar = int.Parse(starNum);            
         }catch(Exception)
         {
-            mPayStar = 3;
+            mPayStar = MIN_STARS_FOR_PLAYING;
         }
     }
 
