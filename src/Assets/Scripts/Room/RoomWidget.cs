@@ -59,7 +59,7 @@ public class RoomWidget : MonoBehaviour
     /// <value>The online count.</value>
     public int OnlineCount {
         set { mOnlineCount = value;
-            onlinePercent.fillAmount = mOnlineCount / 100f + (5 - _roomInfo.roomid) * 0.1f;
+            onlinePercent.fillAmount = mOnlineCount / (float)ROOM_CAPACITY + (5 - _roomInfo.roomid) * 0.1f;
             onlineNum.gameObject.SetActive(false);
         }
     }
