@@ -22,7 +22,7 @@ public class FriendItem : MonoBehaviour
                 {
                     GameUtils.GetAvatarByName(_playerInfo.Username, delegate(Texture data){
 
-                        friendAvatar.mainTexture = data as Texture;
+                        friendAvatar.mainTexture = data;
                         _playerInfo.cachedAvatar = data;
                         
                     }, false);
