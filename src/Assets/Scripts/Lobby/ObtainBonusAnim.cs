@@ -61,10 +61,10 @@ public class ObtainBonusAnim : MonoBehaviour
 
             if (isFinished)
             {
-                FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(() =>
+                FrameDelayCall.AddTime(() =>
                 {
                     gameObject.SetActive(false);
-                }), 1f);
+                }, 1f);
             }
         });
         GameApplication.AudioController.PlayAudioEffect("Obtain", 1f);
