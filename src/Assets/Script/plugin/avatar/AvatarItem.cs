@@ -71,7 +71,7 @@ public class AvatarItem : MonoBehaviour
 				if(r > radius)
 				{
 					col.a = (byte)(Mathf.Lerp(1,0,(r-radius)/(rMax-radius)));
-					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32((byte)0,(byte)0,(byte)0,(byte)0));
+					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32(0,0,0,0));
 				}
 				
 			}
@@ -90,7 +90,7 @@ public class AvatarItem : MonoBehaviour
 				if(r > radius)
 				{
 					col.a = (byte)(Mathf.Lerp(1,0,(r-radius)/(rMax-radius)));
-					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32((byte)0,(byte)0,(byte)0,(byte)0));
+					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32(0,0,0,0));
 				}
 				
 			}
@@ -109,7 +109,7 @@ public class AvatarItem : MonoBehaviour
 				if(r > radius)
 				{
 					col.a = (byte)(Mathf.Lerp(1,0,(r-radius)/(rMax-radius)));
-					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32((byte)0,(byte)0,(byte)0,(byte)0));
+					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32(0,0,0,0));
 				}
 				
 			}
@@ -128,7 +128,7 @@ public class AvatarItem : MonoBehaviour
 				if(r > radius)
 				{
 					col.a = (byte)(Mathf.Lerp(1,0,(r-radius)/(rMax-radius)));
-					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32((byte)0,(byte)0,(byte)0,(byte)0));
+					mainTexture.SetPixel((int)crt.x,(int)crt.y,new Color32(0,0,0,0));
 				}
 				
 			}
