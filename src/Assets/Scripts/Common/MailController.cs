@@ -140,7 +140,7 @@ public class MailController : MonoBehaviour
     {
         string queryUrl = (GameConfigs.sgServerRequestUrl + "?ac=mailList&sk=" + PlayerManager.cachedSession + "&refresh=12");
 		UnityEngine.Debug.LogError ("Email url: " + GameConfigs.sgServerRequestUrl + "?ac=mailList");
-        GameUtils.ExecQuery(queryUrl, new HttpRequestCallBack((System.Object data) =>
+        GameUtils.ExecQuery(queryUrl, (System.Object data) =>
             {
                 if (data == null)
                 {
@@ -198,7 +198,7 @@ public class MailController : MonoBehaviour
                 {
                     ReBuildMailList();
                 }
-            }), BGHttpRequest.RequestType.TEXT, false);
+            }, BGHttpRequest.RequestType.TEXT, false);
     }
     private void ReBuildMailList()
     {
@@ -286,7 +286,7 @@ public class MailController : MonoBehaviour
     {
         string readMailUrl = GetActionUrl(EmailAction.AC_READ, "pid="
             + mail.mailId);
-        GameUtils.ExecQuery(readMailUrl, new HttpRequestCallBack((System.Object data) =>
+        GameUtils.ExecQuery(readMailUrl, (System.Object data) =>
             {
                 if (loadingProgress.IsShowing())
                     loadingProgress.Dismiss(false);
@@ -314,7 +314,7 @@ public class MailController : MonoBehaviour
                     item.MailInfo = mail;
                     mailViewer.MailItem = item;
                 }
-            }), BGHttpRequest.RequestType.TEXT, false);
+            }, BGHttpRequest.RequestType.TEXT, false);
 
 		
         if (!loadingProgress.IsShowing())
@@ -363,15 +363,15 @@ public class MailController : MonoBehaviour
         list.Add(mail.MailInfo.mailId);
 		string delMailUrl = GetActionUrl(EmailAction.AC_DELETE, "pids="
             + MiniJSON.jsonEncode(list));
-		GameUtils.ExecQuery(delMailUrl, new HttpRequestCallBack((System.Object data) =>
+		GameUtils.ExecQuery(delMailUrl, (System.Object data) =>
             {
                 Log.Debug("On Delete Email:" + data.ToString());
-            }), BGHttpRequest.RequestType.TEXT, false);
+            }, BGHttpRequest.RequestType.TEXT, false);
     }
     public void SendMail(string toId, string title, string content, BoolDelegate onFinish)
     {
         string sendMailUrl = GetActionUrl(EmailAction.AC_SEND, "toid=" + toId, "title=" + Uri.EscapeDataString(title ?? string.Empty), "ps=" + Uri.EscapeDataString(content ?? string.Empty));
-        GameUtils.ExecQuery(sendMailUrl, new HttpRequestCallBack((System.Object data) =>
+        GameUtils.ExecQuery(sendMailUrl, (System.Object data) =>
             {
                 System.Collections.Hashtable response = data == null ? null : MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
                 int status = GameUtils.GetJsonIntSafely(response, "status", -1);
@@ -385,7 +385,7 @@ public class MailController : MonoBehaviour
                     if (onFinish != null)
                         onFinish(false);
                 }
-            }), BGHttpRequest.RequestType.TEXT, false);
+            }, BGHttpRequest.RequestType.TEXT, false);
     }
     public MailItem GetMailItemById(string mailId)
     {

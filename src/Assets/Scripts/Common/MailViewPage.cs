@@ -52,7 +52,7 @@ public class MailViewPage : MonoBehaviour
     {
         string acceptGoldUrl = MailController.GetActionUrl(MailController.EmailAction.AC_ACCEPT_GOLD, 
             "pid=" + _mailId);
-        GameUtils.ExecQuery(acceptGoldUrl, new HttpRequestCallBack((System.Object data) =>
+        GameUtils.ExecQuery(acceptGoldUrl, (System.Object data) =>
         {
             Log.Debug("On Get Gold From Email:" + data);
             System.Collections.Hashtable jsonMap = data == null ? null : MiniJSON.jsonDecode(data.ToString()) as System.Collections.Hashtable;
@@ -83,7 +83,7 @@ public class MailViewPage : MonoBehaviour
 					.SetPositiveButton(true, null)
 					.Show();
             }
-        }), BGHttpRequest.RequestType.TEXT, false);
+        }, BGHttpRequest.RequestType.TEXT, false);
     }
 
     public void Replay()
