@@ -492,12 +492,12 @@ public class TaskFrame : UIFrame
             if(loading.IsShowing())
                 loading.Dismiss(false);
 
-            Hashtable PData = args[0] as Hashtable;
-            int ret = GameUtils.GetJsonIntSafely(PData, "rel", 0);
+            Hashtable bonusData = args[0] as Hashtable;
+            int ret = GameUtils.GetJsonIntSafely(bonusData, "rel", 0);
             if(ret == 0)
             {
-                long id = GameUtils.GetJsonIntSafely(PData, "tid", 0);
-                int state = GameUtils.GetJsonIntSafely(PData, "state", 0);
+                long id = GameUtils.GetJsonIntSafely(bonusData, "tid", 0);
+                int state = GameUtils.GetJsonIntSafely(bonusData, "state", 0);
 
                 if(msTaskList.ContainsKey((int)id))
                 {
