@@ -335,11 +335,11 @@ public class UserInfoFrame : UIFrame
             if (state == 0)
             {
                 Hashtable dataHash = GameUtils.GetJsonValueSafely(resultHash, "data") as Hashtable;
-                Player prop = new Player();
-                prop.FromJson(dataHash.toJson());
+                Player newFriend = new Player();
+                newFriend.FromJson(dataHash.toJson());
                 if (PlayerManager.friendList != null)
                 {
-                    PlayerManager.friendList.Add(prop);
+                    PlayerManager.friendList.Add(newFriend);
                 }
             }
             else
