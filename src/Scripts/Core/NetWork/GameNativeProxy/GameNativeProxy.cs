@@ -152,11 +152,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            RegisterServerEvent(13057, tag, l);
+            RegisterServerEvent(MessageDef.L_OGID_ROOMSVR_ENTERROOM, tag, l);
         }
         else
         {
-            RegisterServerEvent(12801, tag, l);
+            RegisterServerEvent(MessageDef.OGID_ROOMSVR_ENTERROOM, tag, l);
         }
     }
 
@@ -164,11 +164,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            UnRegisterServerEvent(13057, l);
+            UnRegisterServerEvent(MessageDef.L_OGID_ROOMSVR_ENTERROOM, l);
         }
         else
         {
-            UnRegisterServerEvent(12801, l);
+            UnRegisterServerEvent(MessageDef.OGID_ROOMSVR_ENTERROOM, l);
         }
     }
     
@@ -177,11 +177,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            RegisterServerEvent(13059, tag, l);
+            RegisterServerEvent(MessageDef.L_OGID_GAME_USERLIST, tag, l);
         }
         else
         {
-            RegisterServerEvent(12313, tag, l);
+            RegisterServerEvent(MessageDef.OGID_GAME_USERLIST, tag, l);
         }
     }
 
@@ -189,11 +189,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            UnRegisterServerEvent(13059, l);
+            UnRegisterServerEvent(MessageDef.L_OGID_GAME_USERLIST, l);
         }
         else
         {
-            UnRegisterServerEvent(12313, l);
+            UnRegisterServerEvent(MessageDef.OGID_GAME_USERLIST, l);
         }
     }
     
@@ -202,11 +202,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            RegisterServerEvent(13058, tag, l);
+            RegisterServerEvent(MessageDef.L_GLID_ROOMSVR_INFO, tag, l);
         }
         else
         {
-            RegisterServerEvent(12370, tag, l);
+            RegisterServerEvent(MessageDef.GLID_THREECARDS_ROOM_INFO, tag, l);
         }
     }
 
@@ -214,11 +214,11 @@ public abstract class GameNativeProxy
     {
         if(mode == Mode.OFF_LINE)
         {
-            UnRegisterServerEvent(13058, l);
+            UnRegisterServerEvent(MessageDef.L_GLID_ROOMSVR_INFO, l);
         }
         else
         {
-            UnRegisterServerEvent(12370, l);
+            UnRegisterServerEvent(MessageDef.GLID_THREECARDS_ROOM_INFO, l);
         }
     }
     
@@ -227,7 +227,7 @@ public abstract class GameNativeProxy
      {
          if(mode == Mode.OFF_LINE)
          {
-             RegisterServerEvent(13572, tag, l);
+             RegisterServerEvent(MessageDef.L_GLID_OPEN_DOOR, tag, l);
          }
          else
          {
@@ -236,217 +236,217 @@ public abstract class GameNativeProxy
 
      public void UnRegisterOpenDoorEvent(ServerEventDelegate l)
      {
-        UnRegisterServerEvent(13572, l); 
+        UnRegisterServerEvent(MessageDef.L_GLID_OPEN_DOOR, l); 
      }
     
     /////      玩家状态回调
     public void RegisterPlayerStateEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12315, tag, l);
+        RegisterServerEvent(MessageDef.OGID_GAME_MSG, tag, l);
     }
 
     public void UnRegisterPlayerStateEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12315, l);
+        UnRegisterServerEvent(MessageDef.OGID_GAME_MSG, l);
     }
 
     /////      对局状态
     public void RegisterGameStateEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12314, tag, l);
+        RegisterServerEvent(MessageDef.OGID_GAME_STATE, tag, l);
     }
 
     public void UnRegisterGameStateEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12314, l);
+        UnRegisterServerEvent(MessageDef.OGID_GAME_STATE, l);
     }
 
     /////      BASE_ANTE
     public void RegisterBaseAnteEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12403, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_BASE_ANTE, tag, l);
     }
 
     public void UnRegisterBaseAnteEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12403, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_BASE_ANTE, l);
     }
     
     ///      轮到玩家操作
     public void RegisterPlayerTurnEvent(int tag, ServerEventDelegate l)
     {
-       RegisterServerEvent(12312, tag, l);
+       RegisterServerEvent(MessageDef.OGID_GAME_TURN, tag, l);
     }
 
     public void UnRegisterPlayerTurnEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12312, l);
+        UnRegisterServerEvent(MessageDef.OGID_GAME_TURN, l);
     }
 
     ///      玩家操作回调
     public void RegisterPlayerActionEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12374, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_ACTION, tag, l);
     }
 
     public void UnRegisterPlayerActionEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12374, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_ACTION, l);
     }
 
 
     ///       OTHER_COMPARE
     public void RegisterOtherComPareEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12402, tag, l);
+        RegisterServerEvent(MessageDef.GLID_BACCARAT_THAN, tag, l);
     }
 
     public void UnRegisterOtherComPareEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12402, l);
+        UnRegisterServerEvent(MessageDef.GLID_BACCARAT_THAN, l);
     }
 
 
     ///       COMPARE_BACK
     public void RegisterComPareBackEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12712, tag, l);
+        RegisterServerEvent(MessageDef.GLID_BACCARAT_THAN2, tag, l);
     }
 
     public void UnRegisterComPareBackEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12712, l);
+        UnRegisterServerEvent(MessageDef.GLID_BACCARAT_THAN2, l);
     }
 
     
     ///       对局结果
     public void RegisterGameResultEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12377, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_RESULT, tag, l);
     }
 
     public void UnRegisterGameResultEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12377, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_RESULT, l);
     }
 
 
     ///       表情回调
     public void RegisterExpressionEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12379, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_SMILIE, tag, l);
     }
 
     public void UnRegisterExpressionEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12379, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_SMILIE, l);
     }
 
     /////      购买道具返回
     public void RegisterUserPropEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12381, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_USE_PROP, tag, l);
     }
     
     public void UnRegisterUserPropEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12381, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_USE_PROP, l);
     }
 
     public void RegisterLoginTaskServerEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10240, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_LOGIN, tag, l);
     }
 
     public void UnRegisterLoginTaskServerEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10240, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_LOGIN, l);
     }
     #region Chat Server Host Command
     public void RegisterChatEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10242, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_CHAT, tag, l);
     }
 
     public void UnRegisterChatEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10242, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_CHAT, l);
     }
 
     //      桌子内聊天接收
     public void RegisterTableChatEvent(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12380, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_CHAT, tag, l);
     }
 
     public void UnRegisterTableChatEvent(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12380, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_PLAYER_CHAT, l);
     }
 
     public void RegisterGetTaskList(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10241, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_TASK, tag, l);
     }
 
     public void UnRegisterGetTaskList(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10241, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_TASK, l);
     }
 
     ///      发送喇叭消息
     public void RegisterSendSpeakerMsg(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(12392, tag, l);
+        RegisterServerEvent(MessageDef.GLID_THREECARDS_USER_LABA, tag, l);
     }
 
     public void UnRegisterSendSpeakerMsg(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(12392, l);
+        UnRegisterServerEvent(MessageDef.GLID_THREECARDS_USER_LABA, l);
     }
 
 
      ///      接收喇叭消息
     public void RegisterReceiveSpeakerMsg(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10247, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_LABA, tag, l);
     }
 
     public void UnRegisterReceiveSpeakerMsg(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10247, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_LABA, l);
     }
 
     public void RegisterGetTaskBonus(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10244, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_TASK_BONUS, tag, l);
     }
 
     public void UnRegisterGetTaskBonus(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10244, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_TASK_BONUS, l);
     }
 
 
     public void RegisterGetOnLineList(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10245, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_ONLINE, tag, l);
     }
 
     public void UnRegisterGetOnLineList(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10245, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_ONLINE, l);
     }
 
     public void RegisterForChatServerMsg(int tag, ServerEventDelegate l)
     {
-        RegisterServerEvent(10246, tag, l);
+        RegisterServerEvent(MessageDef.OGID_TASKSERVER_MSG, tag, l);
     }
 
     //chatServerMsg
     public void UnRegisterForChatServerMsg(ServerEventDelegate l)
     {
-        UnRegisterServerEvent(10246, l);
+        UnRegisterServerEvent(MessageDef.OGID_TASKSERVER_MSG, l);
     }
 
     #endregion
