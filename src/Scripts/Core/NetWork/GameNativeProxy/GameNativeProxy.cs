@@ -67,12 +67,11 @@ public abstract class GameNativeProxy
                 {
                     LocalGameServer.SetupLocalServer();
                 }
-                GameNativeProxy proxy = new OfflineGameProxy();
-                return proxy;
+                return new OfflineGameProxy();
             case Mode.ON_LINE:
                 return new SocketGameProxy();
             default:
-			;break;
+                break;
         }
         return null;
     }
@@ -96,9 +95,9 @@ public abstract class GameNativeProxy
     public void RegisterServerEvent(int e, int tag, ServerEventDelegate listener)
     {
         Assertor.Assert(this, listener != null);
-        WorkRunnable invoker = new WorkRunnable((args) => {
+        WorkRunnable invoker = (args) => {
             listener(tag, args);
-        });
+        };
         // Cached the registry 
         Dictionary<ServerEventDelegate, WorkRunnable> registantList = null;
         if(_cachedRegistrantList.ContainsKey(e))
@@ -537,9 +536,9 @@ public class SocketGameProxy : GameNativeProxy
     {
         if(onGameDisconnected != null)
         {
-            MonoApplication.RunOnMonoThread(new WorkRunnable((obj) => {
+            MonoApplication.RunOnMonoThread((obj) => {
                 onGameDisconnected();
-            }), null);
+            }, null);
         }
     }
 
@@ -547,9 +546,9 @@ public class SocketGameProxy : GameNativeProxy
     {
         if(onGameConnected != null)
         {
-            MonoApplication.RunOnMonoThread(new WorkRunnable((obj) => {
+            MonoApplication.RunOnMonoThread((obj) => {
                 onGameConnected();
-            }), null);
+            }, null);
         }
     }
 
@@ -557,10 +556,10 @@ public class SocketGameProxy : GameNativeProxy
     {
         if (onChatServerDisconnected != null)
         {
-            MonoApplication.RunOnMonoThread(new WorkRunnable((obj) =>
+            MonoApplication.RunOnMonoThread((obj) =>
             {
                 onChatServerDisconnected();
-            }), null);
+            }, null);
         }
     }
 
@@ -568,9 +567,9 @@ public class SocketGameProxy : GameNativeProxy
     {
         if(onChatServerConnected != null)
         {
-            MonoApplication.RunOnMonoThread(new WorkRunnable((obj) => {
+            MonoApplication.RunOnMonoThread((obj) => {
                 onChatServerConnected();
-            }), null);
+            }, null);
         }
     }
 
