@@ -116,9 +116,9 @@ public class SocketDataHandler
         }
         else
         {
-            MonoApplication.RunOnMonoThread(new WorkRunnable((obj) => {
+            MonoApplication.RunOnMonoThread((obj) => {
                 Dispatch(e, args);
-            }), null);
+            }, null);
         }
     }
 
