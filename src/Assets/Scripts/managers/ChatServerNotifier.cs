@@ -228,7 +228,7 @@ public class ChatServerNotifier
 	private void StartSocConnProtection()
 	{
 		CancelSocConnProtection();
-		socketProtection = FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(SocketConnProtection),SOCKET_CONN_TIMEOUT);
+		socketProtection = FrameDelayCall.AddTime(SocketConnProtection,SOCKET_CONN_TIMEOUT);
 	}
 	
 	private void CancelSocConnProtection()
@@ -260,7 +260,7 @@ public class ChatServerNotifier
 		}
 		if(Time.realtimeSinceStartup - mLastConnTime < SOCKET_RECONN_INTERVAL)
 		{
-			delaySockConn = FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(ConnectToServerWithProtection),Mathf.Max(SOCKET_RECONN_INTERVAL + mLastConnTime - Time.realtimeSinceStartup,1f));
+			delaySockConn = FrameDelayCall.AddTime(ConnectToServerWithProtection,Mathf.Max(SOCKET_RECONN_INTERVAL + mLastConnTime - Time.realtimeSinceStartup,1f));
 			return;
 		}
 		mLastConnTime = Time.realtimeSinceStartup;
