@@ -107,11 +107,11 @@ public class PingMonitor : MonoBehaviour
                 lock (addrs) addrs.Sort(Compare);
             }, null);
             _monitor.gameObject.SetActive(false);
-            FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(() =>
+            FrameDelayCall.AddTime(() =>
             {
                 _monitor.gameObject.SetActive(true);
                 StartPing();
-            }), 10f);
+            }, 10f);
         }
     }
 
@@ -210,7 +210,7 @@ public class PingMonitor : MonoBehaviour
                         }
                         return;
                     }
-                    _pendingPing = new Ping(_rawIPAddr); ;
+                    _pendingPing = new Ping(_rawIPAddr);
                     _timeOut = _pingTimeOut;
                     sCachedPing.Add(_rawIPAddr, this);
                 }
