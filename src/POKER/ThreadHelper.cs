@@ -23,7 +23,7 @@ public class ThreadHelper
             {
                 if (!_canStopAfterFinishQueue)
                 {
-                    // waits for AddWorkItem's pulse (a Suspend here would miss an item queued meanwhile)
+                    // waits for AddWorkItem's pulse
                     lock (_workQueue) { if (_workQueue.Count == 0 && !_canStopAfterFinishQueue) Monitor.Wait(_workQueue); }
                 }
                 else

@@ -157,7 +157,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 				{
 					if (!_canStopAfterFinishQueue)
 					{
-						// waits for AddWorkItem's pulse (a Suspend here would miss an item queued meanwhile)
+						// waits for AddWorkItem's pulse
 						lock (_workQueue) { if (_workQueue.Count == 0) Monitor.Wait(_workQueue); }
 					}
 					else
