@@ -612,8 +612,7 @@ public class SocketChannel : MonoBehaviour, BGISocket {
 
 	public void SendPingCmd()
 	{
-		float lastTime = Time.realtimeSinceStartup;
-		SendCmdToServer(CmdType.CMD_PING_SERVER, lastTime.ToString());
+		SendCmdToServer(CmdType.CMD_PING_SERVER, Time.realtimeSinceStartup.ToString());
 	}
 
 	public void SendCmdToServer(CmdType cmd, string content)
