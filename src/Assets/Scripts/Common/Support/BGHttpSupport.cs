@@ -163,4 +163,4 @@ public delegate void VoidDelegateExt( GameObject gObj );
 
 public delegate void VoidDelegate();
 
-public delegate void WorkRunnable( object[] obj );
+public delegate void WorkRunnable( object[] args );
