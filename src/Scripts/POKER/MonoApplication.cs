@@ -31,8 +31,7 @@ public class MonoApplication : MonoBehaviour
 
                 _mono = obj.AddComponent<MonoApplication>();
 
-                SimpleTouchDetector simpleTouchDtector = null;
-                simpleTouchDtector = _mono.gameObject.AddComponent<SimpleTouchDetector>();
+                SimpleTouchDetector simpleTouchDtector = _mono.gameObject.AddComponent<SimpleTouchDetector>();
 
                 if (GameConfigs.GameSetting.EnableTouchEffect)
                 {
