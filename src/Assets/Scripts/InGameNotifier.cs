@@ -469,7 +469,7 @@ public class InGameNotifier {
             return;
         }
 
-        Player loser = null;
+        Player winner = null;
         foreach (InGamePlayerWidget item in inGameScreen.playerWidgets) {
             if (item.Player != null && PokerCache.ContainsKey (item.Player)) {
                 string[] itemCards = item.cardsSet.CardsIds;
@@ -477,12 +477,12 @@ public class InGameNotifier {
 					PokerCache[item.Player] = (string[]) itemCards.Clone();
 
                 if ((item.State & InGamePlayerWidget.PState.WIN) > 0) {
-                    loser = item.Player;
+                    winner = item.Player;
                 }
             }
         }
 
-        _gameScreen.dealer.RecordLastRoundPokers (loser);
+        _gameScreen.dealer.RecordLastRoundPokers (winner);
     }
 
 	public void CleanCacheData () {
