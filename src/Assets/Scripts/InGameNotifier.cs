@@ -104,7 +104,7 @@ public class InGameNotifier {
                 InGamePlayerInfo pInfo = _players[i];
                 if (pInfo == null) continue;
 
-				if ((int)pInfo.seat > (int)_bankerSeat)	{
+				if (pInfo.seat > _bankerSeat)	{
 					return i;
 				}
 			}
