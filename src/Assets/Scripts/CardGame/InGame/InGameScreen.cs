@@ -1025,9 +1025,9 @@ public class InGameScreen : MonoBehaviour
             if (_gameNotifier.ServerGameState < GameState.GS_END)
             {
                 _gState |= State.STATE_IN_GAME;
-                if (_gameNotifier.cachedGameInfo.ContainsKey(12312))
+                if (_gameNotifier.cachedGameInfo.ContainsKey((int)GameMessage.PLAYER_TURN))
                 {
-                    object[] actionArgs = _gameNotifier.cachedGameInfo[12312] as object[];
+                    object[] actionArgs = _gameNotifier.cachedGameInfo[(int)GameMessage.PLAYER_TURN] as object[];
                     if (actionArgs != null)
                     {
                         Hashtable data = actionArgs[0] as Hashtable;
@@ -1049,9 +1049,9 @@ public class InGameScreen : MonoBehaviour
                     }
                 }
 
-                if (_gameNotifier.cachedGameInfo.ContainsKey(12374))
+                if (_gameNotifier.cachedGameInfo.ContainsKey((int)GameMessage.PLAYER_ACTION))
                 {
-                    HandleEvent(E_TAG_PLAYER_ACTION, _gameNotifier.cachedGameInfo[12374] as object[]);
+                    HandleEvent(E_TAG_PLAYER_ACTION, _gameNotifier.cachedGameInfo[(int)GameMessage.PLAYER_ACTION] as object[]);
                 }
             }
         }
