@@ -1502,13 +1502,13 @@ public class InGameScreen : MonoBehaviour
                 }
             }
 
-            if ((action & 0x8) != 0)
+            if ((action & (int)OptButton.Action.ACT_COMPARE) != 0)
             {
                 Debug.LogError("__________#比牌");
                 OptButton.SetCompareLabel(OptButton.Action.ACT_COMPARE);
                 OptButton.EnableOptButton(OptButton.Action.ACT_COMPARE);
             }
-            else if ((action & 0x10) != 0)
+            else if ((action & (int)OptButton.Action.ACT_SHOW) != 0)
             {
                 Debug.LogError("__________#开牌");
                 OptButton.SetCompareLabel(OptButton.Action.ACT_SHOW);
