@@ -69,7 +69,7 @@ public class LocalRobot
 
         if (mCallRound > 0)
         {
-            bool canCall = (actions & (1 << 1)) > 0;
+            bool canCall = (actions & (int)OptButton.Action.ACT_CALL) > 0;
 
             if (canCall == true && !GameApplication.sInGameScreen.HasAllIn)
             {
@@ -95,7 +95,7 @@ public class LocalRobot
         else
         {
             //try compare
-            bool canCompare = (actions & (1 << 3)) > 0;
+            bool canCompare = (actions & (int)OptButton.Action.ACT_COMPARE) > 0;
             if (canCompare == true)
             {
 
