@@ -1070,7 +1070,7 @@ public class InGameScreen : MonoBehaviour
         Log.Debug("PostUpdate Player Info.");
 
         InGamePlayerWidget.PDirection dir = InGamePlayerWidget.PDirection.BOTTOM_CENTER;
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < GameConfigs.MAX_PLAYER_COUNT; ++i)
         {
             InGameNotifier.InGamePlayerInfo player = _gameNotifier.GamePlayers[i];
             InGamePlayerWidget playerWidget = playerWidgets[i];
@@ -1312,7 +1312,7 @@ public class InGameScreen : MonoBehaviour
         Log.Debug("Game Start ==> 2: Deal Card");
 
         List<InGamePlayerWidget> targets = new List<InGamePlayerWidget>();
-        int total = 5;
+        int total = GameConfigs.MAX_PLAYER_COUNT;
         targets.Add(playerWidgets[startSeat]);
         int index = (startSeat + 1) % total;
         while (index != startSeat)

@@ -116,7 +116,7 @@ public class LocalRobot
                         //获取玩家控件
                         InGamePlayerWidget[] playerWidgets = GameApplication.sInGameScreen.playerWidgets;
                         int index = 1, visibleIndex = 0;
-                        for (; index < 5; index++)
+                        for (; index < GameConfigs.MAX_PLAYER_COUNT; index++)
                         {
                             InGamePlayerWidget player = playerWidgets[index];
                             if(player == null)
