@@ -938,8 +938,7 @@ public class InGameScreen : MonoBehaviour
             {
                 if (player.IsShowing)
                 {
-                    uint flag = (uint)player.Player.serverState;
-                    PlayerState serverState = (PlayerState)flag;
+                    PlayerState serverState = (PlayerState)player.Player.serverState;
 
                     if (_gameNotifier.ServerGameState == GameState.GS_DEAL ||
                         _gameNotifier.ServerGameState == GameState.GS_CALL)
@@ -1260,7 +1259,7 @@ public class InGameScreen : MonoBehaviour
 
     private void DelayCleanGameState()
     {
-        _gState = _gState = State.STATE_GAME_END | State.DONE;
+        _gState = State.STATE_GAME_END | State.DONE;
 
         if (!GameApplication.IsInGame)
         {
