@@ -126,7 +126,7 @@ public class LocalGameServer
             roomState.Add("result", (int)0);
             roomState.Add("rid", _curRoom.roomId);   
             
-            SendData(134230785, MiniJsonExtensions.toJson(roomState));
+            SendData(MessageDef.ACK | MessageDef.L_OGID_ROOMSVR_ENTERROOM, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
             //游戏状态信息
@@ -139,7 +139,7 @@ public class LocalGameServer
             game.Add("boss", "3");
             roomState.Add("room", room);
             roomState.Add("game", game);
-            SendData(134230786, MiniJsonExtensions.toJson(roomState));
+            SendData(MessageDef.ACK | MessageDef.L_GLID_ROOMSVR_INFO, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
             
@@ -167,7 +167,7 @@ public class LocalGameServer
 
             //seet end;
             //服务器返回：入座
-            SendData(134230787, MiniJSON.jsonEncode(userInfos));
+            SendData(MessageDef.ACK | MessageDef.L_OGID_GAME_USERLIST, MiniJSON.jsonEncode(userInfos));
             
             Thread.Sleep(2000);
 
@@ -217,7 +217,7 @@ public class LocalGameServer
         seatCard.Add("banker", ChooseBanker());
         seatCard.Add("cards", playersCards);
 
-        SendData(13572, MiniJsonExtensions.toJson(seatCard));
+        SendData(MessageDef.L_GLID_OPEN_DOOR, MiniJsonExtensions.toJson(seatCard));
     }
     
     byte[] GetBytes(string s)
