@@ -123,7 +123,7 @@ public class LocalGameServer
             //构造响应：
             //消息名称：游戏房间的状态信息
             Hashtable roomState = new Hashtable();
-            roomState.Add("result", (int)0);
+            roomState.Add("result", 0);
             roomState.Add("rid", _curRoom.roomId);   
             
             SendData(MessageDef.ACK | MessageDef.L_OGID_ROOMSVR_ENTERROOM, MiniJsonExtensions.toJson(roomState));
@@ -135,7 +135,7 @@ public class LocalGameServer
             room.Add("roomId", _curRoom.roomId);
             room.Add("baseAnte", _curRoom.blind);
             Hashtable game = new Hashtable();
-            game.Add("gameState", (int)1);
+            game.Add("gameState", 1);
             game.Add("boss", "3");
             roomState.Add("room", room);
             roomState.Add("game", game);
@@ -285,8 +285,7 @@ public class LocalGameServer
 
     int ChooseBanker()
     {
-        Random rand = _random;
-        int index = rand.Next(0, _localNPCs.Length);
+        int index = _random.Next(0, _localNPCs.Length);
 
         LSNpc npc = _localNPCs[index];
 
@@ -295,7 +294,7 @@ public class LocalGameServer
             return npc.playerInfo.seat;
         }
 
-        return rand.Next(0, 4);
+        return _random.Next(0, 4);
     }
 
     ArrayList GetCards()
