@@ -106,12 +106,12 @@ public class Dealer : MonoBehaviour {
     public void UpdateBoard(int type, string msg, string fromUser)
     {
         CancelInvoke("RestoreBoardMsg");
-        if (type == 0)
+        if (type == (int)SpeakerChat.TYPE.SERVER)
         {
             msgPerson.text = string.Empty;
             boardContent.text = msg;
         }
-        else if (type == 1)
+        else if (type == (int)SpeakerChat.TYPE.USER)
         {
             msgPerson.text = fromUser + ":";
             boardContent.text = msg;

@@ -72,11 +72,11 @@ public class SpeakerChat : MonoBehaviour
                 string info = GameUtils.GetJsonStringSafely(msgObj, "info", string.Empty);
                 string username = string.Empty;
 
-                if (type == 0)
+                if (type == (int)TYPE.SERVER)
                 {
                     username = "GM";
                 }
-                else if (type == 1)
+                else if (type == (int)TYPE.USER)
                 {
                     username = StringTools.urlDecode(GameUtils.GetJsonStringSafely(msgObj, "nn", string.Empty));
                 }
