@@ -11,9 +11,9 @@ public class InGameListener : MonoBehaviour {
 		
 		//Lock the click event in case user click too fast.
 		FrameDelayCall.AddTime (
-			new FrameDelayCall.DelayCall (() => {
+			() => {
 			clickLocked = false;
-		}), 0.5f, null, false, false);
+		}, 0.5f, null, false, false);
 		
 		switch (action) {
 		case Action.SEND_EMOJI:

@@ -45,7 +45,7 @@ public class JettonPond
     static void DelayPourJettonToWinner(List<Transform> pool, Transform winner, int index)
     {
         FrameDelayCall.CallObj pouringCall = null;
-        pouringCall = FrameDelayCall.Add((FrameDelayCall.DelayCall)delegate() {
+        pouringCall = FrameDelayCall.Add(delegate() {
             _pouringCall.Remove(pouringCall);
             if (!mCanPouring)
             {
