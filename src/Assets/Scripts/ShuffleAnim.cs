@@ -88,7 +88,7 @@ public class ShuffleAnim : MonoBehaviour
 				}
 				else
 				{
-					curCard = (GameObject)MonoBehaviour.Instantiate(cardProto) as GameObject;
+					curCard = MonoBehaviour.Instantiate(cardProto) as GameObject;
 					curCard.name = "card_" + tickCount;
 					GameUtils.InitTransform(curCard.transform,transform);
 					expandsCards.Add(curCard);
