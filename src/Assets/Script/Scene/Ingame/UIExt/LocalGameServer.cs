@@ -123,10 +123,10 @@ public class LocalGameServer
             //构造响应：
             //消息名称：游戏房间的状态信息
             Hashtable roomState = new Hashtable();
-            roomState.Add("result", (int)0);
+            roomState.Add("result", 0);
             roomState.Add("rid", _curRoom.roomId);   
             
-            SendData(134230785, MiniJsonExtensions.toJson(roomState));
+            SendData(MessageDef.ACK | MessageDef.L_OGID_ROOMSVR_ENTERROOM, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
             //游戏状态信息
@@ -135,11 +135,11 @@ public class LocalGameServer
             room.Add("roomId", _curRoom.roomId);
             room.Add("baseAnte", _curRoom.blind);
             Hashtable game = new Hashtable();
-            game.Add("gameState", (int)1);
+            game.Add("gameState", 1);
             game.Add("boss", "3");
             roomState.Add("room", room);
             roomState.Add("game", game);
-            SendData(134230786, MiniJsonExtensions.toJson(roomState));
+            SendData(MessageDef.ACK | MessageDef.L_GLID_ROOMSVR_INFO, MiniJsonExtensions.toJson(roomState));
             roomState.Clear();
 
             
@@ -167,7 +167,7 @@ public class LocalGameServer
 
             //seet end;
             //服务器返回：入座
-            SendData(134230787, MiniJSON.jsonEncode(userInfos));
+            SendData(MessageDef.ACK | MessageDef.L_OGID_GAME_USERLIST, MiniJSON.jsonEncode(userInfos));
             
             Thread.Sleep(2000);
 
@@ -217,7 +217,7 @@ public class LocalGameServer
         seatCard.Add("banker", ChooseBanker());
         seatCard.Add("cards", playersCards);
 
-        SendData(13572, MiniJsonExtensions.toJson(seatCard));
+        SendData(MessageDef.L_GLID_OPEN_DOOR, MiniJsonExtensions.toJson(seatCard));
     }
     
     byte[] GetBytes(string s)
@@ -285,8 +285,7 @@ public class LocalGameServer
 
     int ChooseBanker()
     {
-        Random rand = _random;
-        int index = rand.Next(0, _localNPCs.Length);
+        int index = _random.Next(0, _localNPCs.Length);
 
         LSNpc npc = _localNPCs[index];
 
@@ -295,7 +294,7 @@ public class LocalGameServer
             return npc.playerInfo.seat;
         }
 
-        return rand.Next(0, 4);
+        return _random.Next(0, 4);
     }
 
     ArrayList GetCards()

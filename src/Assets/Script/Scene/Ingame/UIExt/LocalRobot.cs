@@ -69,7 +69,7 @@ public class LocalRobot
 
         if (mCallRound > 0)
         {
-            bool canCall = (actions & (1 << 1)) > 0;
+            bool canCall = (actions & (int)OptButton.Action.ACT_CALL) > 0;
 
             if (canCall == true && !GameApplication.sInGameScreen.HasAllIn)
             {
@@ -95,7 +95,7 @@ public class LocalRobot
         else
         {
             //try compare
-            bool canCompare = (actions & (1 << 3)) > 0;
+            bool canCompare = (actions & (int)OptButton.Action.ACT_COMPARE) > 0;
             if (canCompare == true)
             {
 
@@ -116,7 +116,7 @@ public class LocalRobot
                         //获取玩家控件
                         InGamePlayerWidget[] playerWidgets = GameApplication.sInGameScreen.playerWidgets;
                         int index = 1, visibleIndex = 0;
-                        for (; index < 5; index++)
+                        for (; index < GameConfigs.MAX_PLAYER_COUNT; index++)
                         {
                             InGamePlayerWidget player = playerWidgets[index];
                             if(player == null)

@@ -938,8 +938,7 @@ public class InGameScreen : MonoBehaviour
             {
                 if (player.IsShowing)
                 {
-                    uint flag = (uint)player.Player.serverState;
-                    PlayerState serverState = (PlayerState)flag;
+                    PlayerState serverState = (PlayerState)player.Player.serverState;
 
                     if (_gameNotifier.ServerGameState == GameState.GS_DEAL ||
                         _gameNotifier.ServerGameState == GameState.GS_CALL)
@@ -1025,9 +1024,9 @@ public class InGameScreen : MonoBehaviour
             if (_gameNotifier.ServerGameState < GameState.GS_END)
             {
                 _gState |= State.STATE_IN_GAME;
-                if (_gameNotifier.cachedGameInfo.ContainsKey(12312))
+                if (_gameNotifier.cachedGameInfo.ContainsKey((int)GameMessage.PLAYER_TURN))
                 {
-                    object[] actionArgs = _gameNotifier.cachedGameInfo[12312] as object[];
+                    object[] actionArgs = _gameNotifier.cachedGameInfo[(int)GameMessage.PLAYER_TURN] as object[];
                     if (actionArgs != null)
                     {
                         Hashtable data = actionArgs[0] as Hashtable;
@@ -1049,9 +1048,9 @@ public class InGameScreen : MonoBehaviour
                     }
                 }
 
-                if (_gameNotifier.cachedGameInfo.ContainsKey(12374))
+                if (_gameNotifier.cachedGameInfo.ContainsKey((int)GameMessage.PLAYER_ACTION))
                 {
-                    HandleEvent(E_TAG_PLAYER_ACTION, _gameNotifier.cachedGameInfo[12374] as object[]);
+                    HandleEvent(E_TAG_PLAYER_ACTION, _gameNotifier.cachedGameInfo[(int)GameMessage.PLAYER_ACTION] as object[]);
                 }
             }
         }
@@ -1070,7 +1069,7 @@ public class InGameScreen : MonoBehaviour
         Log.Debug("PostUpdate Player Info.");
 
         InGamePlayerWidget.PDirection dir = InGamePlayerWidget.PDirection.BOTTOM_CENTER;
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < GameConfigs.MAX_PLAYER_COUNT; ++i)
         {
             InGameNotifier.InGamePlayerInfo player = _gameNotifier.GamePlayers[i];
             InGamePlayerWidget playerWidget = playerWidgets[i];
@@ -1260,7 +1259,7 @@ public class InGameScreen : MonoBehaviour
 
     private void DelayCleanGameState()
     {
-        _gState = _gState = State.STATE_GAME_END | State.DONE;
+        _gState = State.STATE_GAME_END | State.DONE;
 
         if (!GameApplication.IsInGame)
         {
@@ -1312,7 +1311,7 @@ public class InGameScreen : MonoBehaviour
         Log.Debug("Game Start ==> 2: Deal Card");
 
         List<InGamePlayerWidget> targets = new List<InGamePlayerWidget>();
-        int total = 5;
+        int total = GameConfigs.MAX_PLAYER_COUNT;
         targets.Add(playerWidgets[startSeat]);
         int index = (startSeat + 1) % total;
         while (index != startSeat)
@@ -1502,13 +1501,13 @@ public class InGameScreen : MonoBehaviour
                 }
             }
 
-            if ((action & 0x8) != 0)
+            if ((action & (int)OptButton.Action.ACT_COMPARE) != 0)
             {
                 Debug.LogError("__________#比牌");
                 OptButton.SetCompareLabel(OptButton.Action.ACT_COMPARE);
                 OptButton.EnableOptButton(OptButton.Action.ACT_COMPARE);
             }
-            else if ((action & 0x10) != 0)
+            else if ((action & (int)OptButton.Action.ACT_SHOW) != 0)
             {
                 Debug.LogError("__________#开牌");
                 OptButton.SetCompareLabel(OptButton.Action.ACT_SHOW);
