@@ -69,11 +69,11 @@ public class StarBlinker : MonoBehaviour
 			sprite.alpha = Mathf.Lerp(0,1,factor);
 			starTrans.localScale = Vector3.Lerp(Vector3.zero,Vector3.one,factor);
 		}));
-		tween.SetOnFinished(new EventDelegate.Callback(delegate() {
+		tween.SetOnFinished(delegate() {
 			tween.Toggle();
-			FrameDelayCall.AddTime(new FrameDelayCall.DelayCall(delegate() {
+			FrameDelayCall.AddTime(delegate() {
 				DestroyImmediate(star);
-			}),star_live_time);
-		}));
+			},star_live_time);
+		});
 	}
 }
