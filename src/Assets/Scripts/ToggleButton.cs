@@ -51,7 +51,7 @@ public class ToggleButton : UIWidgetContainer
 
 		state = state == State.OFF ? State.ON : State.OFF;
 		isProcessing = true;
-		TweenFunc tween = TweenFunc.Begin(gameObject, SWITCH_TIME, new TweenFunc.UpdateFunc(ForceUpdate));
+		TweenFunc.Begin(gameObject, SWITCH_TIME, ForceUpdate);
 		if(onToggled != null)
 		{
 			onToggled();
