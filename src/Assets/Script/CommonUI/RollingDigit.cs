@@ -79,16 +79,16 @@ public class RollingDigit : MonoBehaviour
     {
         mIsScrolling = true;
         
-        int k = index >= mCurDigit ? index - mCurDigit : index + 10 - mCurDigit;
-        int j = index >= mCurDigit ? mCurDigit + 10 - index : mCurDigit - index;
-        if(k <= 0 || j <= 0)
+        int forwardSteps = index >= mCurDigit ? index - mCurDigit : index + 10 - mCurDigit;
+        int backwardSteps = index >= mCurDigit ? mCurDigit + 10 - index : mCurDigit - index;
+        if(forwardSteps <= 0 || backwardSteps <= 0)
         {
             mIsScrolling = false;
             return;
         }
-        if (k <= j)
+        if (forwardSteps <= backwardSteps)
         {
-            ScrollBy(k, scrollTime, delegate()
+            ScrollBy(forwardSteps, scrollTime, delegate()
             {
                 mIsScrolling = false;
                 
@@ -99,7 +99,7 @@ public class RollingDigit : MonoBehaviour
             });
         }
         else {
-            ScrollBack(j, scrollTime, delegate (){
+            ScrollBack(backwardSteps, scrollTime, delegate (){
                 mIsScrolling = false;
                 if(mScrollCmd.size > 0){
                     InternalScroll(mScrollCmd[mScrollCmd.size - 1]);
