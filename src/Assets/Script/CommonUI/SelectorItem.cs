@@ -54,7 +54,7 @@ public class SelectorItem : MonoBehaviour
         if (parent != null)
         {
             if (!isChange)
-                parent.OnItemSelect2(index);
+                parent.OnItemSelectWithMask(index);
             else
                 parent.OnItemSelect(index);
         }

@@ -420,7 +420,7 @@ public class SelectorWidget : UIWidgetContainer
             EventDelegate.Execute(onTabSwitched);
         }
     }
-    public void OnItemSelect2(int index)
+    public void OnItemSelectWithMask(int index)
     {
         if (index == selectedItem.index)
         {
