@@ -371,7 +371,7 @@ public class SelectorWidget : UIWidgetContainer
 
     private int SortByIndex(SelectorItem a, SelectorItem b)
     {
-        return a.index == b.index ? 0 : (((a.index > b.index)) ? 1 : (-1));
+        return a.index == b.index ? 0 : (a.index > b.index ? 1 : -1);
     }
 
     //if index in Array has changed, then you should adjust the index manually.
@@ -545,8 +545,8 @@ public class SelectorWidget : UIWidgetContainer
                 float z = item.transform.localPosition.z;
 
                 Vector3 newPos = (arrangement == Arrangement.Vertical) ?
-                    new Vector3((0), (-1 * (i * itemSize.y + (i * padding))), (z))
-                    : new Vector3((i * itemSize.x + (i * padding)), 0, (z));
+                    new Vector3(0, -1 * (i * itemSize.y + i * padding), z)
+                    : new Vector3(i * itemSize.x + i * padding, 0, z);
                 item.transform.localPosition = newPos;
 
                 if (item.content != null)
