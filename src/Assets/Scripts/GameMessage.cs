@@ -1,6 +1,6 @@
 /// <summary>
-/// Keys of the table messages InGameNotifier keeps while the table screen is away: their event codes
-/// (InGameScreen reads them back as 12312 and 12374).
+/// Keys of the table messages InGameNotifier keeps while the table screen is away: their event codes,
+/// under which InGameScreen reads them back.
 /// </summary>
 public enum GameMessage
 {
