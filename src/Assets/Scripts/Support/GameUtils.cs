@@ -545,7 +545,7 @@ public class GameUtils : BaseTools
 		Debug.LogError("_______________$$$$$$______:" + url);
 		
 		GameUtils.ExecQuery( url, 
-			new HttpRequestCallBack( (object data)	
+			(object data)	
 				=>
 			 {
 					if( data == null )
@@ -567,7 +567,7 @@ public class GameUtils : BaseTools
 					}
 					return;
 				
-			 } ), BGHttpRequest.RequestType.IMAGE, needCache );
+			 }, BGHttpRequest.RequestType.IMAGE, needCache );
 	}
 	public static T[] MergeArray<T>(T[] first, T[] second)
 	{
